@@ -1,0 +1,23 @@
+namespace Torrimex.Client.Model.Dto.Items;
+
+/// <summary>
+/// Each error enum starts at 0, so ItemDoesntExist is 0 in all three.
+/// </summary>
+public enum ItemDeleteError
+{
+    ItemDoesntExist,
+    ItemStateNotDeletable
+}
+
+public enum ItemConsumeError
+{
+    ItemDoesntExist,
+    ItemAlreadyConsumed,
+    ItemStateChangeNotAllowed
+}
+
+public enum ItemRestoreError
+{
+    ItemDoesntExist,
+    ItemNotConsumed
+}

@@ -1,0 +1,14 @@
+using System;
+
+namespace Torrimex.Client.Model.Dto.UserGroups
+{
+    /// <summary>
+    /// Name and group type, with audit fields from EntityDtoBase.
+    /// </summary>
+    public class UserGroupSummaryDto : EntityDtoBase
+    {
+        public Guid Id { get; set; }
+        public string Name { get; set; }
+        public string UserGroupType { get; set; }
+    }
+}

@@ -1,0 +1,28 @@
+using System;
+using Torrimex.Client.Model.Conversion;
+using Torrimex.Client.Model.Enums;
+using Newtonsoft.Json;
+
+namespace Torrimex.Client.Model.Dto.UserNotifications {
+
+    /// <summary>
+    /// Addressed to one user by UserId.
+    /// </summary>
+    public class AddUserNotificationDto {
+
+        [JsonConverter( typeof( TolerantStringEnumConverter ) )]
+        public UserNotificationType Type { get; set; }
+        public string Subject { get; set; }
+        public string Body { get; set; }
+        public Guid UserId { get; set; }
+
+        [JsonConverter( typeof( TolerantStringEnumConverter ) )]
+        public UserNotificationReferenceType? ReferenceType { get; set; }
+        /// <summary>
+        /// Optional, and paired with ReferenceType.
+        /// </summary>
+        public Guid? ReferenceId { get; set; }
+
+        public bool NotifyByEmail { get;set; }
+    }
+}

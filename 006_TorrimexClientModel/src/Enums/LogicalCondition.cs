@@ -1,0 +1,10 @@
+namespace Torrimex.Client.Model.Enums;
+
+public enum LogicalCondition
+{
+    /// <summary>
+    /// And is 0, so an unset condition combines with And.
+    /// </summary>
+    And,
+    Or
+}

@@ -1,0 +1,12 @@
+namespace Torrimex.Client.Model.Enums;
+
+public enum OrderProcessStage
+{
+    /// <summary>
+    /// CannotProcess is 0, so an unset stage allows no processing.
+    /// </summary>
+    CannotProcess,
+    CanAllocate,
+    CanReceive,
+    CanDispatch
+}

@@ -1,0 +1,15 @@
+namespace Torrimex.Client.Model.Enums;
+
+/// <summary>
+/// The numbers differ from ComparisonType after NotEqual (Less is 2, where Contains is 2), so the
+/// two don't cast into each other.
+/// </summary>
+public enum OrderSkuExtendedPropertyComparatorType
+{
+    Equal,
+    NotEqual,
+    Less,
+    LessOrEqual,
+    Greater,
+    GreaterOrEqual
+}

@@ -1,0 +1,12 @@
+namespace Torrimex.Client.Model.Enums;
+
+public enum SkuEncodingType
+{
+    /// <summary>
+    /// Sgtin is 0 and None is 2, so an unset encoding reads as Sgtin, not None.
+    /// </summary>
+    Sgtin,
+    CustomPrefix,
+    None,
+    Grai,
+}

@@ -1,0 +1,16 @@
+namespace Torrimex.Client.Model.Enums;
+
+/// <summary>
+/// Add is 0, so an unset snapshot type adds.
+/// </summary>
+public enum SnapshotType
+{
+    /// <summary>
+    /// Adds to portal server items list
+    /// </summary>
+    Add,
+    /// <summary>
+    /// Removes from portal server items list
+    /// </summary>
+    Remove
+}

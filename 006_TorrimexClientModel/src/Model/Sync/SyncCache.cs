@@ -1,0 +1,22 @@
+using SQLite;
+using SQLiteNetExtensions.Attributes;
+
+namespace Torrimex.Client.Model.Model.Sync
+{
+    /// <summary>
+    /// Offline is first, so a default result means nothing reached the server.
+    /// </summary>
+    public enum SyncCacheOperationResult
+    {
+        Offline,
+        Completed,
+        HasErrors
+    }
+
+    public enum SyncCacheRequestType
+    {
+        Create,
+        Update,
+        Delete
+    }
+}

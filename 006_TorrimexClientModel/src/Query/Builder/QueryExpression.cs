@@ -1,0 +1,45 @@
+using System.Linq.Expressions;
+using System;
+
+namespace Torrimex.Client.Model.Query.Builder
+{
+    public class FilterExpression
+    {
+        public string Expression { get; set; }
+        public LogicalOperator Operator { get; set; }
+    }
+
+    public class OrderExpression
+    {
+        public string Expression { get; set; }
+        public OrderOperator Operator { get; set; }
+    }
+
+    public class DistinctByExpression
+    {
+        
+        public string DistinctExpression { get; set; }
+        public string OrderByExpression { get; set; }
+        public OrderOperator OrderOperator { get; set; }
+    }
+
+    public static class ExpressionBuilder
+    {
+        /// <summary>
+        /// Member names are case-sensitive, and an unknown name throws. A value-type property is
+        /// not boxed, so Expression.Lambda throws for it; only reference-type properties work.
+        /// </summary>
+        public static Expression<Func<T, object>> BuildPropertyExpression<T>(string field)
+        {
+            //Name of the parameter in predicate
+            var paramterName = "x";
+
+            var param = Expression.Parameter(typeof(T), paramterName);
+            //Expression for accessing given property
+            Expression getProperty = Expression.Property(param, field.ToString());
+            //Final expression for sorting passed property
+
+            return Expression.Lambda<Func<T, object>>(getProperty, param);
+        }
+    }
+}

@@ -1,0 +1,21 @@
+namespace Melvetor.Squid.Contract.Enums
+{
+	/// <summary>
+	/// The success/failure status of a request
+	/// </summary>
+	public enum HttpRequestClientResponseType
+	{
+		/// <summary>
+		/// The request succeeded
+		/// </summary>
+		Success,
+		/// <summary>
+		/// Retry the request
+		/// </summary>
+		Retry,
+		/// <summary>
+		/// the response has failed
+		/// </summary>
+		Error
+	}
+}

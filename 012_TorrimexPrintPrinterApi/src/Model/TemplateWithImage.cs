@@ -1,0 +1,38 @@
+using Torrimex.Print.PrinterApi.Implementation;
+
+namespace Torrimex.Print.PrinterApi.Model;
+
+public class TemplateWithImage
+{
+    public string TemplateName { get; private set; }
+
+    public string TemplatePath { get; private set; }
+
+    public PrintTemplateType TemplateType { get; private set; }
+
+    public string ImagePath { get; private set; }
+
+    public PrinterDriverType PrinterDriverType { get; private set; }
+
+    public TemplateWithImage(string path, PrintTemplateType templateType, string imagePath,
+        PrinterDriverType printerDriverType)
+    {
+        // The file name keeps its extension: C:\t\a.btw gives a.btw.
+        TemplateName = System.IO.Path.GetFileName(path);
+        TemplatePath = path;
+        TemplateType = templateType;
+        ImagePath = imagePath;
+        PrinterDriverType = printerDriverType;
+    }
+}
+
+/// <summary>
+/// Unknown is first, so an unset value defaults to it.
+/// </summary>
+public enum PrintTemplateType
+{
+    Unknown,
+    BarTender,
+    Sato,
+    Pdf
+}

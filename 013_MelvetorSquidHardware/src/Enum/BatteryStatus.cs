@@ -1,0 +1,11 @@
+namespace Melvetor.Squid.Hardware.Enum
+{
+    public enum BatteryStatus
+    {
+        Charging,
+        Discharging,
+        Full,
+        NotCharging,
+        Unknown
+    }
+}

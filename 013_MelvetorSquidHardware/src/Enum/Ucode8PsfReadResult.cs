@@ -1,0 +1,9 @@
+namespace Melvetor.Squid.Hardware.Enum
+{
+    public enum Ucode8PsfReadResult
+    {
+        Failed = 0,
+        SetPSF = 1,
+        UnsetPSF = 2
+    }
+}

@@ -1,0 +1,10 @@
+namespace Melvetor.Squid.Hardware.Enum
+{
+    public enum UhfTagLockTarget
+    {
+        KillPassword,
+        AccessPassword,
+        Epc,
+        UserMemory
+    }
+}

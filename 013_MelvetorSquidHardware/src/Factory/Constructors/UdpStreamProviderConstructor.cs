@@ -1,0 +1,24 @@
+using Melvetor.Squid.Hardware.Contract.Configs;
+using Melvetor.Squid.Hardware.Contract.Factory;
+using Melvetor.Squid.Hardware.Contract.Provider;
+using Melvetor.Squid.Hardware.Provider;
+
+namespace Melvetor.Squid.Hardware.Factory.Constructors
+{
+    /// <summary>
+    /// Returns null unless the config implements IUdpNetworkStreamProviderConfig. Other configs, or
+    /// null, give no provider.
+    /// </summary>
+    public class UdpStreamProviderConstructor : IUdpStreamProviderConstructor
+    {
+        public IDataStreamProvider ConstructProvider(IStreamProviderConfigBase streamProviderConfig)
+        {
+            if (streamProviderConfig is IUdpNetworkStreamProviderConfig config)
+            {
+                return new UdpNetworkStreamProvider(config);
+            }
+
+            return null;
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using System.Threading.Tasks;
+using Torrimex.Client.Model.Enums;
+
+namespace Torrimex.Client.Contract.Repo.Offline
+{
+    /// <summary>
+    /// Contract for a local store that can be brought in step with the server; callers read
+    /// SyncStatus after SyncItemsAsync returns.
+    /// </summary>
+    public interface IBaseOfflineRepo
+    {
+        string Name { get; }
+        OfflineRepoSyncStatus SyncStatus { get; }
+        Task<bool> SyncItemsAsync();
+    }
+}

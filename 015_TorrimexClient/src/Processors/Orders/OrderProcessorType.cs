@@ -1,0 +1,12 @@
+namespace Torrimex.Client.Processors.Orders
+{
+    /// <summary>
+    /// SkuAndItem is 0, so it is the value of an unset field.
+    /// </summary>
+    public enum OrderProcessorType
+    {
+        SkuAndItem,
+        SkuOnly,
+        ItemOnly
+    }
+}
