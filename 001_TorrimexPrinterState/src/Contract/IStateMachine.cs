@@ -82,7 +82,12 @@ namespace Torrimex.Printer.State.Contract
         /// This is done by thread safe way.
         /// </summary>
         /// <returns></returns>
-        Task<IList<T>> GetStateCollection();
+        Task<IList<T>> GetStateCollectionAsync();
+
+        /// <summary>
+        /// Gets the entire collection, blocking until it is loaded.
+        /// </summary>
+        IList<T> GetStateCollection();
 
         /// <summary>
         /// Sets the collection.

@@ -42,14 +42,15 @@ namespace Torrimex.Printer.State.Implementation
         /// Constructor that initialized the state file at the specified directory and name.
         /// </summary>
         /// <param name="fileName"></param>
-        public StateMachine(string fileName)
+        /// <param name="migrateOldSettings">False skips moving the files of the old settings folder.</param>
+        public StateMachine(string fileName, bool migrateOldSettings = true)
         {
             // Migrating settings if needed
             var oldAppDirPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Torrimex Print");
 
             // The migration runs in every constructor call, but after the first one deletes the
             // old folder it does nothing.
-            if (Directory.Exists(oldAppDirPath))
+            if (migrateOldSettings && Directory.Exists(oldAppDirPath))
             {
                 // Creating the new state directory
                 Directory.CreateDirectory(_fullDirPath);
@@ -304,7 +305,7 @@ namespace Torrimex.Printer.State.Implementation
         #endregion
 
         #region Internal Methods
-        public async Task<IList<T>> GetStateCollection()
+        public async Task<IList<T>> GetStateCollectionAsync()
         {
             await _lock.WaitAsync();
 
@@ -318,6 +319,14 @@ namespace Torrimex.Printer.State.Implementation
             {
                 _lock.Release();
             }
+        }
+
+        /// <summary>
+        /// Blocks until the collection is loaded; for callers that cannot await.
+        /// </summary>
+        public IList<T> GetStateCollection()
+        {
+            return GetStateCollectionAsync().GetAwaiter().GetResult();
         }
 
         /// <summary>

@@ -11,7 +11,7 @@ namespace Melvetor.Squid.Logging.Contract
     /// </summary>
     public interface ILogOuttputer
     {
-        string LogMessage(string message, ErrorLevel level, Exception? e = null);
+        string LogMessage(string message, ErrorLevel level = ErrorLevel.Info, Exception? e = null);
 
         string GetLogFilePath();
 

@@ -1,7 +1,6 @@
 using Autofac;
 using Melvetor.Squid.Lite.Extensions;
 using Melvetor.Squid.Logging.Contract;
-using Melvetor.Squid.Logging.Generic;
 using Melvetor.Squid.Logging.Log4Net;
 using Melvetor.Squid.Logging.Log4Net.Config;
 using Melvetor.Squid.Logging.Log4Net.Implementation;
