@@ -1,6 +1,5 @@
 using FluentValidation;
 using Navigator.SharedKernel.Enums;
-using Navigator.SharedKernel.ExtensionMethods;
 using Navigator.SharedKernel.GlobalHelpers;
 using Navigator.SharedKernel.Interfaces;
 using Navigator.SharedKernel.OpcodeManager;

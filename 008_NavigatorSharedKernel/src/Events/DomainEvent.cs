@@ -47,7 +47,7 @@ namespace Navigator.SharedKernel.Events
     /// </summary>
     public abstract class SystemEventBase : DomainEventBase
     {
-        public SystemEventBase(Guid id, Guid organisationId, Guid? sourceId, SourceType sourceType, Guid? backgroundTaskId)
+        public SystemEventBase(Guid id, Guid organisationId, Guid? sourceId, SourceType sourceType, Guid? backgroundTaskId = null)
             : base(id, organisationId, sourceId, sourceType)
         {
             BackgroundTaskId = backgroundTaskId;

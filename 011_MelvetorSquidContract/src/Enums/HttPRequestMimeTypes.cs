@@ -36,6 +36,31 @@ namespace Melvetor.Squid.Contract.Enums
 		/// html form data
 		/// </summary>
 		[Description("application/x-www-form-urlencoded")]
-		UrlEncoded
+		UrlEncoded,
+		/// <summary>
+		/// Same as Json
+		/// </summary>
+		[Description("application/json;charset=UTF-8")]
+		JSON = Json,
+		/// <summary>
+		/// Same as Xml
+		/// </summary>
+		[Description("application/xml;charset=UTF-8")]
+		XML = Xml,
+		/// <summary>
+		/// Same as UrlEncoded
+		/// </summary>
+		[Description("application/x-www-form-urlencoded")]
+		URLEncoded = UrlEncoded,
+		/// <summary>
+		/// Same as Custom: the caller's own string is used
+		/// </summary>
+		[Description("custom")]
+		CustomAccept = Custom,
+		/// <summary>
+		/// multipart form data
+		/// </summary>
+		[Description("multipart/form-data")]
+		FormData = 6
 	}
 }

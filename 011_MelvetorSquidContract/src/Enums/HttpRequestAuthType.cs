@@ -22,5 +22,25 @@ namespace Melvetor.Squid.Contract.Enums
 		OAuth1,
 		OAuth2RequestHeader,
 		OAuth2QueryParam,
+		/// <summary>
+		/// Same as Basic
+		/// </summary>
+		BASIC = Basic,
+		/// <summary>
+		/// Same as Soap
+		/// </summary>
+		SOAP = Soap,
+		/// <summary>
+		/// Same as ApiKey
+		/// </summary>
+		APIKey = ApiKey,
+		/// <summary>
+		/// OAuth2 access token sent as a query parameter; same as OAuth2QueryParam
+		/// </summary>
+		OAuth2Token = OAuth2QueryParam,
+		/// <summary>
+		/// OAuth2 access token sent in the Authorization header; same as OAuth2RequestHeader
+		/// </summary>
+		OAuth2Authorization = OAuth2RequestHeader,
 	}
 }

@@ -16,6 +16,14 @@ namespace Melvetor.Squid.Contract.Enums
 		/// <summary>
 		/// the response has failed
 		/// </summary>
-		Error
+		Error,
+		/// <summary>
+		/// Same as Success
+		/// </summary>
+		Successful = Success,
+		/// <summary>
+		/// The server answered with a redirect
+		/// </summary>
+		RedirectResponse = 3
 	}
 }

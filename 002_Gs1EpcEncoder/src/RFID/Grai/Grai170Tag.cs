@@ -130,9 +130,9 @@ namespace Gs1EpcEncoder.RFID.Grai
         /// <returns></returns>
         public override BitArray ToBitArray()
         {
-            // Header, filter and partition are written at the same offsets the decoder reads them
-            // from.
-            var bits = new BitArray(198);
+            // 170 bits: header, filter, partition and the 112-bit serial (16 seven-bit characters)
+            // are written at the offsets and widths the decoder reads them from.
+            var bits = new BitArray(170);
             //Write header
             InternalEngine.Encode(bits, BinaryHeader, 0, 8);
 
@@ -143,7 +143,7 @@ namespace Gs1EpcEncoder.RFID.Grai
             InternalEngine.EncodePartition(bits, PartitionTable, 11, Partition, CompanyPrefix, AssetType);
             
             //Write serial
-            InternalEngine.EncodeString(bits, Serial, (uint)58, (uint)140);
+            InternalEngine.EncodeString(bits, Serial, (uint)58, (uint)112);
 
             //Return number array
             return bits;

@@ -1,0 +1,26 @@
+using System;
+using System.Collections.Concurrent;
+using Navigator.SharedKernel.Enums;
+using Navigator.SharedKernel.Interfaces;
+
+namespace SharedKernel.Tests
+{
+    /// <summary>
+    /// Keeps every entry so tests can read what the code logged.
+    /// </summary>
+    public class TestLogger : ILogger
+    {
+        public ConcurrentQueue<(string Message, LogErrorLevel? Level, Exception Exception)> Entries { get; } =
+            new ConcurrentQueue<(string, LogErrorLevel?, Exception)>();
+
+        public void Log(string message) => Entries.Enqueue((message, null, null));
+
+        public void Log(Exception exception, Guid? organisationId) => Entries.Enqueue((null, null, exception));
+
+        public void Log(string message, Exception exception, Guid? organisationId) => Entries.Enqueue((message, null, exception));
+
+        public void Log(string message, LogErrorLevel level, Guid? organisationId) => Entries.Enqueue((message, level, null));
+
+        public void Log(string message, LogErrorLevel level, Exception exception, Guid? organisationId) => Entries.Enqueue((message, level, exception));
+    }
+}
