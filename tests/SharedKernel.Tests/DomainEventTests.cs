@@ -99,6 +99,20 @@ namespace SharedKernel.Tests
         }
 
         [Fact]
+        public async Task FailureWhileCreatingAnOrganisationQueueDoesNotBlockLaterEvents()
+        {
+            var (logger, handler) = Wire();
+            logger.FailNext = 1;
+            var organisationId = Guid.NewGuid();
+
+            await Assert.ThrowsAsync<InvalidOperationException>(() => DomainEvents.Raise(NewEvent(organisationId, Guid.NewGuid())));
+            var raise = Task.Run(() => DomainEvents.Raise(NewEvent(organisationId, Guid.NewGuid())));
+
+            Assert.Same(raise, await Task.WhenAny(raise, Task.Delay(TimeSpan.FromSeconds(5))));
+            await handler.Done.Task.WaitAsync(TimeSpan.FromSeconds(5));
+        }
+
+        [Fact]
         public async Task RaiseWithoutDispatcherLogsAndRethrows()
         {
             var logger = new TestLogger();

@@ -19,7 +19,19 @@ namespace SharedKernel.Tests
 
         public void Log(string message, Exception exception, Guid? organisationId) => Entries.Enqueue((message, null, exception));
 
-        public void Log(string message, LogErrorLevel level, Guid? organisationId) => Entries.Enqueue((message, level, null));
+        /// <summary>
+        /// How many of the next leveled entries throw instead of being kept.
+        /// </summary>
+        public int FailNext { get; set; }
+
+        public void Log(string message, LogErrorLevel level, Guid? organisationId)
+        {
+            if (FailNext-- > 0)
+            {
+                throw new InvalidOperationException("log store down");
+            }
+            Entries.Enqueue((message, level, null));
+        }
 
         public void Log(string message, LogErrorLevel level, Exception exception, Guid? organisationId) => Entries.Enqueue((message, level, exception));
     }

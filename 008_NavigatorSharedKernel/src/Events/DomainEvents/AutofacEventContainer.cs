@@ -64,18 +64,21 @@ namespace Navigator.SharedKernel.Events.DomainEvents
             {
                 _dictionaryLock.GetLock();
 
-                if (!_domainEventQueues.TryGetValue(organisationId, out queue))
+                try
                 {
-                    _logger.Log($"Creating EventDispatcher for Organisation '{organisationId}'", LogErrorLevel.Trivial,
-                        organisationId);
+                    if (!_domainEventQueues.TryGetValue(organisationId, out queue))
+                    {
+                        _logger.Log($"Creating EventDispatcher for Organisation '{organisationId}'", LogErrorLevel.Trivial,
+                            organisationId);
 
-                    queue = new EventDispatcher(_container);
-                    _domainEventQueues.AddOrUpdate(organisationId, queue, (k, v) => queue);
+                        queue = new EventDispatcher(_container);
+                        _domainEventQueues.AddOrUpdate(organisationId, queue, (k, v) => queue);
+                    }
                 }
-
-                // This is not in a finally block, so if the log call or the constructor throws,
-                // the lock is never released.
-                _dictionaryLock.ReleaseLock();
+                finally
+                {
+                    _dictionaryLock.ReleaseLock();
+                }
             }
 
             return queue;
