@@ -3,7 +3,7 @@ using System.Text;
 
 namespace Melvetor.Squid.Net.Client.Udp
 {
-    class UdpUser : UdpBase
+    public class UdpUser : UdpBase
     {
         private UdpUser()
         {
