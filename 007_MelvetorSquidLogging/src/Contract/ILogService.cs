@@ -24,7 +24,7 @@ namespace Melvetor.Squid.Logging.Contract
         /// Queues the entry for the background writer and returns its formatted text; the write
         /// happens later.
         /// </summary>
-        string LogMessage(string message, ErrorLevel level = ErrorLevel.Info, Exception? e = null);
+        string LogMessage(string message, ErrorLevel level = ErrorLevel.Info, Exception? exception = null);
 
         string LogMessageToFile(string message, ErrorLevel level, Exception? e = null);
 

@@ -40,7 +40,7 @@ namespace Melvetor.Squid.Hardware.Devices
 
         public IDeviceSettings Settings => _settings;
 
-        public DeviceBase(TSettings settings, ILogService logService, int backOffDelay)
+        public DeviceBase(TSettings settings, ILogService logService, int backOffDelay = 5000)
         {
             _settings = settings;
             _logService = logService;

@@ -5,11 +5,9 @@ using System.Collections.Generic;
 using System.Linq;
 using Melvetor.Squid.Hardware.Contract.Devices;
 using Melvetor.Squid.Hardware.Contract.Configs;
-using Melvetor.Squid.Hardware.Contract.Messages;
 using Melvetor.Squid.Hardware.Enum;
 using Melvetor.Squid.Hardware.Model;
 using Melvetor.Squid.Contract.Enums;
-using Melvetor.Squid.Messaging.Disposables;
 using Melvetor.Squid.Logging.Contract;
 using Melvetor.Squid.Hardware.Contract.Services;
 using Melvetor.Squid.Hardware.Devices.Components;
@@ -21,7 +19,7 @@ namespace Melvetor.Squid.Hardware.Devices
     {
         public IoDeviceBaseCore(
             TSettings settings,
-            ILogService logService, int backOffDelay) : base(settings, logService, backOffDelay)
+            ILogService logService, int backOffDelay = 5000) : base(settings, logService, backOffDelay)
         {
             Sensors = new List<ISensor>();
             Actuators = new List<IActuator>();

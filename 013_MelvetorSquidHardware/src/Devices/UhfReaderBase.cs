@@ -370,7 +370,7 @@ namespace Melvetor.Squid.Hardware.Devices
             add
             {
                 // Duplicate subscriptions are ignored, so each handler receives a tag once.
-                if (_tagEvent?.GetInvocationList()?.Any(x => value == x) != true)
+                if (_tagEvent?.GetInvocationList()?.Any(x => x.Equals(value)) != true)
                 {
                     _tagEvent += value;
                 }

@@ -9,6 +9,7 @@ namespace Melvetor.Squid.Hardware.Enum
         Disconnected = 0,
         Connected = 1,
         Operating = 2,
-        Disabled = 3
+        Disabled = 3,
+        Active = Operating
     }
 }

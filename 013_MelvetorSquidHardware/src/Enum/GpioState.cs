@@ -10,6 +10,8 @@ namespace Melvetor.Squid.Hardware.Enum
     public enum GpioState
     {
         High = 0,
-        Low = 1
+        Low = 1,
+        True = High,
+        False = Low
     }
 }

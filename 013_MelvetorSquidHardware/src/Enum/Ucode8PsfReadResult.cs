@@ -4,6 +4,7 @@ namespace Melvetor.Squid.Hardware.Enum
     {
         Failed = 0,
         SetPSF = 1,
-        UnsetPSF = 2
+        UnsetPSF = 2,
+        NotSetPSF = UnsetPSF
     }
 }

@@ -16,7 +16,7 @@ namespace Melvetor.Squid.Hardware.Extensions
         }
 
         /// <summary>
-        /// Maps logical state through the actuator's ActiveState. If ActiveState is Active, output
+        /// Maps logical state through the actuator's ActiveState. If ActiveState is High, output
         /// is true when state is Active. Otherwise the output is inverted. With no actuator on that
         /// port, nothing happens.
         /// </summary>
@@ -25,7 +25,7 @@ namespace Melvetor.Squid.Hardware.Extensions
             var device = ioDevice.Actuators.FirstOrDefault(x => x.Port == portNo);
             if (device != null)
             {
-                ioDevice.IoDevice_ChangeActuatorState(null, new ActuatorEventArgs { Port = portNo, State = device.ActiveState == GpioStatus.Active ? state == GpioStatus.Active : !(state == GpioStatus.Active) });
+                ioDevice.IoDevice_ChangeActuatorState(null, new ActuatorEventArgs { Port = portNo, State = device.ActiveState == GpioState.High ? state == GpioStatus.Active : !(state == GpioStatus.Active) });
             }
         }
     }

@@ -1,15 +1,12 @@
 using Melvetor.Squid.Contract.Enums;
-using Melvetor.Squid.Contract.Messaging;
 using Melvetor.Squid.Contract.Model;
 using Melvetor.Squid.Contract.Net.Server;
-using Melvetor.Squid.Extensions.TypeExtensions;
 using Melvetor.Squid.Hardware.Contract.Devices;
 using Melvetor.Squid.Hardware.Devices;
 using Melvetor.Squid.Hardware.Enum;
 using Melvetor.Squid.Hardware.EventArgs;
 using Melvetor.Squid.Hardware.Services;
 using Melvetor.Squid.Logging.Contract;
-using Melvetor.Squid.Model;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -132,7 +129,7 @@ namespace Melvetor.Squid.Hardware.Mocks
 
             catch (Exception ex)
             {
-                _logService.LogMessage("Failed to connect to Device '" + Settings.DeviceName + "'.", ErrorLevel.Error, exception: ex);
+                _logService.LogMessage("Failed to connect to Device '" + Settings.DeviceName + "'.", ErrorLevel.Error, ex);
                 DeviceConnected = false;
             }
             _logService.LogMessage(DeviceConnected ? "Device connected: '" + Settings.DeviceName + "'." : "Device not connected: " + Settings.DeviceName + ".", ErrorLevel.Info);
@@ -200,7 +197,7 @@ namespace Melvetor.Squid.Hardware.Mocks
             }
             catch (Exception ex)
             {
-                _logService.LogMessage("Error starting the AdamIo ('" + Settings.DeviceName + "'): " + ex.Message, ErrorLevel.Error, exception: ex);
+                _logService.LogMessage("Error starting the AdamIo ('" + Settings.DeviceName + "'): " + ex.Message, ErrorLevel.Error, ex);
                 InternalDisconnect();
                 OnDeviceConnectionLost();
             }

@@ -1,5 +1,4 @@
 using Melvetor.Squid.Contract.Model;
-using Melvetor.Squid.Hardware.Cameras;
 using Melvetor.Squid.Hardware.Contract.Devices;
 using System;
 using System.Collections.Generic;

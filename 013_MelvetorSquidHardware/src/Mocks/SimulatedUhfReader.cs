@@ -7,7 +7,6 @@ using System.Net;
 using System.Threading;
 using System.Threading.Tasks;
 
-using Melvetor.Squid.Contract.Extensions;
 using Melvetor.Squid.Contract.Net.Server;
 using Melvetor.Squid.Contract.Services;
 using Melvetor.Squid.Hardware.Contract.Devices;
@@ -200,7 +199,7 @@ namespace Melvetor.Squid.Hardware.Mocks
             }
         }
 
-        private string GetTagNo(string input)
+        internal static string GetTagNo(string input)
         {
             // Only an `x` after the first character counts as a prefix separator, so `0x1234`
             // gives `1234` while `x1234` is returned unchanged.
@@ -212,7 +211,7 @@ namespace Melvetor.Squid.Hardware.Mocks
             return input;
         }
 
-        private long GetTimeStamp(string input)
+        internal static long GetTimeStamp(string input)
         {
             try
             {
@@ -226,7 +225,7 @@ namespace Melvetor.Squid.Hardware.Mocks
             }
         }
 
-        private double GetRssi(string input)
+        internal static double GetRssi(string input)
         {
             try
             {
@@ -238,7 +237,7 @@ namespace Melvetor.Squid.Hardware.Mocks
             }
         }
 
-        private int GetAntennaNo(string input)
+        internal static int GetAntennaNo(string input)
         {
             try
             {

@@ -11,7 +11,6 @@ using Melvetor.Squid.Hardware.Contract.Services;
 using Melvetor.Squid.Hardware.Contract.Devices;
 using Melvetor.Squid.Hardware.Contract.Configs;
 using Melvetor.Squid.Logging.Contract;
-using Melvetor.Squid.Messaging.Impl;
 using Melvetor.Squid.Hardware.EventArgs;
 using Melvetor.Squid.Hardware.Enum;
 

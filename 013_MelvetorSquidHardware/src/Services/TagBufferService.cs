@@ -502,7 +502,7 @@ namespace Melvetor.Squid.Hardware.Services
 			}
 			catch (Exception ex)
 			{
-                _logService.LogMessage("Buffer '" + _name + "' exception in 'OnCheckTags'", Contract.Enums.ErrorLevel.Error, ex);
+                _logService.LogMessage("Buffer '" + _name + "' exception in 'OnCheckTags'", Melvetor.Squid.Contract.Enums.ErrorLevel.Error, ex);
 			}
 			finally
 			{

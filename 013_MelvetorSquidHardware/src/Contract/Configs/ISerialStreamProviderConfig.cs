@@ -1,5 +1,7 @@
 namespace Melvetor.Squid.Hardware.Contract.Configs
 {
+    using System.IO.Ports;
+
     /// <summary>
     /// Settings for a serial link; StopBits and Parity are the framing options.
     /// </summary>

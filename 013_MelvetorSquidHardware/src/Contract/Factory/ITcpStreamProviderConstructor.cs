@@ -1,0 +1,9 @@
+namespace Melvetor.Squid.Hardware.Contract.Factory
+{
+    /// <summary>
+    /// Builds TCP stream providers.
+    /// </summary>
+    public interface ITcpStreamProviderConstructor : IStreamProviderConstructor
+    {
+    }
+}
