@@ -79,13 +79,13 @@ namespace Melvetor.Squid.Base
 		}
 
 		/// <summary>
-		/// Cancel is left false, so the process may still be ended by the runtime after this
-		/// handler returns.
+		/// Cancels the runtime's ending of the process so that ConsoleRun goes on to StopAsync.
 		/// </summary>
 		protected virtual void Console_CancelKeyPress(object sender, ConsoleCancelEventArgs e)
 		{
 			try
 			{
+				e.Cancel = true;
 				_exitWaiter.Set();
 			}
 			catch (Exception)

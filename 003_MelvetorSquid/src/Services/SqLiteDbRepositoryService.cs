@@ -560,17 +560,12 @@ namespace Melvetor.Squid.Services
         }
 
         /// <summary>
-        /// The check and the store are separate steps on the concurrent map. Callers rely on
-        /// getting the same object back for the same string every time.
+        /// One atomic step on the concurrent map, so callers get the same object back for the same
+        /// string every time.
         /// </summary>
         private object GetLockObject(string connString)
         {
-            if (!_locks.ContainsKey(connString))
-            {
-                _locks[connString] = new object();
-            }
-
-            return _locks[connString];
+            return _locks.GetOrAdd(connString, key => new object());
         }
 
         /// <summary>

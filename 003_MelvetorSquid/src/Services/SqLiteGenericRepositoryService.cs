@@ -529,12 +529,7 @@ namespace Melvetor.Squid.Services
         /// </summary>
         private object GetLockObject(string connString)
         {
-            if (!_locks.ContainsKey(connString))
-            {
-                _locks[connString] = new object();
-            }
-
-            return _locks[connString];
+            return _locks.GetOrAdd(connString, key => new object());
         }
 
         /// <summary>

@@ -41,7 +41,7 @@ namespace Melvetor.Squid.Net.Server.Http.Handlers
     protected String ReadBody(HttpListenerContext context)
     {
       String body;
-      if (context.Request.Headers.HasKeys() && (context.Request.Headers.Get("Content-Encoding")?.Contains("gzip") ?? false))
+      if (context.Request.Headers.Count > 0 && (context.Request.Headers.Get("Content-Encoding")?.Contains("gzip") ?? false))
       {
         var ungzippedData = DecompressGZip(context.Request.InputStream);
         body = Encoding.UTF8.GetString(ungzippedData, 0, ungzippedData.Length);
