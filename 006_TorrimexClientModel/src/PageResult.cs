@@ -19,7 +19,7 @@ namespace Torrimex.Client.Model
         /// The URL to retrieve the next page of results (if any).
         /// </summary>
         [DataMember]
-        public Uri NextPageLink { get; private set; }
+        public System.Uri NextPageLink { get; private set; }
         /// <summary>
         /// Backing field so the setter can reject negative counts while still allowing null for an
         /// unknown count.
@@ -43,7 +43,7 @@ namespace Torrimex.Client.Model
             }
         }
 
-        protected PageResult(Uri nextPageLink, Int64? count)
+        protected PageResult(System.Uri nextPageLink, Int64? count)
         {
             NextPageLink = nextPageLink;
             Count = count;
@@ -75,7 +75,7 @@ namespace Torrimex.Client.Model
             Items = new List<T>();
         }
 
-        public PageResult(IEnumerable<T> items, Uri nextPageLink, Int64? count) : base(nextPageLink, count)
+        public PageResult(IEnumerable<T> items, System.Uri nextPageLink, Int64? count) : base(nextPageLink, count)
         {
             // Null items are refused here, so every instance built through this constructor
             // enumerates without a null check.

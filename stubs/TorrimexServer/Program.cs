@@ -14,12 +14,14 @@
 //   AuthenticationResponseDto = {Success, TokenGroup{Token, Refresh}, Messages, Permissions{module: bitmask},
 //   OrganisationId}; a failed login answers 401 with Success false and the reason in Messages.
 //   Every other route needs the header "Authorization: Bearer <Token>" and answers 401 without it.
-//   GET Api/Users/GetLoggedInUser, GET Api/Agents/GetLoggedInAgent, POST Api/Agents/SendHeartBeat.
+//   GET Api/Users/GetLoggedInUser, GET Api/Agents/GetLoggedInAgent, POST Api/Agents/SendHeartBeat (stamps
+//   the token's agent, if any, with LastHeartBeatDateTime).
 //   GET Api/Status and GET / (no token) answer {Online: true} for connectivity checks.
 //
 // Entity route families: URL = {server}/{ServiceName}/{route}, service and route matched
 // case-insensitively. For each (ServiceName, Singular, Plural) below:
 //   GET    GetFiltered{Plural}?$filter&$orderby&$top&$skip&$count -> {Items, Count, NextPageLink}
+//          (&lastSyncDate=<Unix ms or ticks> keeps the entities changed after it, for offline sync)
 //   GET    Get{Singular}/{id}            POST Create{Singular}      POST Update{Singular} (body Id)
 //   DELETE Delete{Singular}/{id} -> true   POST Add{Singular}EventRecord -> true (kept as an EventRecord)
 //   POST   Update{Anything} merges the body into the entity whose Id (or {Singular}Id) it names
@@ -32,14 +34,20 @@
 //   LogError creates), api/rfidlabelprinting (LabelTemplate, LabelTemplates), Api/PrintTemplates,
 //   Api/FileImportTemplates, Api/Brands, Api/Categories (Category, Categories), Api/Colours, Api/Seasons,
 //   Api/Sizes, Api/Styles, Api/Suppliers, Api/MerchandiseDepartments, Api/Customers, Api/Departments,
-//   Api/EntityEventRecords (EventType, EventTypes and EventRecord, EventRecords).
+//   Api/EntityEventRecords (EventType, EventTypes and EventRecord, EventRecords), Api/BackgroundTasks
+//   (BackgroundTask, BackgroundTasks), Api/Portals (PortalStatus, PortalStatuses), Api/Inventories
+//   (Inventory, Inventories).
 // Other routes:
 //   GET  Api/Skus/GetSkuWithBarcode/{barcode}, GET Api/Skus/GetSkuSummaryByGtin/{gtin} -> SKU or 404
 //   GET  Api/Reasons/GetReasonsFor/{scope} -> [reason]
 //   GET  Api/Orders/GetIntegrationOrder/{id} -> OrderIntegrationDto {Id, CustomerOrderNumber, Skus[{Sku,..}], UniqueItems[{Item,..}]}
 //   POST Api/Orders/Allocate|Dispatch|Receive|Complete {OrderId} -> OrderOperationResultDto {BackgroundTaskId, OrderDto}
+//        (the work is done at once: the background task it names is already Complete)
 //   POST Api/Orders/AddSnapshotToOrder[/true] AddOrderSnapshotDto -> OrderOperationResultDto (plain: the
 //        tagged items join the order; /true: they are allocated, or received while the order is receiving)
+//   POST Api/Portals/UpdatePortalStatus PortalStatusDto -> true (each one kept as a PortalStatus)
+//   POST Api/Portals/ProcessCluster ClusterDto -> ClusterResponseDto {IsSuccess, ItemTagCount, MovedItemsCount}
+//        (the tagged items move to PlaceInId when it is set)
 //   GET  Api/TagReservations/ReserveBySku/{skuId}/{quantity} -> {TagNumbers} (SGTIN-96 hex when the SKU has
 //        CompanyPrefix and ItemReference)
 //   GET  api/rfidlabelprinting/getlabeltemplatecatalogue?hash= -> {CatalogueHash, LabelTemplates[{.., LabelTemplateUrl}]}

@@ -27,7 +27,9 @@ namespace TorrimexServer
             Map("GET", "Api/Status", "", c => new Reply(new JsonObject { ["Online"] = true }));
             Map("GET", "Api/Users", "GetLoggedInUser", c => new Reply(Require("Persons", ClaimId(c, TokenService.PersonClaim))));
             Map("GET", "Api/Agents", "GetLoggedInAgent", c => new Reply(Require("Agents", ClaimId(c, TokenService.AgentClaim))));
-            Map("POST", "Api/Agents", "SendHeartBeat", c => new Reply(JsonValue.Create(true)));
+            Map("POST", "Api/Agents", "SendHeartBeat", HeartBeat);
+            Map("POST", "Api/Portals", "UpdatePortalStatus", c => new Reply(JsonValue.Create(_store["PortalStatuses"].Add(c.BodyObject, c.UserId) != null)));
+            Map("POST", "Api/Portals", "ProcessCluster", c => new Reply(ProcessCluster(c.BodyObject, c.UserId)));
 
             Map("GET", "Api/Skus", "GetSkuWithBarcode", c => new Reply(FindSku(c.Args.FirstOrDefault(), false)));
             Map("GET", "Api/Skus", "GetSkuSummaryByGtin", c => new Reply(FindSku(c.Args.FirstOrDefault(), true)));
@@ -103,7 +105,7 @@ namespace TorrimexServer
                     Reference(entity, "FromPlaceId", "Places", "FromPlaceName");
                     Reference(entity, "ToPlaceId", "Places", "ToPlaceName");
                     var lines = new JsonArray();
-                    foreach (var line in (ODataQuery.GetProperty(entity, "OrderSkuList") ?? ODataQuery.GetProperty(entity, "Skus")) as JsonArray ?? new JsonArray())
+                    foreach (var line in (ODataQuery.GetProperty(entity, "OrderSkuList") ?? ODataQuery.GetProperty(entity, "Skus") ?? ODataQuery.GetProperty(entity, "OrderSkus")) as JsonArray ?? new JsonArray())
                     {
                         var lineObject = (JsonObject)line.DeepClone();
                         var lineSku = Reference(lineObject, "SkuId", "Skus", "SkuName") ?? Require("Skus", EntitySet.IdOf(lineObject));
@@ -132,6 +134,7 @@ namespace TorrimexServer
                     }
 
                     entity.Remove("Skus");
+                    entity.Remove("OrderSkus");
                     entity.Remove("UniqueItems");
                     entity["OrderSkuList"] = lines;
                     entity["OrderItemList"] = items;
@@ -281,7 +284,7 @@ namespace TorrimexServer
             }
 
             order["OrderState"] = state;
-            return OrderResult(_store["Orders"].Update(id, order, call.UserId));
+            return OrderResult(_store["Orders"].Update(id, order, call.UserId), state switch { "Allocated" => "AllocateOrder", "Dispatched" => "DispatchOrder", "Received" => "ReceiveOrder", _ => "CompleteOrder" });
         }
 
         /// <summary>
@@ -354,11 +357,57 @@ namespace TorrimexServer
             order["OrderSkuList"] = lines.DeepClone();
             order["OrderItemList"] = uniques.DeepClone();
             order["OrderErrors"] = errors.DeepClone();
-            return OrderResult(_store["Orders"].Update(orderId, order, call.UserId));
+            return OrderResult(_store["Orders"].Update(orderId, order, call.UserId), "AddOrderSnapshot");
         }
 
-        private static Reply OrderResult(JsonObject order) =>
-            new Reply(new JsonObject { ["BackgroundTaskId"] = null, ["OrderDto"] = order });
+        /// <summary>
+        /// The order with the background task that did the work; the work is done by then, so the
+        /// task is already Complete.
+        /// </summary>
+        private Reply OrderResult(JsonObject order, string taskType)
+        {
+            var now = DateTimeOffset.UtcNow;
+            var task = _store["BackgroundTasks"].Add(new JsonObject
+            {
+                ["TargetId"] = EntitySet.IdOf(order), ["TaskType"] = taskType, ["TaskState"] = "Complete",
+                ["QueuedTime"] = now, ["StartTime"] = now, ["EndTime"] = now,
+            });
+            return new Reply(new JsonObject { ["BackgroundTaskId"] = EntitySet.IdOf(task), ["OrderDto"] = order });
+        }
+
+        /// <summary>
+        /// A portal's cluster of tag reads: the tagged items move to the cluster's PlaceInId (when
+        /// set) and the cluster is kept as a Cluster.
+        /// </summary>
+        private JsonObject ProcessCluster(JsonObject cluster, Guid? userId)
+        {
+            var placeId = Text(cluster, "PlaceInId");
+            var tags = (ODataQuery.GetProperty(cluster, "Tags") as JsonArray ?? new JsonArray()).OfType<JsonObject>().Select(t => Text(t, "TagNumber")).ToHashSet(StringComparer.OrdinalIgnoreCase);
+            var items = _store["Items"].All().Where(i => tags.Contains(Text(i, "TagNumber") ?? "")).ToList();
+            var moving = items.Where(i => !string.IsNullOrEmpty(placeId) && !string.Equals(Text(i, "PlaceId"), placeId, StringComparison.OrdinalIgnoreCase)).ToList();
+            foreach (var item in moving)
+            {
+                item["PlaceId"] = placeId;
+                Prepare("Items", item);
+                _store["Items"].Update(EntitySet.IdOf(item), item, userId);
+            }
+
+            _store["Clusters"].Add(cluster, userId);
+            return new JsonObject { ["IsSuccess"] = true, ["ItemTagCount"] = items.Count, ["MovedItemsCount"] = moving.Count };
+        }
+
+        /// <summary>
+        /// Marks the agent the token names (if any) as beating now.
+        /// </summary>
+        private Reply HeartBeat(Call call)
+        {
+            if (call.Claims.TryGetValue(TokenService.AgentClaim, out var text) && Guid.TryParse(text, out var agentId) && _store["Agents"].Get(agentId) != null)
+            {
+                _store["Agents"].Update(agentId, new JsonObject { ["LastHeartBeatDateTime"] = DateTimeOffset.UtcNow });
+            }
+
+            return new Reply(JsonValue.Create(true));
+        }
 
         /// <summary>
         /// The order as OrderIntegrationDto: SKU lines as {Sku, counts, items} and unique items as {Item}.

@@ -1,6 +1,7 @@
 // Stand-in for the Torrimex server (not here): request dispatch, token checks, errors and the
 // generic entity route family (see Program.cs for the routes).
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -116,6 +117,9 @@ namespace TorrimexServer
             AddFamily("Api/Reasons", "Reason", "Reasons", required: new[] { "ReasonCode" });
             AddFamily("Api/ExtendedProperties", "ExtendedProperty", "ExtendedProperties", required: new[] { "Name" });
             AddFamily("Api/Errors", "ErrorLog", "ErrorLogs", "LogError");
+            AddFamily("Api/BackgroundTasks", "BackgroundTask", "BackgroundTasks");
+            AddFamily("Api/Portals", "PortalStatus", "PortalStatuses");
+            AddFamily("Api/Inventories", "Inventory", "Inventories");
             AddFamily("api/rfidlabelprinting", "LabelTemplate", "LabelTemplates", required: new[] { "Name" });
             AddFamily("Api/PrintTemplates", "PrintTemplate", "PrintTemplates");
             AddFamily("Api/FileImportTemplates", "FileImportTemplate", "FileImportTemplates");
@@ -244,7 +248,10 @@ namespace TorrimexServer
             switch (call.Http.Request.Method)
             {
                 case "GET" when action == "getfiltered" + plural || action == "getfiltered" + plural + "details":
-                    return Page(call, set.All());
+                    // lastSyncDate (offline sync) keeps the entities changed after it.
+                    var changedSince = Since(call.Query("lastSyncDate"));
+                    return Page(call, set.All().Where(e => changedSince == null
+                        || (DateTimeOffset.TryParse(Text(e, "DateLastModified"), CultureInfo.InvariantCulture, DateTimeStyles.None, out var modified) && modified > changedSince)));
                 case "GET" when action == "get" + singular && call.Args.Length == 1:
                     return new Reply(Require(family.Plural, ParseId(call.Args[0])));
                 case "GET" when action == "getdeleted" + plural:

@@ -4,7 +4,6 @@ using Torrimex.Client.Model.Dto.Items;
 using Torrimex.Client.Model.Dto.Orders;
 using Torrimex.Client.Model.Dto.Skus;
 using Torrimex.Client.Model.Enums;
-using Torrimex.Client.Model.Responses.Items;
 using Navigator.SharedKernel.Integration.Dto.IntegrationDtos;
 using Newtonsoft.Json;
 using Melvetor.Squid.Lite.Extensions;

@@ -60,6 +60,12 @@ namespace Torrimex.Client.Model.Dto
         public long EntityVersionNo { get; set; }
 
         /// <summary>
+        /// When an offline sync last wrote this record locally; never sent to the server.
+        /// </summary>
+        [JsonIgnore]
+        public DateTimeOffset LastSyncOn { get; set; }
+
+        /// <summary>
         /// Equality is by Id alone, so instances of two different subclasses with the same Id
         /// compare equal.
         /// </summary>

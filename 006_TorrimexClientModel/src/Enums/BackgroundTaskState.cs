@@ -17,5 +17,11 @@ namespace Torrimex.Client.Model.Enums
         Processing,
         Complete,
         Errored,
+        /// <summary>
+        /// Names the callers use, appended so the existing values stay fixed.
+        /// </summary>
+        Error = Errored,
+        Completed = Complete,
+        Failed = Errored
     }
 }

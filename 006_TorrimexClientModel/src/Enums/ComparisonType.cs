@@ -15,6 +15,29 @@ namespace Torrimex.Client.Model.Enums
         LessThanOrEqual,
         GreaterThan,
         GreaterThanOrEqual,
-        IsNull
+        IsNull,
+
+        /// <summary>
+        /// The names below are appended after IsNull so the stored values 0 to 10 stay fixed.
+        /// </summary>
+        Equals,
+        EqualTo,
+        NotEquals,
+        NotEqualTo,
+        GreaterThanOrEqualTo,
+        LessThanOrEqualTo,
+        Between,
+        ContainedIn,
+        NotContainedIn,
+        DoesNotContain,
+        ContainsAll,
+        ContainsOne,
+        NullValue,
+        IsOneOf,
+        IsNotOneOf,
+        IsBefore,
+        IsEarlierThan,
+        IsLaterThan,
+        IsOnOrAfter
     }
 }

@@ -8,5 +8,14 @@ public enum DataAccessMode
     Create          = 0b0100,
     Read            = 0b1000,
     Update          = 0b0010,
-    Delete          = 0b0001
+    Delete          = 0b0001,
+    /// <summary>
+    /// Names the callers use, appended so the existing values stay fixed.
+    /// </summary>
+    Add = Create,
+    Edit = Update,
+    Write = Update,
+    Query = Read,
+    ReadOwn = Read,
+    Unrestricted = Create | Read | Update | Delete
 }

@@ -16,5 +16,31 @@ namespace Torrimex.Client.Model.Enums
         None,
         RecordInserted,
         RecordUpdated,
+        /// <summary>
+        /// Names the callers use, appended so the existing values stay fixed.
+        /// </summary>
+        Success,
+        Error,
+        Failure,
+        Added,
+        Updated,
+        NothingToDo,
+        Rejected,
+        Insert,
+        Update,
+        Exists,
+        NotFound,
+        Failure_DbUpdateConcurrencyException,
+        Unchanged,
+        EntityOutOfDate,
+        ChangesSaved,
+        DeleteSuccessful,
+        NoUpdatesFound,
+        Saved,
+        NoAction,
+        Ignored,
+        Failed,
+        OperationCompleted,
+        NotSyncable
     }
 }

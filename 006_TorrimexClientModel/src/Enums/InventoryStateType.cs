@@ -1,6 +1,6 @@
 using Torrimex.Client.Model.Conversion;
 using System.Runtime.Serialization;
-using Ms = System.Text.Json.Serialization;
+using Ms = Newtonsoft.Json;
 
 namespace Torrimex.Client.Model.Enums;
 

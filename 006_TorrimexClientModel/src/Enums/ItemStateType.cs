@@ -17,4 +17,8 @@ public enum ItemStateType
     OnLoan,
     Returned,
     Restored,
+    /// <summary>
+    /// Names the callers use, appended so the existing values stay fixed.
+    /// </summary>
+    Active
 }

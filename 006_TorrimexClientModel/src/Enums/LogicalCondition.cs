@@ -6,5 +6,10 @@ public enum LogicalCondition
     /// And is 0, so an unset condition combines with And.
     /// </summary>
     And,
-    Or
+    Or,
+    /// <summary>
+    /// Names the callers use, appended so the existing values stay fixed.
+    /// </summary>
+    AND = And,
+    OR = Or
 }

@@ -22,6 +22,18 @@ namespace Torrimex.Client.Model.Enums
         InProgress_Data = 2,
 
         [EnumMember(Value = "Complete")]
-        Complete = 3
+        Complete = 3,
+        /// <summary>
+        /// Names the callers use, appended so the existing values stay fixed.
+        /// </summary>
+        Syncing = 4,
+        SyncingCachedRequests = 5,
+        Synced = 6,
+        NotSynced = 7,
+        CachedRequestsSyncing = 8,
+        OfflineDataSyncing = 9,
+        SyncComplete = 10,
+        Error = -2,
+        Failed = -3
     }
 }

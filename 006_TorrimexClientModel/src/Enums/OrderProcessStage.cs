@@ -8,5 +8,10 @@ public enum OrderProcessStage
     CannotProcess,
     CanAllocate,
     CanReceive,
-    CanDispatch
+    CanDispatch,
+    /// <summary>
+    /// Names the callers use, appended so the existing values stay fixed.
+    /// </summary>
+    Allocating,
+    Receiving
 }

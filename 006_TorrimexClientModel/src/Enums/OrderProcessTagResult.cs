@@ -58,4 +58,11 @@ public enum OrderProcessTagResult
     /// The most negative value, reported when the request could not complete over the network.
     /// </summary>
     NetworkError = -7,
+    /// <summary>
+    /// Names the callers use, appended so the existing values stay fixed.
+    /// </summary>
+    TagAlreadyReceived = 6,
+    TagAlreadyInSnapshot = 7,
+    Blocked_IncorrectOrderState = -8,
+    FailedToFindSkuMatch = -9
 }

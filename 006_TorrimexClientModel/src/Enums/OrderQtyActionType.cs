@@ -21,5 +21,10 @@ public enum OrderQtyActionType
     /// <summary>
     /// Allocate/Dispatch/Receive the order regardless of Qty
     /// </summary>
-    All
+    All,
+    /// <summary>
+    /// Names the callers use, appended so the existing values stay fixed.
+    /// </summary>
+    Ignore,
+    Warn
 }

@@ -11,5 +11,14 @@ public enum OrderSkuExtendedPropertyComparatorType
     Less,
     LessOrEqual,
     Greater,
-    GreaterOrEqual
+    GreaterOrEqual,
+    /// <summary>
+    /// Names the callers use, appended so the existing values stay fixed.
+    /// </summary>
+    EqualTo = Equal,
+    NotEqualTo = NotEqual,
+    LessThan = Less,
+    LessThanOrEqualTo = LessOrEqual,
+    GreaterThan = Greater,
+    GreaterThanOrEqualTo = GreaterOrEqual
 }

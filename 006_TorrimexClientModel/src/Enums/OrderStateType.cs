@@ -20,5 +20,22 @@ namespace Torrimex.Client.Model.Enums
         Completed = 6,
 
         Cancelled = 7,
+        /// <summary>
+        /// Names the callers use, appended so the existing values stay fixed.
+        /// </summary>
+        Active,
+        PartFilled,
+        AllocationInProgress,
+        AllocationReady,
+        AwaitingAllocation,
+        Close,
+        Complete,
+        Dispatching,
+        InRepair,
+        PartialReceiving,
+        ReceiveInProgress,
+        ReceiveReady,
+        Transfering,
+        Void
     }
 }

@@ -9,5 +9,10 @@ public enum PortalAntennaOperationStatus
     Disconnected = 0,
     Idle = 1,
     Operating = 2,
-    Disabled = 3
+    Disabled = 3,
+    /// <summary>
+    /// Names the callers use, appended so the existing values stay fixed.
+    /// </summary>
+    NotConnected = 4,
+    TryingToConnect = 5
 }

@@ -9,5 +9,12 @@ public enum PortalDeviceOperationStatus
     Idle = 1,
     PartiallyOperating = 2,
     FullyOperating = 3,
-    Unknown = 4
+    Unknown = 4,
+    /// <summary>
+    /// Names the callers use, appended so the existing values stay fixed.
+    /// </summary>
+    NotConnected = 5,
+    Ok = 6,
+    TryingToConnect = 7,
+    Error = 8
 }

@@ -8,4 +8,10 @@ public enum PortalOperationStatus
     Offline = 0,
     OnlineIncomplete = 1,
     OnlineOperational = 2,
+    /// <summary>
+    /// Names the callers use, appended so the existing values stay fixed.
+    /// </summary>
+    Error = 3,
+    NotConnected = 4,
+    Ok = 5
 }

@@ -9,4 +9,11 @@ public enum SkuEncodingType
     CustomPrefix,
     None,
     Grai,
+    /// <summary>
+    /// Names the callers use, appended so the existing values stay fixed.
+    /// </summary>
+    Custom = CustomPrefix,
+    UssCustomer = CustomPrefix,
+    UssGtin = Sgtin,
+    Barcode = 4
 }

@@ -12,5 +12,9 @@ public enum SnapshotType
     /// <summary>
     /// Removes from portal server items list
     /// </summary>
-    Remove
+    Remove,
+    /// <summary>
+    /// Names the callers use, appended so the existing values stay fixed.
+    /// </summary>
+    QuantityOnly
 }

@@ -47,7 +47,11 @@ namespace Torrimex.Client.Model.Enums
         Inventory,
         Cyclecount,
         Order,
-        ItemSearch
+        ItemSearch,
+        /// <summary>
+        /// Names the callers use, appended so the existing values stay fixed.
+        /// </summary>
+        CycleCount = Cyclecount
     }
 
     public enum TagAccessPolicyScope
@@ -72,7 +76,12 @@ namespace Torrimex.Client.Model.Enums
         PassiveRfid = 0,
         ActiveRfid = 1,
         Barcode = 2,
-        Bluetooth = 3
+        Bluetooth = 3,
+        /// <summary>
+        /// Names the callers use, appended so the existing values stay fixed.
+        /// </summary>
+        Rfid = 4,
+        RFID = 5
     }
 
     public enum TaskActionState
@@ -151,7 +160,54 @@ namespace Torrimex.Client.Model.Enums
         SellByDate,
         ExpirationDate,
         SerialNumber,
-        LotNumber
+        LotNumber,
+        /// <summary>
+        /// Names the callers use, appended so the existing values stay fixed.
+        /// </summary>
+        Text,
+        Picker,
+        CollectionPicker,
+        Int,
+        Boolean,
+        Substring,
+        Integer,
+        Barcode,
+        DateAndTime,
+        DateTimeOffset,
+        DateTimeOptional,
+        MandatoryUserInput_DateTime,
+        OptionalUserInput_Date,
+        OptionalUserInput_DateTime,
+        Weekly,
+        Monthly,
+        Quarterly,
+        Yearly,
+        Radio,
+        Toggle,
+        Reference,
+        MultiReference,
+        TreeReference,
+        TreeMultiReference,
+        None,
+        Long,
+        SingleSelect,
+        DateOnly,
+        TimeOnly,
+        Time,
+        Timestamp,
+        MultiSelect,
+        Code,
+        Day,
+        Month,
+        Year,
+        Weight,
+        Option,
+        Percentage,
+        BoxNo,
+        ExpiryDate,
+        SerialNo,
+        MONEY,
+        INTEGER
     }
 
     public enum TemplateFor
@@ -181,7 +237,12 @@ namespace Torrimex.Client.Model.Enums
         Unchanged = 0,
         Added = 1,
         Modified = 2,
-        Deleted = 3
+        Deleted = 3,
+        /// <summary>
+        /// Names the offline repos use for Added and Modified.
+        /// </summary>
+        New = Added,
+        Updated = Modified
     }
 
     /// <summary>

@@ -13,5 +13,10 @@ namespace Torrimex.Client.Model.Query
         /// </summary>
         IRestQuery<T> ContinuationQuery { get; }
         long? Count { get; }
+        /// <summary>
+        /// The query this page answered, when it is known.
+        /// </summary>
+        IRestQuery<T> OriginalQuery { get; }
+        QueryResultLite<T> Lite { get; }
     }
 }

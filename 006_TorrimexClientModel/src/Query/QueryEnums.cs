@@ -3,7 +3,8 @@ namespace Torrimex.Client.Model.Query
     public enum OrderOperator
     {
         Asc,
-        Desc
+        Desc,
+        Ascending = Asc
     }
 
     /// <summary>
@@ -23,6 +24,14 @@ namespace Torrimex.Client.Model.Query
         StartOf,
         EndsWith,
         EndOf,
-        ContainsWord
+        ContainsWord,
+        Equal,
+        EqualTo,
+        ContainsAll,
+        ContainsAny,
+        ContainsOne,
+        DoesNotContain,
+        Like,
+        NA
     }
 }

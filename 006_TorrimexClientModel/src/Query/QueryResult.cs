@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -9,16 +10,20 @@ namespace Torrimex.Client.Model.Query
     /// </summary>
     public class QueryResult<T> : IQueryResult<T>
     {
-        public QueryResult(IEnumerable<T> entities, IRestQuery<T> continuationQuery, long? count)
+        public QueryResult(IEnumerable<T> entities, IRestQuery<T> continuationQuery, long? count = null)
         {
             // Copies into a new list, and null becomes an empty list, so Entities is never null.
             Entities = entities?.ToList() ?? new List<T>();
             ContinuationQuery = continuationQuery;
             Count = count;
+            OriginalQuery = continuationQuery;
+            Lite = new QueryResultLite<T>(Entities, count, DateTimeOffset.UtcNow);
         }
 
         public long? Count { get; }
         public IList<T> Entities { get; }
         public IRestQuery<T> ContinuationQuery { get; }
+        public IRestQuery<T> OriginalQuery { get; }
+        public QueryResultLite<T> Lite { get; }
     }
 }

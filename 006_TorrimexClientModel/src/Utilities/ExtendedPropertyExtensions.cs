@@ -1,6 +1,5 @@
 using Torrimex.Client.Model.Dto;
 using Torrimex.Client.Model.Dto.Collections;
-using Torrimex.Client.Model.Dto.GenericRecords;
 using Torrimex.Client.Model.Dto.Items;
 using Torrimex.Client.Model.Dto.Orders;
 using Torrimex.Client.Model.Dto.Persons;
@@ -11,7 +10,6 @@ using Torrimex.Client.Model.Enums;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Text.Json;
 
 namespace Torrimex.Client.Model.Utilities
 {

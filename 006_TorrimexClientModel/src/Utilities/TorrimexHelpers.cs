@@ -47,7 +47,7 @@ namespace Torrimex.Client.Model.Utilities
         /// Builds a random sample string for a data type. Unlisted types, and select lists with no
         /// options, give an empty string.
         /// </summary>
-        public static string GetRandomExtPropValue(TemplateDataTypes dataType, IList<EpOptionsDto> epOptions)
+        public static string GetRandomExtPropValue(this TemplateDataTypes dataType, IList<EpOptionsDto> epOptions)
         {
             var result = "";
 

@@ -10,6 +10,11 @@ namespace Melvetor.Squid.Hardware.Enum
         Connected = 1,
         Operating = 2,
         Disabled = 3,
-        Active = Operating
+        Active = Operating,
+        // The upper-case names of the portal status mapping.
+        DISCONNECTED = Disconnected,
+        IDLE = Connected,
+        OPERATING = Operating,
+        DISABLED = Disabled
     }
 }

@@ -9,6 +9,17 @@ namespace Melvetor.Squid.Hardware.Enum
         Initialising = 4,
         Operating = 5,
         Stopping = 6,
-        Stopped = 7
+        Stopped = 7,
+        New = 8,
+        Committing = 9,
+        // The upper-case names of the portal status mapping.
+        OFFLINE = Disconnected,
+        IDLE = Connected,
+        CONNECTING = Initialising,
+        OPERATING = Operating,
+        DISCONNECTING = Stopping,
+        PAUSED = Stopped,
+        NEW = New,
+        COMMITTING = Committing
     }
 }

@@ -9,7 +9,6 @@ using Torrimex.Client.Contract.Service;
 using Torrimex.Client.Crypto;
 using Torrimex.Client.Model.Conversion;
 using Torrimex.Client.Model.Dto.Authentication;
-using Torrimex.Client.Model.Dto.WorkFlows;
 using Torrimex.Client.Model.Model.Authentication;
 using Torrimex.Client.Repo.Offline;
 using Microsoft.EntityFrameworkCore;
@@ -47,13 +46,13 @@ namespace Torrimex.Client.Authentication
             _tryOnlineFirst = dbConfig.AlwaysTryOnlineFirst;
         }
 
-        private void OnSystemOffline(object sender, EventArgs e)
+        private void OnSystemOffline(object sender, System.EventArgs e)
         {
             _isOnline = false;
             _isForcedOffline = _onlineConnectivityService.IsForcedOffline();
         }
 
-        private void OnSystemOnline(object sender, EventArgs e)
+        private void OnSystemOnline(object sender, System.EventArgs e)
         {
             _isOnline = true;
             _isForcedOffline = false;
@@ -238,7 +237,7 @@ namespace Torrimex.Client.Authentication
 
             if ((!_isOnline && !_tryOnlineFirst) || webException || _isForcedOffline)
             {
-                var localAgent = !string.IsNullOrEmpty(agentLoginDto.HardwareKey) ? GetAuthenticatedAgentBy(u => u.HardwareKey == Guid.Parse(agentLoginDto.HardwareKey)) : null;
+                var localAgent = !string.IsNullOrEmpty(agentLoginDto.HardwareKey) ? GetAuthenticatedAgentBy(u => u.HardwareKey == agentLoginDto.HardwareKey) : null;
                 if (localAgent != null)
                 {
                     result = new AuthenticationResponseDto(AuthHelpers.GetOrganisationIdFromToken(localAgent.Token));
@@ -447,6 +446,7 @@ namespace Torrimex.Client.Authentication
             {
                 var newLocalUser = new AuthenticatedUser()
                 {
+                    Id = Guid.NewGuid(),
                     UserId = onlineUser.Id,
                     PersonId = onlineUser.PersonId,
                     Email = onlineUser.Email,
@@ -464,7 +464,7 @@ namespace Torrimex.Client.Authentication
                     foreach (var permissionPair in response.Permissions)
                     {
                         newLocalUser.Permissions.Add(
-                            new Permission() {ModuleName = permissionPair.Key, PermissionLevel = permissionPair.Value});
+                            new Permission() {Id = Guid.NewGuid(), ModuleName = permissionPair.Key, PermissionLevel = permissionPair.Value});
                     }
                 }
                 _context.AuthenticatedUsers.Add(newLocalUser);
@@ -510,6 +510,7 @@ namespace Torrimex.Client.Authentication
             {
                 var newLocalAgent = new AuthenticatedAgent()
                 {
+                    Id = Guid.NewGuid(),
                     AgentId = onlineAgent.Id,
                     Name = onlineAgent.Name,
                     HardwareKey = onlineAgent.HardwareKey,
@@ -523,7 +524,7 @@ namespace Torrimex.Client.Authentication
                     foreach (var permissionPair in response.Permissions)
                     {
                         newLocalAgent.Permissions.Add(
-                            new Permission() { ModuleName = permissionPair.Key, PermissionLevel = permissionPair.Value });
+                            new Permission() { Id = Guid.NewGuid(), ModuleName = permissionPair.Key, PermissionLevel = permissionPair.Value });
                     }
                 }
                 _context.AuthenticatedAgents.Add(newLocalAgent);

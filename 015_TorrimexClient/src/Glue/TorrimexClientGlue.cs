@@ -129,6 +129,12 @@ namespace Torrimex.Client.Glue
                 .As<IHttpTransferer>()
                 .PreserveExistingDefaults();
 
+            // The repos take the transferer config for their request timeout.
+            builder.RegisterType<DefaultHttpTransfererConfig>()
+                .As<IHttpTransfererConfig>()
+                .SingleInstance()
+                .PreserveExistingDefaults();
+
             builder.RegisterType<PermissionService>()
                 .As<IPermissionService>()
                 .SingleInstance()

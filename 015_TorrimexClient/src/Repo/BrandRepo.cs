@@ -5,8 +5,6 @@ using Torrimex.Client.Contract.Service;
 using Torrimex.Client.Exceptions;
 using Torrimex.Client.Model;
 using Torrimex.Client.Model.Dto.Brands;
-using Torrimex.Client.Model.Dto.Locations;
-using Torrimex.Client.Model.Dto.Objects;
 using Torrimex.Client.Model.Query;
 using Torrimex.Client.Model.RelativeUri;
 using Torrimex.Client.Model.Responses;

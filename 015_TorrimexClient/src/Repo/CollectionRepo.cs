@@ -15,7 +15,6 @@ using Torrimex.Client.Model.Dto.Collections;
 using Torrimex.Client.Model.Dto.EntityEventRecords;
 using Torrimex.Client.Model.Query;
 using Melvetor.Squid.Contract.Enums;
-using Melvetor.Squid.Contract.Hardware.File;
 using Melvetor.Squid.Contract.Services;
 using Melvetor.Squid.Logging;
 

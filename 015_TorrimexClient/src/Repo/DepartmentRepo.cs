@@ -17,7 +17,6 @@ using Torrimex.Client.Model.Query;
 using Torrimex.Client.Model.Responses;
 using Torrimex.Client.Model.Uri;
 using Melvetor.Squid.Contract.Services;
-using Navigator.SharedKernel.Integration.Dto.Value;
 
 namespace Torrimex.Client.Repo
 {

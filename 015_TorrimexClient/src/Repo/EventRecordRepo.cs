@@ -11,7 +11,6 @@ using Torrimex.Client.Contract.Service;
 using Torrimex.Client.Exceptions;
 using Torrimex.Client.Model;
 using Torrimex.Client.Model.Dto.EntityEventRecords;
-using Torrimex.Client.Model.Exceptions;
 using Torrimex.Client.Model.Query;
 using Torrimex.Client.Model.Responses;
 using Torrimex.Client.Model.Uri;

@@ -7,8 +7,6 @@ using Torrimex.Client.Exceptions;
 using Torrimex.Client.Model;
 using Torrimex.Client.Model.Dto.PasswordPolicies;
 using Torrimex.Client.Model.Responses;
-using Torrimex.Client.Model.Responses.Code;
-using Torrimex.Client.Model.Responses.Message;
 using Torrimex.Client.Model.RelativeUri;
 using Melvetor.Squid.Contract.Services;
 using System;

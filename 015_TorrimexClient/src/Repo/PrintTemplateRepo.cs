@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Net;
 using System.Net.Http;
 using System.Threading.Tasks;
-using LinqToQuerystring;
 using Torrimex.Client.Contract.Config;
 using Torrimex.Client.Contract.ErrorHandlers;
 using Torrimex.Client.Contract.Http;
@@ -16,9 +15,6 @@ using Torrimex.Client.Model.Dto.PrintTemplates;
 using Torrimex.Client.Model.Query;
 using Torrimex.Client.Model.Responses;
 using Torrimex.Client.Model.Uri;
-using Torrimex.Client.Sqlite;
-using Torrimex.Client.Sqlite.Models;
-using Torrimex.Client.Sqlite.Repo;
 using Melvetor.Squid.Contract.Services;
 
 namespace Torrimex.Client.Repo

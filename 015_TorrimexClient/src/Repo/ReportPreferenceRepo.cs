@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Net;
 using System.Net.Http;
 using System.Threading.Tasks;
-using LinqToQuerystring;
 using Torrimex.Client.Contract.Config;
 using Torrimex.Client.Contract.Http;
 using Torrimex.Client.Contract.Repo;
@@ -15,9 +14,6 @@ using Torrimex.Client.Model.Dto.ReportPreferences;
 using Torrimex.Client.Model.Query;
 using Torrimex.Client.Model.Responses;
 using Torrimex.Client.Model.Uri;
-using Torrimex.Client.Sqlite;
-using Torrimex.Client.Sqlite.Models;
-using Torrimex.Client.Sqlite.Repo;
 using Melvetor.Squid.Contract.Services;
 
 namespace Torrimex.Client.Repo

@@ -10,6 +10,7 @@ using Torrimex.Client.Model.Dto.BulkUpsert;
 using Torrimex.Client.Model.Dto.Sizes;
 using Torrimex.Client.Model.Query;
 using Torrimex.Client.Model.RelativeUri;
+using RelativeUri = Torrimex.Client.Model.RelativeUri;
 using Torrimex.Client.Model.Responses;
 using System;
 using System.Collections.Generic;

@@ -3,7 +3,6 @@ using Torrimex.Client.Contract.Http;
 using Torrimex.Client.Contract.Repo;
 using Torrimex.Client.Contract.Service;
 using Torrimex.Client.Exceptions;
-using Torrimex.Client.Exceptions.Repo;
 using Torrimex.Client.Model.Dto.TagReservation;
 using Torrimex.Client.Model.RelativeUri;
 using Torrimex.Client.Model.Responses;

@@ -12,15 +12,11 @@ using Torrimex.Client.Contract.Config;
 using Torrimex.Client.Contract.Http;
 using Melvetor.Squid.Contract.Services;
 using Torrimex.Client.Exceptions;
-using Torrimex.Client.Server.Model.Http;
 using Torrimex.Client.Model.Dto.Inventory;
-using Torrimex.Client.Model.Guards.Exceptions;
 using Torrimex.Client.Model.Dto.Tasks;
-using Torrimex.Client.Model.Responses.Tasks;
 using Torrimex.Client.Model.Query.Builder;
 using Torrimex.Client.Model.Enums;
 using Torrimex.Client.Model.Query;
-using Torrimex.Client.Exceptions.Repo;
 using Torrimex.Client.Model.Responses;
 
 namespace Torrimex.Client.Repo

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Torrimex.Client.Authentication;
 using Torrimex.Client.Contract.Config;
-using Torrimex.Client.Contract.Controller;
 using Torrimex.Client.Contract.Repo;
 using Torrimex.Client.Contract.Service;
 using Torrimex.Client.Exceptions;

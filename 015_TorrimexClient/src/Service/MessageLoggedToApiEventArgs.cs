@@ -6,7 +6,7 @@ namespace Torrimex.Client.Service
     /// <summary>
     /// Event arguments for when a message is logged to the API, used to notify subscribers of the event and provide the message content.
     /// </summary>
-    public class MessageLoggedToApiEventArgs : EventArgs
+    public class MessageLoggedToApiEventArgs : System.EventArgs
     {
         /// <summary>
         /// Log message. Null if no message is available.

@@ -5,7 +5,6 @@ using System.Linq.Expressions;
 using Torrimex.Client.Contract.Config;
 using Torrimex.Client.Contract.Service;
 using Torrimex.Client.Model.Orders.Caching;
-using Navigator.SharedKernel.Dto.Order;
 using Melvetor.Squid.Contract.Services;
 using Melvetor.Squid.Services;
 
@@ -65,7 +64,7 @@ namespace Torrimex.Client.Service
 
         public List<CachedOrderProcessor> GetCachedOrderProcessors(Expression<Func<CachedOrderProcessor, bool>> predExpr = null)
         {
-            return _repo.ToListWithChildren(predExpr: predExpr, load: true);
+            return _repo.ToListWithChildren(whereExpr: predExpr, recursive: true);
         }
 
         public CachedOrderProcessorGroup GetGroupById(int id)

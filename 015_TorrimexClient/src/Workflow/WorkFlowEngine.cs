@@ -152,7 +152,7 @@ namespace Torrimex.Client.Workflow
             // Set before the task starts so the loop condition is true on its first check.
             _workerRunning = true;
             // Raised on the caller's thread before the background task exists.
-            FlowStarted?.Invoke(this, EventArgs.Empty);
+            FlowStarted?.Invoke(this, System.EventArgs.Empty);
 
             _cancellationTokenSource = new CancellationTokenSource();
             _workflowTask = Task.Run(async () =>
@@ -258,7 +258,7 @@ namespace Torrimex.Client.Workflow
         /// </summary>
         private void RaiseStageChangedEvent(WorkFlowStage stage)
         {
-            StageChanged?.Invoke(stage, EventArgs.Empty);
+            StageChanged?.Invoke(stage, System.EventArgs.Empty);
 
         }
         
@@ -269,21 +269,21 @@ namespace Torrimex.Client.Workflow
         {
             _workerRunning = false;
 
-            FlowCancelled?.Invoke(stage, EventArgs.Empty);
+            FlowCancelled?.Invoke(stage, System.EventArgs.Empty);
         }
 
         private void RaiseWorkflowCompletedEvent(WorkFlowStage stage)
         {
             _workerRunning = false;
 
-            FlowCompleted?.Invoke(stage, EventArgs.Empty);
+            FlowCompleted?.Invoke(stage, System.EventArgs.Empty);
         }
         
         private void RaiseWorkflowErrorEvent(WorkFlowStage stage)
         {
             _workerRunning = false;
 
-            FlowError?.Invoke(stage, EventArgs.Empty);
+            FlowError?.Invoke(stage, System.EventArgs.Empty);
         }
 
         #endregion

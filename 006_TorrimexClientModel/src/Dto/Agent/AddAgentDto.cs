@@ -2,7 +2,6 @@ using Torrimex.Client.Model.Conversion;
 using Torrimex.Client.Model.Enums;
 using Torrimex.Client.Model.Dto.Templates;
 using Newtonsoft.Json;
-using Melvetor.Squid.Lite.Validators;
 using System.Collections.Generic;
 
 namespace Torrimex.Client.Model.Dto.Agent

@@ -1,7 +1,7 @@
 using Torrimex.Client.Model.Conversion;
 using Torrimex.Client.Model.Enums;
 using System.Collections.Generic;
-using System.Text.Json.Serialization;
+using Newtonsoft.Json;
 
 namespace Torrimex.Client.Model.Dto.AppSettings
 {
@@ -14,10 +14,6 @@ namespace Torrimex.Client.Model.Dto.AppSettings
         public string Value { get; set; }
         public bool IsLocked { get; set; }
 
-        /// <summary>
-        /// These converter attributes are from System.Text.Json, unlike the Newtonsoft ones
-        /// elsewhere.
-        /// </summary>
         [JsonConverter(typeof(TolerantStringEnumConverter))]
         public LookupOption? LookupType { get; set; }
 

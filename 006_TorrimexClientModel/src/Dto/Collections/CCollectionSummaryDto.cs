@@ -1,7 +1,6 @@
 using Torrimex.Client.Model.Conversion;
 using Torrimex.Client.Model.Enums;
 using Newtonsoft.Json;
-using Melvetor.Squid.Lite.Comparisons;
 using Melvetor.Squid.Lite.Extensions;
 using System;
 using System.Linq;

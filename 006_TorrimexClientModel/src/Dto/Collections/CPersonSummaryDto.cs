@@ -5,7 +5,6 @@ using System.Reflection;
 using Torrimex.Client.Model.Conversion;
 using Torrimex.Client.Model.Enums;
 using Newtonsoft.Json;
-using Melvetor.Squid.Lite.Comparisons;
 using Melvetor.Squid.Lite.Extensions;
 
 namespace Torrimex.Client.Model.Dto.Collections

@@ -10,6 +10,12 @@ namespace Torrimex.Client.Model.Dto.Collections
     /// </summary>
     public class CollectionDetailDto : CollectionSummaryDto
     {
+        /// <summary>
+        /// The record an offline sync keeps for this entity type; the sync finds it by name.
+        /// </summary>
+        public static Model.Sync.RepoSyncRecord ConfigureRepoSyncRecord(string entityName) =>
+            new Model.Sync.RepoSyncRecord { Id = System.Guid.NewGuid(), EntityName = entityName };
+
         public IList<ReadCollectionExtendedPropertyDto> CollectionExtendedPropertyList { get; set; }
 
         public CollectionDetailDto()

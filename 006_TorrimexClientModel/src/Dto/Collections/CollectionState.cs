@@ -10,6 +10,12 @@ namespace Torrimex.Client.Model.Dto.Collections
         /// </summary>
         Any = 0,
         ActiveOnly,
-        CompleteOnly
+        CompleteOnly,
+        /// <summary>
+        /// Names the callers use, appended so the existing values stay fixed.
+        /// </summary>
+        Active = ActiveOnly,
+        Completed = CompleteOnly,
+        Both = Any
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using Torrimex.Client.Model.BaseClasses;
 using Torrimex.Client.Model.Enums;
 using Newtonsoft.Json;
 using Torrimex.Client.Model.Conversion;

@@ -4,12 +4,18 @@ using Torrimex.Client.Model.Conversion;
 using Torrimex.Client.Model.Dto.Items;
 using Torrimex.Client.Model.Dto.Snapshots;
 using Torrimex.Client.Model.Enums;
-using Torrimex.Client.Model.Extensions;
 using Navigator.SharedKernel.Enums;
 using Newtonsoft.Json;
 
 namespace Torrimex.Client.Model.Dto.Inventory
 {
+    /// <summary>
+    /// An inventory as read back by id; the background watcher keeps the latest one it received.
+    /// </summary>
+    public class InventoryDetailDto : InventorySummaryDto
+    {
+    }
+
     public class SourceInventoryDto
     {
         public Guid Id { get; set; }

@@ -2,7 +2,6 @@ using System;
 
 using Torrimex.Client.Model.Dto.Items;
 using Torrimex.Client.Model.Enums;
-using Torrimex.Client.Model.Extensions;
 
 namespace Torrimex.Client.Model.Dto.ItemSearch
 {

@@ -1,18 +1,11 @@
 using System;
-using Torrimex.Client.Model.Dto.Files;
-using Torrimex.Client.Model.Dto.DataSets;
 using Torrimex.Client.Model.Dto.ExtendedProperties;
 using Torrimex.Client.Model.Dto.Places;
-using Torrimex.Client.Model.Dto.Standard;
 using Torrimex.Client.Model.Dto.Tags;
-using Torrimex.Client.Model.Dto.WorkFlows;
 using Torrimex.Client.Model.Enums;
-using Torrimex.Client.Model.Extensions;
 using Torrimex.Client.Model.Conversion;
 using System.Collections.Generic;
 using System.Linq;
-using Torrimex.Client.Model.Dto.Properties.Barcodes;
-using Torrimex.Client.Model.Dto.Security;
 using Newtonsoft.Json;
 
 namespace Torrimex.Client.Model.Dto.Items
@@ -109,7 +102,7 @@ namespace Torrimex.Client.Model.Dto.Items
                                                                                           && p1.Value.Equals(p.Value))).ToList();
                     optionsToAdd.ForEach(op =>
                     {
-                        extPropToUpdate.EpOptions.Add(new Model.Dto.ExtendedProperties.EpOptionsDto()
+                        extPropToUpdate.EpOptions.Add(new EpOptionsDto()
                         {
                             DbState = TrackingState.Added,
                             Id = Guid.NewGuid(),

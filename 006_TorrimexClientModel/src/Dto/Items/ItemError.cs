@@ -13,11 +13,19 @@ public enum ItemConsumeError
 {
     ItemDoesntExist,
     ItemAlreadyConsumed,
-    ItemStateChangeNotAllowed
+    ItemStateChangeNotAllowed,
+    /// <summary>
+    /// Names the callers use, appended so the existing values stay fixed.
+    /// </summary>
+    ItemNotFoundLocally
 }
 
 public enum ItemRestoreError
 {
     ItemDoesntExist,
-    ItemNotConsumed
+    ItemNotConsumed,
+    /// <summary>
+    /// Names the callers use, appended so the existing values stay fixed.
+    /// </summary>
+    ItemNotFoundLocally
 }

@@ -1,4 +1,3 @@
-using Torrimex.Client.Model.Dto.Files;
 
 namespace Torrimex.Client.Model.Dto.Items
 {

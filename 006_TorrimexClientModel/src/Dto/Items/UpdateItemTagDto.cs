@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Torrimex.Client.Model.Dto.Tags;
-using Torrimex.Client.Model.Extensions;
 
 namespace Torrimex.Client.Model.Dto.Items
 {

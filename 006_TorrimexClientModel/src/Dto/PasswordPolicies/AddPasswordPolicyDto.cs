@@ -1,4 +1,3 @@
-using Navigator.SharedKernel.Integration.Dto.Users;
 
 namespace Torrimex.Client.Model.Dto.PasswordPolicies
 {

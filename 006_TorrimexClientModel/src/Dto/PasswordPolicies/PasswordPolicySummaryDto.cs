@@ -1,5 +1,4 @@
 using System;
-using Navigator.SharedKernel.Integration.Dto.Users;
 
 namespace Torrimex.Client.Model.Dto.PasswordPolicies
 {

@@ -4,10 +4,97 @@ using Torrimex.Client.Model.Model;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
+using Melvetor.Squid.Lite.Extensions;
+using Torrimex.Client.Model.Conversion;
 using System.Linq;
+using System.Reflection;
 
 namespace Torrimex.Client.Model.Dto.Places
 {
+    /// <summary>
+    /// A place with its description, extended property values, tags, outline points and media.
+    /// </summary>
+    public class PlaceDetailDto : PlaceSummaryDto
+    {
+        /// <summary>
+        /// The record an offline sync keeps for this entity type; the sync finds it by name.
+        /// </summary>
+        public static Model.Sync.RepoSyncRecord ConfigureRepoSyncRecord(string entityName) =>
+            new Model.Sync.RepoSyncRecord { Id = System.Guid.NewGuid(), EntityName = entityName };
+
+        public PlaceDetailDto()
+        {
+            PlaceExtendedPropertyList = new List<ReadEntityExtendedPropertyDto>();
+            PlaceTagList = new List<TagDetailDto>();
+            GeoCoordinatesList = new List<PlaceGeoCoordinatesDto>();
+            Media = new List<ReadMediaDto>();
+        }
+
+        public PlaceDetailDto(PlaceDetailDto dto) : base(dto)
+        {
+            if (dto == null)
+                return;
+
+            foreach (var property in typeof(PlaceDetailDto).GetTypeInfo().DeclaredProperties)
+            {
+                if (property.CanWrite && property.CanRead)
+                {
+                    property.SetValue(this, property.GetValue(dto));
+                }
+            }
+        }
+
+        /// <summary>
+        /// Copies the summary fields and the entity base; the version number is copied only when
+        /// asked for.
+        /// </summary>
+        public void UpdateFromSummary(PlaceSummaryDto dto, bool updateVersion = false)
+        {
+            if (dto == null)
+                return;
+
+            foreach (var property in typeof(PlaceSummaryDto).GetTypeInfo().DeclaredProperties)
+            {
+                if (property.CanWrite && property.CanRead)
+                {
+                    property.SetValue(this, property.GetValue(dto));
+                }
+            }
+
+            this.UpdateEntityDtoBase(dto, updateVersion);
+        }
+
+        /// <summary>
+        /// Copies the plain fields, merges the lists so each entry records its change, then
+        /// applies the summary fields.
+        /// </summary>
+        public void UpdateFromDetail(PlaceDetailDto dto, bool updateVersion = false)
+        {
+            if (dto == null)
+                return;
+
+            foreach (var property in typeof(PlaceDetailDto).GetTypeInfo().DeclaredProperties)
+            {
+                if (!property.IsNonStringEnumerable() && property.CanWrite && property.CanRead)
+                {
+                    property.SetValue(this, property.GetValue(dto));
+                }
+            }
+
+            PlaceExtendedPropertyList.UpdateExtendedProperties(dto.PlaceExtendedPropertyList, this);
+            PlaceTagList.UpdateTagList(dto.PlaceTagList, this);
+            GeoCoordinatesList = this.UpdateGeoCoordinates(dto.GeoCoordinatesList);
+            Media.UpdateMedia(dto.Media, this);
+            UpdateFromSummary(dto, updateVersion);
+        }
+
+        public string Description { get; set; }
+        public IList<ReadEntityExtendedPropertyDto> PlaceExtendedPropertyList { get; set; }
+        public IList<TagDetailDto> PlaceTagList { get; set; }
+        public IList<PlaceGeoCoordinatesDto> GeoCoordinatesList { get; set; }
+        public IList<ReadMediaDto> Media { get; set; }
+    }
+
     public static class PlaceDetailExtensions
     {
         /// <summary>

@@ -14,6 +14,12 @@ namespace Torrimex.Client.Model.Dto.Skus
     /// </summary>
     public class SkuDetailDto : SkuSummaryDto
     {
+        /// <summary>
+        /// The record an offline sync keeps for this entity type; the sync finds it by name.
+        /// </summary>
+        public static Model.Sync.RepoSyncRecord ConfigureRepoSyncRecord(string entityName) =>
+            new Model.Sync.RepoSyncRecord { Id = System.Guid.NewGuid(), EntityName = entityName };
+
         public SkuDetailDto()
         {
             SkuExtendedPropertyList = new List<ReadSkuExtendedPropertyDto>();

@@ -17,6 +17,6 @@ namespace Torrimex.Client.Model.Dto.Snapshots
 
         public OrderSnapshotTagDto(string tagNumber, TagType tagType) : base(tagNumber, tagType) {}
 
-        public OrderSnapshotTagDto(string tagNumber, int readCount, double averageRssi, TagType tagType = TagType.PassiveRfid) : base(tagNumber, readCount, averageRssi, tagType) { }
+        public OrderSnapshotTagDto(string tagNumber, int readCount, double averageRssi, TagType tagType = Enums.TagType.PassiveRfid) : base(tagNumber, readCount, averageRssi, tagType) { }
     }
 }

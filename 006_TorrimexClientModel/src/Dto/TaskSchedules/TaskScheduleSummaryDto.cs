@@ -1,7 +1,7 @@
 using Torrimex.Client.Model.Conversion;
 using Torrimex.Client.Model.Enums;
 using System;
-using System.Text.Json.Serialization;
+using Newtonsoft.Json;
 
 namespace Torrimex.Client.Model.Dto.TaskSchedules
 {
@@ -17,10 +17,6 @@ namespace Torrimex.Client.Model.Dto.TaskSchedules
         public DateTimeOffset? RunDate { get; set; }
         public DateTimeOffset? StartTime { get; set; }
         public DateTimeOffset? EndTime { get; set; }
-        /// <summary>
-        /// This attribute comes from System.Text.Json; Newtonsoft.Json does not read it for this
-        /// property.
-        /// </summary>
         [JsonConverter(typeof(TolerantStringEnumConverter))]
         public TaskScheduleStatus Status { get; set; }
         public string Notes { get; set; }

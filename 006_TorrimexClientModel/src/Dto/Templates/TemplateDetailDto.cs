@@ -9,6 +9,12 @@ namespace Torrimex.Client.Model.Dto.Templates
     /// </summary>
     public class TemplateDetailDto : TemplateSummaryDto
     {
+        /// <summary>
+        /// The record an offline sync keeps for this entity type; the sync finds it by name.
+        /// </summary>
+        public static Model.Sync.RepoSyncRecord ConfigureRepoSyncRecord(string entityName) =>
+            new Model.Sync.RepoSyncRecord { Id = System.Guid.NewGuid(), EntityName = entityName };
+
         public TemplateDetailDto() : base()
         {
         }

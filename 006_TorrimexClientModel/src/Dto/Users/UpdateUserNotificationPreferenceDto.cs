@@ -1,5 +1,5 @@
 using Torrimex.Client.Model.Conversion;
-using Navigator.SharedKernel.Enums;
+using Torrimex.Client.Model.Enums;
 using Newtonsoft.Json;
 using System;
 

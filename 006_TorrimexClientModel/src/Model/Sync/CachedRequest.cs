@@ -78,6 +78,10 @@ namespace Torrimex.Client.Model.Model.Sync
         public Guid Id { get; set; }
         public string EntityName { get; set; }
         public DateTimeOffset LastSyncDate { get; set; }
+        /// <summary>
+        /// When the last page of cached data was stored; null until the first one.
+        /// </summary>
+        public DateTimeOffset? LastCachedDate { get; set; }
     }
 
     /// <summary>

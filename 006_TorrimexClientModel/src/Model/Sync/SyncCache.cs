@@ -17,6 +17,12 @@ namespace Torrimex.Client.Model.Model.Sync
     {
         Create,
         Update,
-        Delete
+        Delete,
+        /// <summary>
+        /// Names the callers use, appended so the existing values stay fixed.
+        /// </summary>
+        Add,
+        HasProperties,
+        Other
     }
 }

@@ -20,6 +20,11 @@ namespace Torrimex.Client.Model.Query.Builder
         ExpirationDate,
         BatchNumber,
         SerialNumber,
-        LotNumber
+        LotNumber,
+        /// <summary>
+        /// Names the callers use, appended so the existing values stay fixed.
+        /// </summary>
+        Int,
+        Boolean
     }
 }

@@ -1,8 +1,30 @@
 using System.Linq.Expressions;
 using System;
+using Torrimex.Client.Model.Enums;
 
 namespace Torrimex.Client.Model.Query.Builder
 {
+    /// <summary>
+    /// One entry of an advanced search: a rule (property, comparator and value) or a group
+    /// bracket, whose condition ("And" or "Or") is carried in Property.
+    /// </summary>
+    public class QueryExpression
+    {
+        public QueryExpression(LogicalOperator logicalOperator, string property = null, string value = null,
+            ComparisonType comparator = default)
+        {
+            LogicalOperator = logicalOperator;
+            Property = property;
+            Value = value;
+            Comparator = comparator;
+        }
+
+        public LogicalOperator LogicalOperator { get; }
+        public string Property { get; }
+        public string Value { get; }
+        public ComparisonType Comparator { get; }
+    }
+
     public class FilterExpression
     {
         public string Expression { get; set; }

@@ -1,5 +1,3 @@
-using Torrimex.Client.Enums;
-
 namespace Torrimex.Client.Contract.Config
 {
     /// <summary>

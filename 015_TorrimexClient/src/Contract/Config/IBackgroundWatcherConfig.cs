@@ -1,4 +1,3 @@
-using Torrimex.Client.Enums;
 using Torrimex.Client.Repo;
 
 namespace Torrimex.Client.Contract.Config

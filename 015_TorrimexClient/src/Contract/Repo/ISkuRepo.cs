@@ -23,5 +23,10 @@ namespace Torrimex.Client.Contract.Repo
         Task<List<SkuDetailDto>> GetDetailedSkus(GetDetailedSkusDto dto);
 
         Task<IList<SkuSummaryDto>> SearchSkus(SearchCollectionDto searchSkuQueryDto);
+
+        /// <summary>
+        /// The SKU with the given barcode.
+        /// </summary>
+        Task<SkuSummaryDto> GetSkuWithBarcode(string barcode);
     }
 }

@@ -3,7 +3,6 @@ using Torrimex.Client.Model;
 using Torrimex.Client.Model.Dto.TagAccess;
 using Torrimex.Client.Model.Enums;
 using Torrimex.Client.Model.Query;
-using Melvetor.Contracts;
 using System;
 using System.Threading.Tasks;
 

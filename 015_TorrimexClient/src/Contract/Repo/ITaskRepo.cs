@@ -2,7 +2,6 @@ using Torrimex.Client.Contract.Repo.Base;
 using Torrimex.Client.Model;
 using Torrimex.Client.Model.Dto.Tasks;
 using Torrimex.Client.Model.Query;
-using Melvetor.Contracts;
 using System;
 using System.Threading.Tasks;
 

@@ -5,7 +5,6 @@ using Torrimex.Client.Contract.Repo.Base;
 using Torrimex.Client.Model;
 using Torrimex.Client.Model.Dto.TaskSchedules;
 using Torrimex.Client.Model.Query;
-using Melvetor.Contracts;
 
 namespace Torrimex.Client.Contract.Repo
 {

@@ -282,14 +282,4 @@ namespace Torrimex.Client.Processors.Orders
             return new ProcessTagResult(false, gtin, null, null);
         }
     }
-
-    /// <summary>
-    /// Pairs a line with the sku id it was matched by. When SkuId differs from the line's Id,
-    /// allocations are counted in fractions of InnerQuantity.
-    /// </summary>
-    public class MatchedOrderSku
-    {
-        public ReadOrderSkuDto OrderSkuLine { get; set; }
-        public Guid SkuId { get; set; }
-    }
 }

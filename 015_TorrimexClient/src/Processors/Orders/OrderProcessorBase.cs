@@ -10,7 +10,6 @@ using Torrimex.Client.Model.Dto.Snapshots;
 using Torrimex.Client.Model.Enums;
 using Torrimex.Client.Model.Orders;
 using Torrimex.Client.Processors.Encoding;
-using Torrimex.Common.Resources;
 using Melvetor.Squid.Hardware.Contract.Model;
 using Melvetor.Squid.Lite.Collections;
 

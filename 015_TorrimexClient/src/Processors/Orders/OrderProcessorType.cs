@@ -7,6 +7,10 @@ namespace Torrimex.Client.Processors.Orders
     {
         SkuAndItem,
         SkuOnly,
-        ItemOnly
+        ItemOnly,
+        /// <summary>
+        /// The name the processors use for sku and item lines together.
+        /// </summary>
+        Mixed = SkuAndItem
     }
 }

@@ -5,7 +5,7 @@ namespace Torrimex.Client.Processors.Orders
     /// <summary>
     /// Carries no data; handlers only learn that an order tag was processed.
     /// </summary>
-    public class OrderTagProcessedEventArgs : EventArgs
+    public class OrderTagProcessedEventArgs : System.EventArgs
     {
         public OrderTagProcessedEventArgs()
         {

@@ -1070,7 +1070,7 @@ namespace Torrimex.Client.Repo.Offline {
                     // items only.
                     var result = !Guid.Empty.Equals(updateDto.ItemId) ?
                                         await GetLocalDetailByAsync(context, i => i.Id == updateDto.ItemId, true) :
-                                        await GetLocalDetailByAsync(context, i => i.TagNumber == updateDto.TagNumber && i.TagType == (int?) Model.Enums.TagType.Rfid, true);
+                                        await GetLocalDetailByAsync(context, i => i.TagNumber == updateDto.TagNumber && i.TagType == Model.Enums.TagType.Rfid, true);
 
                     if(result != null) {
                         result.UpdateItemGeoCoordinates(updateDto);

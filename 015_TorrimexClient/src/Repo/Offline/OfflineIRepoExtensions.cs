@@ -1,4 +1,3 @@
-using Torrimex.Client.Model.Entities;
 
 namespace Torrimex.Client.Repo.Offline
 {

@@ -1,4 +1,6 @@
 using Torrimex.Client.Model;
+using Torrimex.Client.Model.Dto.Items;
+using Torrimex.Client.Model.Enums;
 
 namespace Torrimex.Client.Repo.Offline {
     public static class OfflineItemRepoExtensions {
@@ -17,6 +19,21 @@ namespace Torrimex.Client.Repo.Offline {
             } else {
                 return ItemCacheRequestTypes.Invalid;
             }
+        }
+
+        /// <summary>
+        /// Sets the item's state in the local copy.
+        /// </summary>
+        public static void UpdateItemState(this ItemDetailDto item, ItemStateType state) {
+            item.State = state;
+        }
+
+        /// <summary>
+        /// Sets the item's position in the local copy.
+        /// </summary>
+        public static void UpdateItemGeoCoordinates(this ItemDetailDto item, UpdateItemGeoCoordinatesDto updateDto) {
+            item.Latitude = updateDto.Latitude;
+            item.Longitude = updateDto.Longitude;
         }
     }
 }

@@ -162,16 +162,6 @@ namespace Torrimex.Client.Repo.Offline
         }
 
         /// <summary>
-        /// Stages all nested collection changes first, so that one SaveChanges call writes the
-        /// entity graph together.
-        /// </summary>
-        private async Task<DbOperationResult> UpdateEntityWithSaveAsync(TorrimexClientContext context, TDetailEntity entity)
-        {
-            this.ProcessListTypePropertyEntities(context, entity);
-            return await SaveChangesAsync(context, "Sync Entity Data");
-        }
-
-        /// <summary>
         /// Returns true when every conflicting detail entity has had its original values reset to
         /// the stored ones, so a retry can succeed. Returns false when a row no longer exists in
         /// the database.
@@ -325,23 +315,6 @@ namespace Torrimex.Client.Repo.Offline
         }
 
         #region Cached Request CRUD
-        /// <summary>
-        /// Each call opens its own context, so the queued request is saved separately from any
-        /// other pending change.
-        /// </summary>
-        public async Task<DbOperationResult> CacheRequest(CachedRequest<TDetailEntity> request)
-        {
-            using (var context = new TorrimexClientContext(_dbConfig))
-            {
-                // Any result other than Success from adding the request is handed straight back to
-                // the caller.
-                var addResult = await AddCachedRequest(context, request);
-                if (addResult != DbOperationResult.Success)
-                    return addResult;
-                return DbOperationResult.Success;
-            }
-        }
-
         /// <summary>
         /// Runs on a fresh context that is disposed when the call returns, so the list returned is
         /// not tracked by any context.

@@ -10,7 +10,6 @@ using Torrimex.Client.Model.Model;
 using Torrimex.Client.Model.Model.Sync;
 using Torrimex.Client.Model.Query;
 using Microsoft.EntityFrameworkCore;
-using Navigator.SharedKernel.Integration.Dto.Service;
 using Newtonsoft.Json;
 using Melvetor.Squid.Contract.Enums;
 using Melvetor.Squid.Lite.Extensions;
@@ -389,12 +388,6 @@ namespace Torrimex.Client.Repo.Offline
 
             return result;
         }
-
-        #region OnlineOnlyMethods
-        protected abstract Task<TDetailEntity> DeleteMedia(Guid entityId, Guid mediaId, bool addToCache = true);
-        protected abstract Task<TDetailEntity> MakePrimaryImage(Guid entityId, Guid mediaId, bool addToCache = true);
-        protected abstract Task<bool> UploadMedia(Stream inputStream, string fullFilePath, UploadMediaDto mediaDto, bool addToCache = true);
-        #endregion
 
         #region Media Uploaders
         /// <summary>

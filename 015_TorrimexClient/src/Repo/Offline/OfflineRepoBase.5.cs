@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.Linq;
 using System.Threading.Tasks;
 using Torrimex.Client.Context;
-using Torrimex.Client.Contract.Common;
 using Torrimex.Client.Contract.Repo.Offline;
 using Torrimex.Client.Model.Dto;
 using Torrimex.Client.Model.Enums;
@@ -92,7 +91,8 @@ namespace Torrimex.Client.Repo.Offline
                             }
                         }
 
-                        var syncTask = Task.Run(() => OfflineProcessEntitiesAsync(chunkStart, chunkFinish));
+                        var entities = updates.Entities;
+                        var syncTask = Task.Run(() => OfflineProcessEntitiesAsync(entities, chunkStart, chunkFinish));
                         _syncWorkers.Add(syncTask);
                     }
 
@@ -184,6 +184,43 @@ namespace Torrimex.Client.Repo.Offline
             }
 
             return true;
+        }
+
+        /// <summary>
+        /// Saves one page of synced summaries (entities chunkStart to chunkFinish of the sync),
+        /// fetched as details when SyncDetailEntities is set, on one context of its own.
+        /// </summary>
+        private async Task OfflineProcessEntitiesAsync(IList<TSummaryEntity> entities, long chunkStart, long chunkFinish)
+        {
+            TorrimexClientContext context = null;
+            try
+            {
+                var details = _syncDetailEntities
+                    ? await GetDetailedEntities(entities.Select(e => e.Id))
+                    : entities.Select(NewFromSummary).ToList();
+                foreach (var detail in details)
+                {
+                    context = await OfflineSaveItemAsync(detail, true, context);
+                }
+            }
+            catch (Exception ex)
+            {
+                _logService.LogMessage($"{typeof(TSummaryEntity).Name} Sync error in {chunkStart} - {chunkFinish}", ErrorLevel.Error, ex);
+            }
+            finally
+            {
+                context?.Dispose();
+            }
+        }
+
+        /// <summary>
+        /// Overwrites the stored item with the synced one and saves.
+        /// </summary>
+        private async Task OfflineOverwriteItemAsync(TDetailEntity item, TDetailEntity localItem, TorrimexClientContext context)
+        {
+            UpdateFromDetail(context, ref localItem, item);
+            UpdateEntity(context, localItem);
+            await SaveChangesAsync(context, $"Error overwriting sync item: {item.Id}");
         }
 
         /// <summary>

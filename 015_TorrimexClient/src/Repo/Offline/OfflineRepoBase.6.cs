@@ -102,20 +102,11 @@ namespace Torrimex.Client.Repo.Offline
             return _localContext;
         }
 
-        public async Task<IList<TDetailEntity>> GetLocalDetailsByAsync(TorrimexClientContext context, Expression<Func<TDetailEntity,bool>> predicate, bool noTracking = false)
-        {
-            var qList = IncludeDetailProperties(context.Set<TDetailEntity>());
-
-            // The noTracking argument is never used, so the results are always tracked by the
-            // context.
-            return await EntityFrameworkQueryableExtensions.ToListAsync(qList.Where(predicate));
-        }
-
         
 
         public async Task<TDetailEntity> GetLocalDetailByAsync(TorrimexClientContext context, Expression<Func<TDetailEntity, bool>> predicate, bool noTracking = false)
         {
-            // The noTracking argument is never used here either. The included detail properties
+            // The noTracking argument is never used here. The included detail properties
             // are loaded with the match.
             var q = IncludeDetailProperties(context.Set<TDetailEntity>());
 

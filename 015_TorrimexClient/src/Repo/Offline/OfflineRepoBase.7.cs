@@ -8,7 +8,6 @@ using Torrimex.Client.Model.Dto;
 using Torrimex.Client.Model.Enums;
 using Torrimex.Client.Model.Model;
 using Torrimex.Client.Model.Model.Sync;
-using Torrimex.Client.Repo.Base;
 using Microsoft.EntityFrameworkCore;
 using Melvetor.Squid.Contract.Enums;
 

@@ -138,18 +138,25 @@ namespace Torrimex.Client.Repo.Offline
 
         public Guid? LoggedInAgentId => _authorisedHttpTransfer?.GetLoggedInAgentId();
 
+        /// <summary>
+        /// The synced entity's name, the key of its sync record.
+        /// </summary>
+        public string Name => typeof(TDetailEntity).Name;
+
+        public OfflineRepoSyncStatus SyncStatus => _syncStatus;
+
         public bool SyncDetailEntities
         {
             get => _syncDetailEntities;
             set => _syncDetailEntities = value;
         }
 
-        protected void OnSystemOnline(object sender, EventArgs e)
+        protected void OnSystemOnline(object sender, System.EventArgs e)
         {
             _isOnline = true;
         }
 
-        protected void OnSystemOffline(object sender, EventArgs e)
+        protected void OnSystemOffline(object sender, System.EventArgs e)
         {
             _isOnline = false;
         }
@@ -304,7 +311,7 @@ namespace Torrimex.Client.Repo.Offline
                         if (hasEntities == false)
                         {
                             localMaxLoopDate = await syncContext.Set<TDetailEntity>()
-                                .MaxAsync(e => (SquidDateTime?) e.LastSyncOn, CancellationToken.None);
+                                .MaxAsync(e => (DateTimeOffset?) e.LastSyncOn, CancellationToken.None);
                         }
 
                         // Example: a local max of 2020-01-01T00:00Z gives a filter value of
@@ -405,7 +412,7 @@ namespace Torrimex.Client.Repo.Offline
                         var recordCount = syncContext.Set<TDetailEntity>().Count();
                         if (lastSyncRecord != null && recordCount > 0)
                         {
-                            localMaxDate = await syncContext.Set<TDetailEntity>().MaxAsync(e => (SquidDateTime?)e.LastSyncOn, CancellationToken.None);
+                            localMaxDate = await syncContext.Set<TDetailEntity>().MaxAsync(e => (DateTimeOffset?)e.LastSyncOn, CancellationToken.None);
                             if (localMaxDate != null)
                             {
                                 lastSyncRecord.LastSyncDate = localMaxDate.Value;
@@ -533,22 +540,6 @@ namespace Torrimex.Client.Repo.Offline
             }
 
         }
-        /// <summary>
-        /// The operation result and allowResync are not used. The same context is returned so the
-        /// caller can keep reusing it.
-        /// </summary>
-        private async Task<TorrimexClientContext> PerformDetailSync(TorrimexClientContext _localContext, TDetailEntity item, bool allowResync = true)
-        {
-            var op = await InsertOrUpdateFromDetailAsync(_localContext, item);
-
-            return _localContext;
-        }
-        private async Task<TorrimexClientContext> PerformSummarySync(TorrimexClientContext _localContext, TSummaryEntity item, bool allowResync = true)
-        {
-            var op = await InsertOrUpdateFromSummaryAsync(_localContext, item);
-            return _localContext;
-        }
-
         public long GetCachedRequestCount()
         {
             using var context = new TorrimexClientContext(_dbConfig);
@@ -577,24 +568,6 @@ namespace Torrimex.Client.Repo.Offline
             var entityName = typeof(TDetailEntity).Name;
             var repo = context.RepoSyncRecords.FirstOrDefault(r => r.EntityName == entityName);
             return repo?.LastSyncDate.UtcDateTime;
-        }
-
-        /// <summary>
-        /// SingleOrDefaultAsync throws when more than one row matches, so the predicate must
-        /// identify at most one entity.
-        /// </summary>
-        public async Task<TDetailEntity> GetLocalDetailByAsync(TorrimexClientContext context, Expression<Func<TDetailEntity, bool>> predicate, bool noTracking = false)
-        {
-            var set = context.Set<TDetailEntity>();
-
-            if (noTracking == true)
-            {
-                return await IncludeDetailProperties(set.AsNoTracking().Where(predicate))
-                    .SingleOrDefaultAsync();
-            }
-
-            return await IncludeDetailProperties(set.Where(predicate))
-                .SingleOrDefaultAsync();
         }
 
         public async Task<IList<TDetailEntity>> GetLocalDetailsByAsync(TorrimexClientContext context,
@@ -721,30 +694,6 @@ namespace Torrimex.Client.Repo.Offline
             return changeCount;
         }
 
-        public virtual async Task<DbOperationResult> InsertOrUpdateFromDetailAsync(TorrimexClientContext context, TDetailEntity detail)
-        {
-            // Related list entities are attached before the lookup, so they are in the context for
-            // both branches.
-            ProcessListTypePropertyEntities(context, detail);
-
-            var set = context.Set<TDetailEntity>();
-
-            // Uses a tracked lookup so that UpdateFromDetail's changes are saved with the context.
-            var local = await set.AsTracking().FirstOrDefaultAsync(i => i.Id == detail.Id);
-
-            if (local != null)
-            {
-                return UpdateFromDetail(context, ref local, detail)
-                    ? DbOperationResult.Update
-                    : DbOperationResult.Error;
-            }
-
-            // ref lets AddFromDetail replace the instance that is added.
-            return AddFromDetail(context, ref detail)
-                ? DbOperationResult.Insert
-                : DbOperationResult.Error;
-        }
-        
         public virtual async Task<DbOperationResult> InsertOrUpdateFromSummaryWithSaveAsync(TSummaryEntity summary)
         {
             using var context = new TorrimexClientContext(_dbConfig);
@@ -771,29 +720,12 @@ namespace Torrimex.Client.Repo.Offline
             }
 
             local =  NewFromSummary(summary);
-            // Calls AddFromSummary, whose definition is not in this file. NewFromSummary builds
-            // the detail instance it adds.
+            // NewFromSummary builds the detail instance that AddFromSummary adds.
             return AddFromSummary(context, local)
                 ? DbOperationResult.Insert
                 : DbOperationResult.Error;
         }
         
-        public virtual async Task<DbOperationResult> InsertLocalEntityWithSaveAsync(TorrimexClientContext context, TDetailEntity entity)
-        {
-            ProcessListTypePropertyEntities(context, entity);
-
-            // Returns Exists without saving, so any related entities attached just above stay
-            // pending in the caller's context.
-            if (context.Set<TDetailEntity>().Any(e => e.Id == entity.Id))
-            {
-                return DbOperationResult.Exists;
-            }
-
-            var result = AddEntity(context, entity);
-            var val = await SaveChangesAsync(context, nameof(InsertLocalEntityWithSaveAsync));
-            return val == DbOperationResult.Success ? result : val;
-        }
-
         public virtual async Task<DbOperationResult> InsertOrUpdateLocalEntityWithSaveAsync(TorrimexClientContext context,
             TDetailEntity entity)
         {
@@ -861,6 +793,32 @@ namespace Torrimex.Client.Repo.Offline
             {
                 _logService.LogMessage($"{typeof(TSummaryEntity).Name} {nameof(AddEntity)} error: {entity.Id}", ErrorLevel.Bad, ex);
                 return DbOperationResult.Error;
+            }
+        }
+
+        /// <summary>
+        /// Marks a detail made from a summary for insert; false when that fails.
+        /// </summary>
+        protected bool AddFromSummary(TorrimexClientContext context, TDetailEntity detail)
+        {
+            return AddEntity(context, detail) == DbOperationResult.Insert;
+        }
+
+        /// <summary>
+        /// Marks for removal the queued requests of entities no longer stored locally (deleted by
+        /// the sync), except requests that create their entity. The caller saves.
+        /// </summary>
+        private async Task PurgeDeletedCachedRequests(TorrimexClientContext context)
+        {
+            var requests = await context.Set<CachedRequest<TDetailEntity>>().Where(r => r.EntityId != null).ToListAsync();
+            foreach (var request in requests)
+            {
+                var entityId = request.EntityId.Value;
+                if (request.RequestType?.StartsWith("Create") != true
+                    && !await context.Set<TDetailEntity>().AnyAsync(e => e.Id == entityId))
+                {
+                    context.Remove(request);
+                }
             }
         }
         #endregion

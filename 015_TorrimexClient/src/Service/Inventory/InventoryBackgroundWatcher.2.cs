@@ -204,7 +204,7 @@ namespace Torrimex.Client.Service.Inventory
 
                     // Failed counts as finished too, so a failed task still raises completion
                     // rather than being polled for ever.
-                    if(result.ReturnValue.TaskState == BackgroundTaskState.Completed || result.ReturnValue.TaskState == BackgroundTaskState.Failed)
+                    if(result.ReturnValue.TaskState == Model.Enums.BackgroundTaskState.Completed || result.ReturnValue.TaskState == Model.Enums.BackgroundTaskState.Failed)
                     {
                         try
                         {

@@ -93,7 +93,7 @@ namespace Torrimex.Client.Service.Inventory
             BackgroundTaskId = bgTaskId;
         }
     }
-    public class InventoryBackgroundTasksCompleteEventArgs : EventArgs
+    public class InventoryBackgroundTasksCompleteEventArgs : System.EventArgs
     {
         public InventoryBackgroundTaskRecord Inventory { get; private set; }
 

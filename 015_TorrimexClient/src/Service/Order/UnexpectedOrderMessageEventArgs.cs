@@ -6,7 +6,7 @@ namespace Torrimex.Client.Service.Order
     /// <summary>
     /// Carries the order from a result message that matched no watched background task.
     /// </summary>
-    public class UnexpectedOrderMessageEventArgs : EventArgs
+    public class UnexpectedOrderMessageEventArgs : System.EventArgs
     {
         public OrderDetailDto OrderDto { get; private set; }
 

@@ -7,7 +7,7 @@ namespace Torrimex.Client.Contract.Repo.Offline
     /// Contract for a local store that can be brought in step with the server; callers read
     /// SyncStatus after SyncItemsAsync returns.
     /// </summary>
-    public interface IBaseOfflineRepo
+    public partial interface IBaseOfflineRepo
     {
         string Name { get; }
         OfflineRepoSyncStatus SyncStatus { get; }

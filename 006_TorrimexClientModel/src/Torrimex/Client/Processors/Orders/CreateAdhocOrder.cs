@@ -2,7 +2,6 @@ using Torrimex.Client.Model;
 using Torrimex.Client.Model.Internal;
 using Torrimex.Client.Model.Conversion;
 using Torrimex.Client.Model.Dto;
-using Torrimex.Client.Model.Dto.CustomProperties;
 using Torrimex.Client.Model.Dto.Items;
 using Torrimex.Client.Model.Dto.Orders;
 using Torrimex.Client.Model.Enums;

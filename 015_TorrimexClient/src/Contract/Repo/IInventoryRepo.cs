@@ -1,0 +1,15 @@
+using System;
+using System.Threading.Tasks;
+using Torrimex.Client.Contract.Repo.Base;
+using Torrimex.Client.Model.Dto.Inventory;
+
+namespace Torrimex.Client.Contract.Repo
+{
+    /// <summary>
+    /// The online repo of inventories.
+    /// </summary>
+    public interface IInventoryRepo : IBaseWebRepo
+    {
+        Task<InventoryDetailDto> GetInventory(Guid id);
+    }
+}

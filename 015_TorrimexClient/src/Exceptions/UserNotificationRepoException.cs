@@ -1,0 +1,34 @@
+using System.Collections.Generic;
+using System.Net;
+using Torrimex.Client.Model.Responses;
+
+namespace Torrimex.Client.Exceptions
+{
+    /// <summary>
+    /// A request of the UserNotificationRepo that the server refused.
+    /// </summary>
+    public class UserNotificationRepoException : WebRepoException
+    {
+        /// <summary>
+        /// Creates an exception from the server's messages, the status code, url and payload.
+        /// </summary>
+        public UserNotificationRepoException(IEnumerable<CustomResponseMessage> serverMessages, HttpStatusCode statusCode, string url, string payload) :
+            base(serverMessages, statusCode, url, payload)
+        {
+        }
+
+        /// <summary>
+        /// Creates an exception with a custom message.
+        /// </summary>
+        public UserNotificationRepoException(string message) : base(message)
+        {
+        }
+
+        /// <summary>
+        /// Creates a default exception.
+        /// </summary>
+        public UserNotificationRepoException()
+        {
+        }
+    }
+}
