@@ -29,7 +29,7 @@
 //   POST   GetDetailed{Plural} {any Guid list} -> [entity]   POST BulkUpsert [BulkUpsertDimItemDto]
 //   GET    Get{Plural}WithProperty?propertyName=&propertyValue=[&comparison=ComparisonType] -> [entity]
 //   Api/Skus (Sku, Skus), Api/Items (Item, Items), Api/Orders (Order, Orders), Api/Places (Place, Places),
-//   Api/Persons (Person, Persons), Api/Templates (Template, Templates), Api/Reasons (Reason, Reasons),
+//   Api/Persons (Person, Persons), Api/Collections (Collection, Collections; created Active), Api/Templates (Template, Templates), Api/Reasons (Reason, Reasons),
 //   Api/ExtendedProperties (ExtendedProperty, ExtendedProperties), Api/Errors (ErrorLog, ErrorLogs; POST
 //   LogError creates), api/rfidlabelprinting (LabelTemplate, LabelTemplates), Api/PrintTemplates,
 //   Api/FileImportTemplates, Api/Brands, Api/Categories (Category, Categories), Api/Colours, Api/Seasons,

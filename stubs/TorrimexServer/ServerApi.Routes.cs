@@ -85,6 +85,10 @@ namespace TorrimexServer
                     Reference(entity, "AssignedPlaceId", "Places", "AssignedPlaceName");
                     Reference(entity, "PersonId", "Persons", "PersonName");
                     break;
+                case "Collections":
+                    entity["Active"] ??= true;
+                    entity["StartDate"] ??= DateTimeOffset.UtcNow;
+                    break;
                 case "Skus":
                     var number = Text(entity, "SkuNumber");
                     if (!string.IsNullOrEmpty(number) && _store["Skus"].All().Any(s => Text(s, "SkuNumber") == number && EntitySet.IdOf(s) != EntitySet.IdOf(entity)))

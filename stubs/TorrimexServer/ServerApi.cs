@@ -113,6 +113,7 @@ namespace TorrimexServer
             AddFamily("Api/Orders", "Order", "Orders", required: new[] { "CustomerOrderNumber" });
             AddFamily("Api/Places", "Place", "Places", required: new[] { "Name" });
             AddFamily("Api/Persons", "Person", "Persons", required: new[] { "GivenName" });
+            AddFamily("Api/Collections", "Collection", "Collections", required: new[] { "Name" });
             AddFamily("Api/Templates", "Template", "Templates", required: new[] { "Name" });
             AddFamily("Api/Reasons", "Reason", "Reasons", required: new[] { "ReasonCode" });
             AddFamily("Api/ExtendedProperties", "ExtendedProperty", "ExtendedProperties", required: new[] { "Name" });

@@ -92,6 +92,24 @@ namespace ClientOffline.Tests
             Container?.Dispose();
             await _server.StopAsync();
             await _server.DisposeAsync();
+            DeleteDatabase(DbConfig.DbConnectionString);
+        }
+
+        /// <summary>
+        /// Removes a test database with its WAL files; a file still open stays.
+        /// </summary>
+        public static void DeleteDatabase(string path)
+        {
+            foreach (var file in new[] { path, path + "-wal", path + "-shm" })
+            {
+                try
+                {
+                    File.Delete(file);
+                }
+                catch (IOException)
+                {
+                }
+            }
         }
     }
 }

@@ -34,7 +34,8 @@ namespace ClientOffline.Tests
         [Fact]
         public void TheInitMigrationCreatesEveryColumnTheContextMaps_WithItsNullability()
         {
-            using var context = new TorrimexClientContext(NewDb());
+            var db = NewDb();
+            using var context = new TorrimexClientContext(db);
             var connection = context.Database.GetDbConnection();
             foreach (var entityType in context.Model.GetEntityTypes())
             {
@@ -61,6 +62,9 @@ namespace ClientOffline.Tests
                     Assert.True(notNull == expectNotNull, $"{entityType.GetTableName()}.{property.GetColumnName()} not null: {notNull}");
                 }
             }
+
+            context.Dispose();
+            OfflineClient.DeleteDatabase(db.DbConnectionString);
         }
 
         [Fact]
@@ -113,7 +117,8 @@ namespace ClientOffline.Tests
         public async Task TheSqliteNetCacheAndTheEfDatabaseWorkSideBySide()
         {
             await using var client = await OfflineClient.StartAsync();
-            var cache = new SqliteCacheService<CachedClusterEntity, ClusterDto>(client.Get<ISerialiserService>(), new CacheConfig(), client.Get<ILogService>());
+            var config = new CacheConfig();
+            var cache = new SqliteCacheService<CachedClusterEntity, ClusterDto>(client.Get<ISerialiserService>(), config, client.Get<ILogService>());
             using var context = new TorrimexClientContext(client.DbConfig);
 
             cache.Push(new CachedEntity<ClusterDto>(null, new ClusterDto { PlaceTagNumber = "P-1" }, "AddCluster"));
@@ -125,6 +130,7 @@ namespace ClientOffline.Tests
             Assert.Equal(0, context.RepoSyncRecords.Count());
             cache.Remove(cached.Id);
             Assert.Empty(cache.CopyCache());
+            OfflineClient.DeleteDatabase(config.OfflineCacheLocation);
         }
     }
 }

@@ -2,6 +2,8 @@ using System.Linq;
 using System.Threading.Tasks;
 using Torrimex.Client.Contract.Repo;
 using Torrimex.Client.Contract.Repo.Offline;
+using Torrimex.Client.Model.Dto.Collections;
+using Torrimex.Client.Model.Dto.EntityEventRecords;
 using Torrimex.Client.Model.Dto.Places;
 using Torrimex.Client.Model.Dto.Skus;
 using Torrimex.Client.Model.Query.Builder;
@@ -34,6 +36,30 @@ namespace ClientOffline.Tests
             client.GoOffline();
             var local = await places.QueryPlaces("$orderby=Name");
             Assert.Equal(new[] { "Gate", "Store 1", "Warehouse", "Yard 2" }, local.Select(p => p.Name));
+        }
+
+        private static async Task AssertSyncs<TSummary, TDetail>(IOfflineRepoBase<TSummary, TDetail> repo, long expected)
+        {
+            Assert.True(await repo.SyncOfflineData(), typeof(TDetail).Name);
+            Assert.True(expected == repo.GetLocalSyncdEntityCount(), typeof(TDetail).Name);
+            Assert.NotNull(repo.GetLastSyncDate());
+        }
+
+        [Fact]
+        public async Task EveryOfflineBackedRepoSyncsItsEntitiesFromTheServer()
+        {
+            await using var client = await OfflineClient.StartAsync();
+            await client.Get<IEventRecordRepo>().CreateEventType(new AddEventTypeDto { Name = "Inspected" });
+            await client.Get<ICollectionRepo>().CreateCollection(new AddCollectionDto { Name = "Stocktake" });
+
+            await AssertSyncs(client.Get<IOfflineBackedItemRepo>(), 1);
+            await AssertSyncs(client.Get<IOfflineBackedPersonRepo>(), 1);
+            await AssertSyncs(client.Get<IOfflineBackedPlaceRepo>(), 2);
+            await AssertSyncs(client.Get<IOfflineBackedSkuRepo>(), 2);
+            await AssertSyncs(client.Get<IOfflineBackedTemplateRepo>(), 1);
+            await AssertSyncs(client.Get<IOfflineBackedReasonRepo>(), 1);
+            await AssertSyncs(client.Get<IOfflineBackedEventRecordRepo>(), 1);
+            await AssertSyncs(client.Get<IOfflineBackedCollectionRepo>(), 1);
         }
 
         [Fact]

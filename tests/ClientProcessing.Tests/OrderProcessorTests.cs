@@ -179,5 +179,30 @@ namespace ClientProcessing.Tests
             Assert.Equal(custom.Id, custom.DoesTagMatchSku(new SnapshotTagDto("CAFE01")));
             Assert.Null(custom.DoesTagMatchSku(tag));
         }
+    
+        /// <summary>
+        /// A line's consolidated key is its SKU and its property constraints whatever their order;
+        /// the processed-item total counts the stage's items on SKU and item lines.
+        /// </summary>
+        [Fact]
+        public void LineKeysAndTotals()
+        {
+            var colour = new OrderSkuExtendedPropertyDto { ExtendedPropertyId = Guid.NewGuid(), Operator = OrderSkuExtendedPropertyComparatorType.EqualTo, Value = "Blue" };
+            var size = new OrderSkuExtendedPropertyDto { ExtendedPropertyId = Guid.NewGuid(), Operator = OrderSkuExtendedPropertyComparatorType.GreaterThan, Value = "10" };
+            var line = Line("000001", 2);
+            line.ExtendedProperties.Add(colour);
+            line.ExtendedProperties.Add(size);
+            var key = line.ConsolidatedOrderLineId();
+            Assert.Equal(key, OrderProcessorExtensions.ConsolidatedOrderLineId(line.Id, new List<OrderSkuExtendedPropertyDto> { size, colour }));
+            Assert.StartsWith(line.Id + "_", key);
+            Assert.Equal(line.Id.ToString(), OrderProcessorExtensions.ConsolidatedOrderLineId(line.Id, null));
+
+            line.AllocatedItems.Add(new OrderSkuItemDto { TagNumber = "A" });
+            var order = Order(OrderType.Transfer, OrderStateType.Open, line);
+            order.OrderItemList.Add(new ReadOrderItemDto { IsAllocated = true, IsReceived = true });
+            Assert.Equal(2, order.GetTotalItems(OrderProcessStage.Allocating));
+            Assert.Equal(1, order.GetTotalItems(OrderProcessStage.Receiving));
+            Assert.Equal(0, order.GetTotalItems(OrderProcessStage.CanDispatch));
+        }
     }
 }

@@ -50,8 +50,9 @@ namespace ClientProcessing.Tests
                 .Select(s => s["DeviceStatuses"][0]["SensorStatuses"][0]["Status"].ToString()).ToArray();
 
         /// <summary>
-        /// Three sensor changes in quick succession reach the server as one status, sent once
-        /// things are quiet, carrying the last change; the listeners hear of it once.
+        /// A reader coming up and three sensor changes in quick succession reach the server as one
+        /// status, sent once things are quiet, carrying the last change; the listeners hear of it
+        /// once.
         /// </summary>
         [Fact]
         public async Task PortalStatusChangesReachServerDebounced()
@@ -63,6 +64,7 @@ namespace ClientProcessing.Tests
             service.PortalStatusUpdatedEvent += (s, e) => notified++;
             Assert.True(service.InitialiseDashboard(portal));
 
+            Assert.True(service.UpdateDeviceStatus(portal.PortalDevices[0].Id, DeviceState.Operating));
             Assert.True(service.UpdateSensorStatus(sensorId, GpioStatus.Active));
             Assert.True(service.UpdateSensorStatus(sensorId, GpioStatus.Inactive));
             Assert.True(service.UpdateSensorStatus(sensorId, GpioStatus.Active));
@@ -75,6 +77,7 @@ namespace ClientProcessing.Tests
             Assert.Single(sent);
             Assert.Contains(sent[0], new[] { "1", "Active" });
             Assert.Equal(1, notified);
+            Assert.Equal(PortalOperationStatus.Ok, service.GetPortalStatus().Status);
         }
 
         /// <summary>
@@ -95,7 +98,7 @@ namespace ClientProcessing.Tests
 
                 connectivity.TakeOffline();
                 service.UpdateSensorStatus(sensorId, GpioStatus.Active);
-                await Task.Delay(600);
+                await Task.Delay(800);
                 Assert.Empty(await SentAsync(portal.Id));
                 Assert.Equal(PortalOperationStatus.NotConnected, service.GetPortalStatus().Status);
 

@@ -37,7 +37,7 @@ namespace ClientProcessing.Tests
 
     /// <summary>
     /// A stand-in server on a free 127.0.0.1 port, with client containers glued to it the way a
-    /// program glues them (errors logged to the API, portal status debounced by 200 ms).
+    /// program glues them (errors logged to the API, portal status debounced by 400 ms).
     /// </summary>
     public class ServerFixture : IAsyncLifetime
     {
@@ -74,7 +74,7 @@ namespace ClientProcessing.Tests
             builder.RegisterLog4NetOutputter();
             builder.RegisterTorrimexLogService();
             builder.RegisterTorrimexRepos(typeof(TestServerLocationService));
-            builder.RegisterPortalStatusService(200, 2000, sendSensorStatusChange: true);
+            builder.RegisterPortalStatusService(400, 3000, sendSensorStatusChange: true);
             register?.Invoke(builder);
             var container = builder.Build();
             container.Resolve<IServerLocationService>().SetServerLocation(Address);

@@ -14,7 +14,6 @@ using Torrimex.Client.Model.Query.Builder;
 using Torrimex.Client.Service.Inventory;
 using Torrimex.Client.Service.Order;
 using Xunit;
-using OrderBackgroundRecord = Torrimex.Client.Model.Orders.OrderBackgroundRecord;
 using SystemEventType = Navigator.SharedKernel.Enums.SystemEventType;
 
 namespace ClientProcessing.Tests

@@ -73,5 +73,31 @@ namespace ClientProcessing.Tests
             Assert.Equal("flaky", handled);
             Assert.Equal(new[] { "done" }, ran);
         }
+    
+        /// <summary>
+        /// Halting a running flow cancels it at its current stage; the stages after it never run.
+        /// </summary>
+        [Fact]
+        public async Task HaltCancelsTheFlow()
+        {
+            var ran = new List<string>();
+            var engine = new WorkFlowEngine("halt");
+            var inSlowStage = new TaskCompletionSource<bool>();
+            engine.RegisterStage("slow", "", "", async () => { inSlowStage.TrySetResult(true); await Task.Delay(1500); return new StageResult(true); });
+            engine.RegisterStage("after", "", "", Stage(ran, "after", true));
+            var cancelled = new TaskCompletionSource<WorkFlowStage>();
+            engine.FlowCancelled += (s, e) => cancelled.TrySetResult((WorkFlowStage)s);
+
+            engine.Run();
+            await inSlowStage.Task.WaitAsync(Wait);
+            engine.Halt();
+
+            var stage = await cancelled.Task.WaitAsync(Wait);
+            Assert.Equal("slow", stage.StageName);
+            Assert.Equal(StageStates.Cancelled, stage.State);
+            Assert.False(engine.IsRunning);
+            await Task.Delay(2500);
+            Assert.Empty(ran);
+        }
     }
 }

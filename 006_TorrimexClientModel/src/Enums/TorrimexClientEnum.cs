@@ -242,7 +242,11 @@ namespace Torrimex.Client.Model.Enums
         /// Names the offline repos use for Added and Modified.
         /// </summary>
         New = Added,
-        Updated = Modified
+        Updated = Modified,
+        /// <summary>
+        /// A row the offline repos have stored and no longer track.
+        /// </summary>
+        Untracked = 4
     }
 
     /// <summary>

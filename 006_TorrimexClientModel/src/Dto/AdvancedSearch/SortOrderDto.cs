@@ -36,7 +36,12 @@ namespace Torrimex.Client.Model.Dto.AdvancedSearch
             /// <summary>
             /// Sort in descending order (eg. 'Z' through 'A'; 300 through 1).
             /// </summary>
-            Descending
+            Descending,
+            /// <summary>
+            /// Short names the offline queries use.
+            /// </summary>
+            Asc = Ascending,
+            Desc = Descending
         }
     }
 }

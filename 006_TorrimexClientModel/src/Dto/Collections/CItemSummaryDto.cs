@@ -98,6 +98,7 @@ namespace Torrimex.Client.Model.Dto.Collections
         }
 
         public string Name { get; set; }
+        public string Description { get; set; }
         public double? Latitude { get; set; }
         public double? Longitude { get; set; }
         public DateTimeOffset? DateLastMoved { get; set; }
@@ -130,6 +131,11 @@ namespace Torrimex.Client.Model.Dto.Collections
         public TagType? TagType { get; set; }
         public Guid? PersonId { get; set; }
         public string PersonName { get; set; }
+        public string PersonGivenName { get; set; }
+        public string PersonSurame { get; set; }
+        public string PersonEmail { get; set; }
+        public int PlaceLeftBower { get; set; }
+        public int PlaceRightBower { get; set; }
         public string Thumbnail { get; set; }
         public string MediaFriendlyName { get; set; }
         [JsonConverter(typeof(TolerantStringEnumConverter))]

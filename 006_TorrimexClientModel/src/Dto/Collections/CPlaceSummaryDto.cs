@@ -68,6 +68,7 @@ namespace Torrimex.Client.Model.Dto.Collections
         }
 
         public string Name { get; set; }
+        public string Description { get; set; }
         public double? CenterLat { get; set; }
         public double? CenterLong { get; set; }
         public int? Priority { get; set; }

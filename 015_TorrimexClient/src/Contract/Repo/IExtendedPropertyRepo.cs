@@ -10,6 +10,9 @@ namespace Torrimex.Client.Contract.Repo
     /// </summary>
     public interface IExtendedPropertyRepo : IBaseWebRepo
     {
+        /// <summary>
+        /// One page of extended properties matching the OData options; the total count is always asked for.
+        /// </summary>
         Task<PageResult<ExtendedPropertySummaryDto>> QueryExtendedProperties(string oDataQueryOptions = null);
     }
 }

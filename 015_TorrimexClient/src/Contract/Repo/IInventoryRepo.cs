@@ -10,6 +10,9 @@ namespace Torrimex.Client.Contract.Repo
     /// </summary>
     public interface IInventoryRepo : IBaseWebRepo
     {
+        /// <summary>
+        /// The inventory with the id.
+        /// </summary>
         Task<InventoryDetailDto> GetInventory(Guid id);
     }
 }

@@ -13,16 +13,34 @@ namespace Torrimex.Client.Contract.Repo
     /// </summary>
     public interface IOrderRepo : IBaseWebRepo
     {
+        /// <summary>
+        /// One page of orders matching the OData options; the total count is always asked for.
+        /// </summary>
         Task<PageResult<OrderSummaryDto>> QueryOrders(string oDataQueryOptions = null);
 
+        /// <summary>
+        /// One page of orders matching the query.
+        /// </summary>
         Task<PageResult<OrderSummaryDto>> QueryOrders(IRestQuery<OrderSummaryDto> query);
 
+        /// <summary>
+        /// The order with the id.
+        /// </summary>
         Task<OrderDetailDto> GetOrderById(Guid id);
 
+        /// <summary>
+        /// Creates an order.
+        /// </summary>
         Task<OrderDetailDto> CreateOrder(AddOrderDto addDto);
 
+        /// <summary>
+        /// Updates an order.
+        /// </summary>
         Task<OrderDetailDto> UpdateOrder(UpdateOrderDto updateDto);
 
+        /// <summary>
+        /// Deletes the order; true when the server removed it.
+        /// </summary>
         Task<bool> DeleteOrder(Guid id);
 
         /// <summary>
@@ -36,12 +54,24 @@ namespace Torrimex.Client.Contract.Repo
         /// </summary>
         Task<OrderOperationResultDto> AddSnapshotToOrder(AddOrderSnapshotDto dto, bool processTags = false);
 
+        /// <summary>
+        /// Allocates the order.
+        /// </summary>
         Task<OrderOperationResultDto> Allocate(ProcessOrderDto dto);
 
+        /// <summary>
+        /// Dispatches the order.
+        /// </summary>
         Task<OrderOperationResultDto> Dispatch(ProcessOrderDto dto);
 
+        /// <summary>
+        /// Receives the order.
+        /// </summary>
         Task<OrderOperationResultDto> Receive(ProcessOrderDto dto);
 
+        /// <summary>
+        /// Completes the order.
+        /// </summary>
         Task<OrderOperationResultDto> Complete(ProcessOrderDto dto);
     }
 }

@@ -149,13 +149,10 @@ namespace Torrimex.Client.Repo.Offline
             return false;
         }
 
-        /// <summary>
-        /// Validation is bypassed because the detail is only partly filled from the summary.
-        /// </summary>
         public override CollectionDetailDto NewFromSummary(CollectionSummaryDto update)
         {
             CollectionDetailDto newDetailEntity = new CollectionDetailDto();
-            newDetailEntity.UpdateFromSummary(update, bypassValidation: true);
+            newDetailEntity.UpdateFromSummary(update);
             return newDetailEntity;
         }
 
@@ -432,7 +429,7 @@ namespace Torrimex.Client.Repo.Offline
             //Only apply the update if it is not older than the local copy
             if (current != null && current.EntityVersionNo <= update.EntityVersionNo)
             {
-                current.UpdateFromDetail(update, bypassValidation: true);
+                current.UpdateFromDetail(update);
                 // Extended properties and options missing from the update are removed from the
                 // context, so they are not left behind as orphaned rows.
                 OfflineRepoBaseHelpers.RemoveDeletedListEntities(context.CollectionExtendedProperties, current.CollectionExtendedPropertyList);

@@ -1,3 +1,6 @@
+using Torrimex.Client.Model.Dto.Collections;
+using Torrimex.Client.Model.Enums;
+
 namespace Torrimex.Client.Repo.Offline
 {
     public static class OfflineCollectionRepoHelpers
@@ -16,6 +19,23 @@ namespace Torrimex.Client.Repo.Offline
 
             // Null, empty or unrecognised text ends up here as Invalid.
             return CollectionCacheRequestTypes.Invalid;
+        }
+
+        /// <summary>
+        /// True when the property holds a link to an item, place, person or collection.
+        /// </summary>
+        public static bool IsReferenceTypeExtendedProperty(this ReadCollectionExtendedPropertyDto property)
+        {
+            switch (property.ExtendedPropertyDataType)
+            {
+                case TemplateDataTypes.Item:
+                case TemplateDataTypes.Place:
+                case TemplateDataTypes.Person:
+                case TemplateDataTypes.Collection:
+                    return true;
+                default:
+                    return false;
+            }
         }
     }
 }

@@ -59,40 +59,6 @@ namespace Torrimex.Client.Service.Inventory
 
     }
 
-    /// <summary>
-    /// Tracks one order and the background tasks it waits on; OrderDto is filled once all are
-    /// received.
-    /// </summary>
-    public class OrderBackgroundRecord
-    {
-        public Guid OrderId { get; private set; }
-
-        public string OrderNumber { get; set; }
-
-        public OrderDetailDto OrderDto { get; set; }
-
-        public List<BackgroundTaskRecord> BackgroundTasks { get; set; }
-
-        public OrderBackgroundRecord(Guid orderId, List<Guid> backgroundTaskIds)
-        {
-            OrderId = orderId;
-            // One record per task id, each starting as not received; an empty id list makes the
-            // order count as complete at once.
-            BackgroundTasks = backgroundTaskIds.Select(x => new BackgroundTaskRecord(x)).ToList();
-        }
-    }
-
-    public class BackgroundTaskRecord
-    {
-        public Guid BackgroundTaskId { get; private set; }
-
-        public bool IsReceived { get; set; } = false;
-
-        public BackgroundTaskRecord(Guid bgTaskId)
-        {
-            BackgroundTaskId = bgTaskId;
-        }
-    }
     public class InventoryBackgroundTasksCompleteEventArgs : System.EventArgs
     {
         public InventoryBackgroundTaskRecord Inventory { get; private set; }
