@@ -5,7 +5,7 @@ namespace Torrimex.Print.PrinterApi
     /// <summary>
     /// Provides information about a System.IO.Ports.SerialPort change for a notification event.
     /// </summary>
-    public class SerialPortsChangedArgs : EventArgs
+    public class SerialPortsChangedArgs : System.EventArgs
     {
         /// <summary>
         /// Initializes a new instance of the Torrimex.Print.PrinterApi.SerialPortsChangedArgs class using the specified values.

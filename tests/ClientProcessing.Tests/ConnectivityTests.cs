@@ -42,7 +42,6 @@ namespace ClientProcessing.Tests
                 Assert.Equal(0, beats);
 
                 Assert.True((await container.Resolve<IAuthorizationService>().AgentLogin(ServerFixture.AgentKey)).Success);
-                connectivity.OnAgentLoginStatusChange(true);
                 var agents = container.Resolve<IAgentRepo>();
                 Assert.True(await Eventually.TrueAsync(async () => (await agents.GetLoggedInAgent()).LastHeartBeatDateTime != null));
 

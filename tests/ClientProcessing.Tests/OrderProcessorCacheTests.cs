@@ -12,7 +12,7 @@ namespace ClientProcessing.Tests
     {
         /// <summary>
         /// A group of order processors is kept in the SQLite cache with its processors, read back
-        /// whole (all groups, or one by id) and deleted.
+        /// whole (all groups, one by id, or the one holding an order) and deleted.
         /// </summary>
         [Fact]
         public void GroupsAreCachedWithTheirProcessors()
@@ -25,6 +25,8 @@ namespace ClientProcessing.Tests
 
             cache.InsertOrUpdateCache(group);
             Assert.Equal(orderIds, cache.GetAllGroups().Single().OrderProcessors.Select(p => p.OrderId));
+            Assert.Equal(group.Id, cache.GetCachedGroupByOrderId(orderIds[0]).Id);
+            Assert.Null(cache.GetCachedGroupByOrderId(Guid.NewGuid()));
 
             group.OrderProcessors.RemoveAt(0);
             cache.InsertOrUpdateCache(group);
@@ -32,6 +34,8 @@ namespace ClientProcessing.Tests
 
             cache.DeleteCachedGroup(group);
             Assert.Empty(cache.GetAllGroups());
+            var kept = orderIds[1];
+            Assert.Empty(cache.GetCachedOrderProcessors(p => p.OrderId == kept));
         }
     }
 }

@@ -9,5 +9,9 @@ namespace Torrimex.Client.Model.Enums
         UpdateOnly,
         CreateIgnoreExisting,
         Delete,
+        /// <summary>
+        /// Update existing entities only; the same value as UpdateOnly.
+        /// </summary>
+        Update = UpdateOnly,
     }
 }

@@ -246,7 +246,7 @@ namespace Torrimex.Client.Model.Enums
         /// <summary>
         /// A row the offline repos have stored and no longer track.
         /// </summary>
-        Untracked = 4
+        Untracked = 7
     }
 
     /// <summary>

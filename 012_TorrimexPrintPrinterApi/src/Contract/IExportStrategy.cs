@@ -1,5 +1,5 @@
 using Torrimex.Print.PrinterApi.Model;
-using Navigator.SharedKernel.Integration.Dto;
+using IntegrationDtos = Navigator.SharedKernel.Integration.Dto.IntegrationDtos;
 using OfficeOpenXml;
 using System.Threading.Tasks;
 

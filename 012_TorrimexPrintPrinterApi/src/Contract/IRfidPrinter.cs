@@ -1,6 +1,7 @@
 using Torrimex.Print.PrinterApi.EventArgs;
 using Torrimex.Print.PrinterApi.Model;
 using Torrimex.Print.PrinterApi.Printers;
+using Torrimex.Print.PrinterApi.Printers.Status;
 using System;
 using System.Threading.Tasks;
 

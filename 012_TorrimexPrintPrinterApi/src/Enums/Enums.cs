@@ -12,7 +12,11 @@ namespace Torrimex.Print.PrinterApi.Enums
         /// <summary>
         /// Scanner input through keyboard wedge behavior.
         /// </summary>
-        Wedge
+        Wedge,
+        /// <summary>
+        /// No device: scans are submitted in code (test mode).
+        /// </summary>
+        Dummy
     }
 
     /// <summary>

@@ -37,9 +37,9 @@ namespace Torrimex.Print.PrinterApi.Implementation
         public async Task<bool> StartScanner()
         {
             //be sure the current streaming is off
-            await StopScanner();
+            StopScanner();
 
-            var settings = await _scannerState.GetStateCollection();
+            var settings = await _scannerState.GetStateCollectionAsync();
             // Only the first stored setting is used; with none, or no ComPort, the scanner stays
             // off and false is returned.
             if (settings.Any() && !string.IsNullOrEmpty(settings[0].ComPort))
@@ -115,7 +115,7 @@ namespace Torrimex.Print.PrinterApi.Implementation
             OnNonGs1StringReceived?.Invoke(this, (data.Replace("\r", "").Replace(Gs1.EAN128StartCode, "")));
         }
 
-        public async Task StopScanner()
+        public void StopScanner()
         {
             if (_serialPort != null)
             {
@@ -124,6 +124,21 @@ namespace Torrimex.Print.PrinterApi.Implementation
                 _serialPort.DataReceived -= OnSerialDataReceived;
                 SerialPortObserver.PortsChanged -= SerialPortObserver_PortsChanged;
             }
+        }
+
+        /// <summary>
+        /// Stops scanning and closes and releases the port; a later start opens a new one.
+        /// </summary>
+        public void Cleanup()
+        {
+            StopScanner();
+            if (_serialPort?.IsOpen == true)
+            {
+                _serialPort.Close();
+            }
+
+            _serialPort?.Dispose();
+            _serialPort = null;
         }
     }
 }

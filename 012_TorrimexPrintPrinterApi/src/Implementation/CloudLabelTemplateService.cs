@@ -108,7 +108,7 @@ namespace Torrimex.Print.PrinterApi.Implementation
                 return true;
             }
 
-            var templates = catalogueDto?.LabelTemplates ?? new List<Client.Model.Dto.LabelTemplates.LabelTemplateDetailDto>();
+            var templates = catalogueDto?.LabelTemplates ?? new List<Torrimex.Client.Model.Dto.LabelTemplates.LabelTemplateDetailDto>();
             _logService.LogMessage($"Catalogue received. {templates.Count} template(s) in catalogue.");
 
             var existingCache = _templateCache.ToListWithChildren();
@@ -161,7 +161,7 @@ namespace Torrimex.Print.PrinterApi.Implementation
         }
 
         private async Task SyncTemplateAsync(
-            Client.Model.Dto.LabelTemplates.LabelTemplateDetailDto template,
+            Torrimex.Client.Model.Dto.LabelTemplates.LabelTemplateDetailDto template,
             IList<CloudLabelTemplateCache> existingCache,
             string catalogueHash)
         {
@@ -188,7 +188,7 @@ namespace Torrimex.Print.PrinterApi.Implementation
         }
 
         private async Task UpsertCacheRecordAsync(
-    Client.Model.Dto.LabelTemplates.LabelTemplateDetailDto template,
+    Torrimex.Client.Model.Dto.LabelTemplates.LabelTemplateDetailDto template,
     string filename,
     IList<CloudLabelTemplateCache> existingCache,
     string catalogueHash)
@@ -231,7 +231,7 @@ namespace Torrimex.Print.PrinterApi.Implementation
         }
 
         private async Task<bool> DownloadTemplateAsync(
-            Client.Model.Dto.LabelTemplates.LabelTemplateDetailDto template,
+            Torrimex.Client.Model.Dto.LabelTemplates.LabelTemplateDetailDto template,
             string fileName)
         {
             try

@@ -223,7 +223,7 @@ namespace Torrimex.Print.PrinterApi.Implementation
         }
 
         // Compares the Sku's default label template id to the id of the cached cloud templates.
-        public async Task<(bool success, TemplateWithImage template, string message)>
+        public async Task<(bool Success, TemplateWithImage Template, string Message)>
             TryGetSkuDefaultLabelTemplateAsync(Guid? skuId, string printerName = null)
         {
             TorrimexSetting appSettings = _torrimexSetting;
@@ -393,9 +393,9 @@ namespace Torrimex.Print.PrinterApi.Implementation
 
                 skuId.ToString(),
 
-                getByIdAsync: () => Task.FromResult(new SkuSummaryDto { Id = skuId }),
+                summaryGetter: () => Task.FromResult(new SkuSummaryDto { Id = skuId }),
 
-                getByIdWithChildrenAsync: async id => await _skuRepo.GetSku(id)
+                detailGetter: async id => await _skuRepo.GetSku(id)
 
             );
 

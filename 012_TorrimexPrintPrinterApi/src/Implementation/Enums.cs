@@ -54,6 +54,10 @@ namespace Torrimex.Print.PrinterApi.Implementation
         /// <summary>
         /// USB communication.
         /// </summary>
-        Usb
+        Usb,
+        /// <summary>
+        /// Network (LAN) communication; the same value as Network.
+        /// </summary>
+        LAN = Network
     }
 }

@@ -12,7 +12,7 @@ using System.Data;
 
 namespace Torrimex.Print.PrinterApi.Implementation
 {
-    public abstract class ExportStrategyBase : IExportStrategy
+    public abstract class ExportStrategyBase : IOrderExporterStrategy
     {
         public abstract Task ProcessOrderComponentAsync(ExportModel exportModel, OrderIntegrationDto orderDto, ExcelPackage excelPackage);
 

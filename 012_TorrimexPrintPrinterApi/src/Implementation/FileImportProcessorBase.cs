@@ -119,7 +119,7 @@ namespace Torrimex.Print.PrinterApi.Implementation
                         SubStringName = x.Key.ToString().AsSubstringName(),
                         IsUsed = false,
                         IsRequired = false,
-                        DataType = Client.Model.Enums.TemplateDataTypes.String,
+                        DataType = Torrimex.Client.Model.Enums.TemplateDataTypes.String,
                         Value = x.Value.ToString()
                     });
                 });
@@ -144,7 +144,7 @@ namespace Torrimex.Print.PrinterApi.Implementation
                         SubStringName = prop.AsSubstringName(),
                         IsUsed = false,
                         IsRequired = false,
-                        DataType = Client.Model.Enums.TemplateDataTypes.String,
+                        DataType = Torrimex.Client.Model.Enums.TemplateDataTypes.String,
                         Value = value?.ToString()
                     });
                 }

@@ -9,13 +9,14 @@ namespace Torrimex.Print.PrinterApi.Implementation
     using Printer.State.Contract;
     using Melvetor.Squid.Logging.Contract;
     using Constants;
-    using Client.Contract.Repo;
-    using Client.Model.Dto.InboundIntegrations;
-    using Client.Model.Dto.Items;
-    using Client.Model.Enums;
-    using Client.Exceptions;
+    using Torrimex.Client.Contract.Repo;
+    using Torrimex.Client.Model.Dto.InboundIntegrations;
+    using Torrimex.Client.Model.Dto.Items;
+    using Torrimex.Client.Model.Dto.Tags;
+    using Torrimex.Client.Model.Enums;
+    using Torrimex.Client.Exceptions;
     using Navigator.SharedKernel.GlobalHelpers;
-    using Client.Extensions;
+    using Torrimex.Client.Extensions;
 
     public class ItemCreatorService : IItemCreatorService
     {
@@ -34,7 +35,7 @@ namespace Torrimex.Print.PrinterApi.Implementation
         /// chunks of at most this size.
         /// </summary>
         private const int MaxBulkImportChunkSize = 1000;
-        private Client.Model.Dto.Places.PlaceDetailDto? _placeDetailDto;
+        private Torrimex.Client.Model.Dto.Places.PlaceDetailDto? _placeDetailDto;
         private readonly IItemQueryService _itemQueryService;
 
         public ItemCreatorService(
@@ -329,7 +330,7 @@ namespace Torrimex.Print.PrinterApi.Implementation
             }
         }
 
-        private async Task<Client.Model.Dto.Places.PlaceDetailDto> GetPlaceDetail(Guid placeId)
+        private async Task<Torrimex.Client.Model.Dto.Places.PlaceDetailDto> GetPlaceDetail(Guid placeId)
         {
             // Caches the last fetched place for this service instance. A different placeId
             // replaces the cache. A failed lookup throws and leaves the previous cache untouched.

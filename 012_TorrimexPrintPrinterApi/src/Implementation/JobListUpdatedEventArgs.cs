@@ -5,7 +5,7 @@ namespace Torrimex.Print.PrinterApi.Implementation
     /// <summary>
     /// Carries the number of jobs after the job list changed.
     /// </summary>
-    public class JobListUpdatedEventArgs : EventArgs
+    public class JobListUpdatedEventArgs : System.EventArgs
     {
         public int JobCount { get; set; }
 

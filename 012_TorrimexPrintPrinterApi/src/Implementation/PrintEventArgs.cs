@@ -6,7 +6,7 @@ namespace Torrimex.Print.PrinterApi.Implementation
     /// <summary>
     /// Carries an error text and the event type for print notifications.
     /// </summary>
-    public class PrintEventArgs : EventArgs, IPrintEventArgs
+    public class PrintEventArgs : System.EventArgs, IPrintEventArgs
     {
         private readonly string _printErrorString;
         private readonly PrintEventType _printEventType;

@@ -7,7 +7,7 @@ namespace Torrimex.Print.PrinterApi.Implementation
     /// Immutable snapshot of print progress: items done, items still pending and time elapsed,
     /// fixed when created.
     /// </summary>
-    public class PrintProgressArgs : EventArgs, IPrintProgressArgs
+    public class PrintProgressArgs : System.EventArgs, IPrintProgressArgs
     {
         private readonly int _count;
 

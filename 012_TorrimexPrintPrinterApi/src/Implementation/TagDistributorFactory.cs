@@ -45,8 +45,7 @@ namespace Torrimex.Print.PrinterApi.Implementation
                         () => _tagReservationRepo.ReserveTagsForSku(skuId, requestCount),
                         _logger,
                         $"Error reserving tags for Sku: {skuId}",
-                        delayMilliSeconds: 2000,
-                        delayStepFactor: 5)
+                        backoffDelayMs: 2000)
                     .ConfigureAwait(false);
 
                 if (response.IsSuccess)

@@ -8,7 +8,7 @@ namespace Torrimex.Print.PrinterApi.Implementation
     /// Carries the print model and tag number of a printed tag; both are set only through the
     /// constructor.
     /// </summary>
-    public class TagPrintedEventArgs : EventArgs, ITagPrintedEventArgs
+    public class TagPrintedEventArgs : System.EventArgs, ITagPrintedEventArgs
     {
         public PrintModel PrintModel { get; private set; }
         public string TagNumber { get; private set; }

@@ -90,7 +90,7 @@ namespace Torrimex.Print.PrinterApi.Implementation
                 lock (_dbLock)
                 {
                     return _printedTagRepositoryService
-                        .ToListWithChildren(orderBy: x => x.Id);
+                        .ToListWithChildren(orderExpr: x => x.Id);
                 }
             }
             catch

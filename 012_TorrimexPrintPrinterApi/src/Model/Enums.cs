@@ -222,6 +222,18 @@ namespace Torrimex.Print.PrinterApi.Model
         /// <summary>
         /// Template substring.
         /// </summary>
-        Template
+        Template,
+        /// <summary>
+        /// Basic (core) item property; the same value as Core.
+        /// </summary>
+        BasicProperty = Core,
+        /// <summary>
+        /// Property read from a template's substrings; the same value as Template.
+        /// </summary>
+        ExtendedTemplateProperty = Template,
+        /// <summary>
+        /// Internal substring; the same value as Internal.
+        /// </summary>
+        InternalSubString = Internal
     }
 }

@@ -25,14 +25,3 @@ public class TemplateWithImage
         PrinterDriverType = printerDriverType;
     }
 }
-
-/// <summary>
-/// Unknown is first, so an unset value defaults to it.
-/// </summary>
-public enum PrintTemplateType
-{
-    Unknown,
-    BarTender,
-    Sato,
-    Pdf
-}

@@ -164,6 +164,10 @@ namespace Torrimex.Print.PrinterApi.Printers
         /// <summary>
         /// Failed to send print label request.
         /// </summary>
-        Failed
+        Failed,
+        /// <summary>
+        /// Sent to the printer; the same value as Sent.
+        /// </summary>
+        SentToPrinter = Sent
     }
 }

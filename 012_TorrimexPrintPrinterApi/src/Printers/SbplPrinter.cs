@@ -19,6 +19,8 @@ using System.Runtime.InteropServices;
 
 namespace Torrimex.Print.PrinterApi.Printers
 {
+    using Printer = SATOPrinterAPI.Printer;
+
     public class SbplPrinter : TorrimexPrinterBase, ITorrimexPrinter
     {
         #region Private Variables

@@ -211,30 +211,6 @@ namespace Torrimex.Client.Context
                 }
             }
 
-            // The entities were written before nullable reference types: a string or a reference
-            // navigation is optional unless it carries [Required], whatever annotations the model
-            // assembly was built with.
-            var strings = modelBuilder.Model.GetEntityTypes().SelectMany(e => e.GetProperties())
-                .Where(p => p.ClrType == typeof(string) && p.PropertyInfo != null && !p.IsKey()
-                            && p.PropertyInfo.GetCustomAttribute<System.ComponentModel.DataAnnotations.RequiredAttribute>() == null);
-            foreach (var property in strings)
-            {
-                property.IsNullable = true;
-            }
-
-            var references = modelBuilder.Model.GetEntityTypes().SelectMany(e => e.GetForeignKeys())
-                .Where(fk => fk.Properties.All(p => p.IsShadowProperty())
-                             && fk.DependentToPrincipal?.PropertyInfo?.GetCustomAttribute<System.ComponentModel.DataAnnotations.RequiredAttribute>() == null);
-            foreach (var foreignKey in references.ToList())
-            {
-                foreignKey.IsRequired = false;
-                foreach (var property in foreignKey.Properties.Where(p => p.ClrType.IsValueType && Nullable.GetUnderlyingType(p.ClrType) == null).ToList())
-                {
-                    modelBuilder.Entity(foreignKey.DeclaringEntityType.Name)
-                        .Property(typeof(Nullable<>).MakeGenericType(property.ClrType), property.Name);
-                }
-            }
-
             base.OnModelCreating(modelBuilder);
         }
 

@@ -314,7 +314,7 @@ namespace Torrimex.Client.Service
                 await _authorisedHttpTransferConfig.SetAgentTokenGroupAsync(response?.TokenGroup);
                 _authorisedHttpTransferConfig.SetAgentPermissions(response.Permissions);
                 _authorisedHttpTransferConfig.SetAuthenticatedAgent(AuthHelpers.GetAgentIdFromToken(response?.TokenGroup?.Token));
-
+                _onlineConnectivityService.OnAgentLoginStatusChange(true);
             }
             else
             {

@@ -1,5 +1,6 @@
 using System;
 using Melvetor.Squid.Contract.Model;
+using SQLiteNetExtensions.Attributes;
 
 namespace Torrimex.Client.Model.Orders.Caching
 {
@@ -9,6 +10,7 @@ namespace Torrimex.Client.Model.Orders.Caching
     public class CachedOrderProcessor : SqLiteDbEntity
     {
         public Guid OrderId { get; set; }
+        [ForeignKey(typeof(CachedOrderProcessorGroup))]
         public int GroupId { get; set; }
     }
 }

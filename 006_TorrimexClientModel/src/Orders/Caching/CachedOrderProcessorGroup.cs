@@ -5,8 +5,7 @@ using SQLiteNetExtensions.Attributes;
 namespace Torrimex.Client.Model.Orders.Caching
 {
     /// <summary>
-    /// A group of order processors cached together; the processors are kept as JSON in the
-    /// group's row.
+    /// A group of order processors cached together; each processor is a row pointing at the group.
     /// </summary>
     public class CachedOrderProcessorGroup : SqLiteDbEntity
     {
@@ -15,9 +14,7 @@ namespace Torrimex.Client.Model.Orders.Caching
             OrderProcessors = new List<CachedOrderProcessor>();
         }
 
-        [TextBlob(nameof(OrderProcessorsBlobbed))]
+        [OneToMany]
         public List<CachedOrderProcessor> OrderProcessors { get; set; }
-
-        public string OrderProcessorsBlobbed { get; set; }
     }
 }

@@ -13,7 +13,8 @@ namespace SQLiteNetExtensions.Extensions
 {
     /// <summary>
     /// The *WithChildren reads and writes: [TextBlob] properties are written to and read from their
-    /// text property around the plain sqlite-net call.
+    /// text property around the plain sqlite-net call; [OneToMany] lists are the rows of their
+    /// element type whose [ForeignKey] holds the owner's primary key.
     /// </summary>
     public static class SQLiteExtensions
     {
@@ -26,6 +27,23 @@ namespace SQLiteNetExtensions.Extensions
             {
                 var json = (string)text.GetValue(element);
                 blob.SetValue(element, json == null ? null : JsonConvert.DeserializeObject(json, blob.PropertyType));
+            }
+
+            foreach (var (list, childMap, foreignKey) in OneToManys(conn, element.GetType()))
+            {
+                var rows = conn.Query(childMap, $"select * from \"{childMap.TableName}\" where \"{foreignKey.Name}\" = ?", conn.GetMapping(element.GetType()).PK.GetValue(element));
+                var children = (System.Collections.IList)Activator.CreateInstance(list.PropertyType);
+                foreach (var row in rows)
+                {
+                    if (recursive)
+                    {
+                        conn.GetChildren(row, true);
+                    }
+
+                    children.Add(row);
+                }
+
+                list.SetValue(element, children);
             }
         }
 
@@ -61,6 +79,7 @@ namespace SQLiteNetExtensions.Extensions
         {
             WriteTextBlobs(element);
             conn.Insert(element);
+            WriteChildren(conn, element, recursive);
         }
 
         /// <summary>
@@ -70,6 +89,7 @@ namespace SQLiteNetExtensions.Extensions
         {
             WriteTextBlobs(element);
             conn.InsertOrReplace(element);
+            WriteChildren(conn, element, recursive);
         }
 
         /// <summary>
@@ -79,15 +99,81 @@ namespace SQLiteNetExtensions.Extensions
         {
             WriteTextBlobs(element);
             conn.Update(element);
+            WriteChildren(conn, element, false);
         }
 
         /// <summary>
         /// Deletes the element; a [TextBlob] child lives in the element's own row, so it goes with
-        /// it.
+        /// it, and with recursive its [OneToMany] rows are deleted first.
         /// </summary>
         public static void Delete(this SQLiteConnection conn, object element, bool recursive)
         {
+            if (recursive)
+            {
+                conn.GetChildren(element, true);
+                foreach (var (list, childMap, foreignKey) in OneToManys(conn, element.GetType()))
+                {
+                    foreach (var child in (System.Collections.IEnumerable)list.GetValue(element))
+                    {
+                        conn.Delete(child, true);
+                    }
+                }
+            }
+
             conn.Delete(element);
+        }
+
+        /// <summary>
+        /// Points each [OneToMany] element at its owner and inserts it when its auto-increment key
+        /// is unset, replaces it otherwise; with recursive their own children are written too.
+        /// Rows no longer in the list get the foreign key's default.
+        /// </summary>
+        private static void WriteChildren(SQLiteConnection conn, object element, bool recursive)
+        {
+            var ownerKey = conn.GetMapping(element.GetType()).PK.GetValue(element);
+            foreach (var (list, childMap, foreignKey) in OneToManys(conn, element.GetType()))
+            {
+                var children = ((System.Collections.IEnumerable)list.GetValue(element) ?? new object[0]).Cast<object>().ToList();
+
+                // Rows that point at the owner but are no longer in its list are let go.
+                var keys = children.Select(c => childMap.PK.GetValue(c)).ToList();
+                foreach (var row in conn.Query(childMap, $"select * from \"{childMap.TableName}\" where \"{foreignKey.Name}\" = ?", ownerKey)
+                    .Where(r => !keys.Contains(childMap.PK.GetValue(r))))
+                {
+                    foreignKey.SetValue(row, foreignKey.ColumnType.IsValueType ? Activator.CreateInstance(foreignKey.ColumnType) : null);
+                    conn.Update(row);
+                }
+
+                foreach (var child in children)
+                {
+                    foreignKey.SetValue(child, ownerKey);
+                    WriteTextBlobs(child);
+                    if (childMap.PK.IsAutoInc && Convert.ToInt64(childMap.PK.GetValue(child)) <= 0)
+                    {
+                        conn.Insert(child);
+                    }
+                    else
+                    {
+                        conn.InsertOrReplace(child);
+                    }
+
+                    if (recursive)
+                    {
+                        WriteChildren(conn, child, true);
+                    }
+                }
+            }
+        }
+
+        private static IEnumerable<(PropertyInfo List, TableMapping ChildMap, TableMapping.Column ForeignKey)> OneToManys(SQLiteConnection conn, Type type)
+        {
+            foreach (var property in type.GetProperties().Where(p => p.IsDefined(typeof(OneToManyAttribute), true)))
+            {
+                var childMap = conn.GetMapping(property.PropertyType.GetGenericArguments()[0]);
+                var foreignKey = childMap.Columns.First(c => childMap.MappedType.GetProperty(c.PropertyName)
+                    .GetCustomAttribute<ForeignKeyAttribute>(true)?.ForeignType.IsAssignableFrom(type) == true);
+                yield return (property, childMap, foreignKey);
+            }
         }
 
         private static void WriteTextBlobs(object element)

@@ -1,0 +1,13 @@
+namespace Torrimex.Client.Model.Consts { class __D1 {} }
+namespace Torrimex.Client.Model.Model.ItemModel { class __D2 {} }
+namespace Melvetor.Squid.Logging.Enums { class __D3 {} }
+namespace Melvetor.Squid.Logging.Posting { class __D4 {} }
+namespace Melvetor.Squid.Lite.Logging { class __D5 {} }
+namespace Torrimex.Print.PrinterApi.Helpers { class __D6 {} }
+namespace Torrimex.Print.PrinterApi.Service.Contract { class __D7 {} }
+namespace Torrimex.Print.PrinterApi.Utilities { class __D8 {} }
+namespace Torrimex.Client.Model.Application { class __D9 {} }
+namespace Torrimex.Client.Model.Printing { class __D10 {} }
+namespace Melvetor.Squid.Messaging.MessageTypes { class __D11 {} }
+namespace Torrimex.Client.Model.ResponseObjects { class __D12 {} }
+namespace Torrimex.Print.PrinterApi.Printers.Status { class __D13 {} }
