@@ -9,29 +9,10 @@ using Torrimex.Client.Contract.Config;
 using Torrimex.Client.Contract.Service;
 using Torrimex.Client.Glue;
 using Xunit;
+using Client.Tests.Shared;
 
 namespace ClientOffline.Tests
 {
-    /// <summary>
-    /// The caller's server location: set once the stand-in server has its port.
-    /// </summary>
-    public class TestServerLocationService : IServerLocationService
-    {
-        private string _location;
-
-        public Task<string> GetServerLocationAsync() => Task.FromResult(_location);
-
-        public Task SetServerLocationAsync(string uri)
-        {
-            _location = uri;
-            return Task.CompletedTask;
-        }
-
-        public string GetServerLocation() => _location;
-
-        public void SetServerLocation(string uri) => _location = uri;
-    }
-
     /// <summary>
     /// A stand-in server on a free 127.0.0.1 port and a client glued with an offline database of
     /// its own (a new file per test), online and logged in as admin.
