@@ -5,6 +5,7 @@ using Autofac;
 using Caliburn.Micro;
 using Torrimex.Client.Contract.Config;
 using Torrimex.Client.Contract.Service;
+using Torrimex.Print.PrinterApi.Client;
 using Torrimex.Print.PrinterApi.Model;
 using Torrimex.Print.Wpf.Model;
 using Torrimex.Print.Wpf.WpfHelpers;

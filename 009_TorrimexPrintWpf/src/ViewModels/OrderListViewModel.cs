@@ -48,7 +48,7 @@ namespace Torrimex.Print.Wpf.ViewModels
             // When barcode settings change, the old scanner is stopped and unhooked before it is
             // replaced. The new instance is not started here; that happens on the next activation,
             // in EnableScanner.
-            Register<BarcodeSettingsChangedMessage>(m =>
+            this.Register<BarcodeSettingsChangedMessage>(m =>
             {
                 _barcodeScanner.StopScanner();
                 _barcodeScanner.OnNonGs1StringReceived -= _barcodeScanner_OnNonGs1StringReceived;

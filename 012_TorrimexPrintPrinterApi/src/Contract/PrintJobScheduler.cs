@@ -121,7 +121,7 @@ namespace Torrimex.Print.PrinterApi.Contract
         }
 
         /// <summary>
-        /// Returns Success once the requested quantity is queued or adding is completed,
+        /// Returns Success once the requested quantity is printed (the monitor completes adding),
         /// ServerError at once, or the cancel reason.
         /// </summary>
         private async Task<TorrimexPrintJobResult> SchedulePrintJobInternalAsync(CancellationToken cancellationToken)
@@ -155,11 +155,11 @@ namespace Torrimex.Print.PrinterApi.Contract
                 {
 
                     // Counts labels still in the printer queue as well as printed ones, so the job
-                    // does not print more than it should.
+                    // does not print more than it should; the loop then waits for those to print.
                     if (_currentPrintJob.PrintModel.CurrentPrintQuantity + Volatile.Read(ref _queuedJobCount) >=
                         _currentPrintJob.PrintModel.PrintQuantity)
                     {
-                        break;
+                        continue;
                     }
 
                     var printBatchLabelCount = _currentPrintJob.PrintModel.PrintBatchLabelCount;

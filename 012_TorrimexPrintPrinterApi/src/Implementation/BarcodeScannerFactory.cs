@@ -6,7 +6,6 @@ using System.Threading;
 using Torrimex.Print.PrinterApi.Contract;
 using Torrimex.Print.PrinterApi.Enums;
 using Torrimex.Print.PrinterApi.Model;
-using Torrimex.Print.PrinterApi.Service.Contract;
 using Torrimex.Printer.State.Contract;
 
 namespace Torrimex.Print.PrinterApi.Implementation

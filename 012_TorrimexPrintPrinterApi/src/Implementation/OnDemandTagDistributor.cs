@@ -1,9 +1,6 @@
 using Torrimex.Print.PrinterApi.Contract;
 using Torrimex.Print.PrinterApi.Extensions;
 using Torrimex.Print.PrinterApi.Model;
-using Melvetor.Squid.Logging.Enums;
-using Melvetor.Squid.Logging.Posting;
-using Melvetor.Squid.Lite.Logging;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -4,7 +4,6 @@ using Torrimex.Print.PrinterApi.CustomExceptions;
 using Torrimex.Print.PrinterApi.Model;
 using Torrimex.Printer.State.Contract;
 using OfficeOpenXml;
-using Melvetor.Squid.Logging.Enums;
 using System;
 using System.IO;
 using System.Linq;

@@ -13,7 +13,6 @@ using Torrimex.Print.PrinterApi.Messenger;
 using Torrimex.Print.PrinterApi.Messenger.Messages;
 using Torrimex.Print.PrinterApi.Model;
 using Torrimex.Printer.State.Contract;
-using Torrimex.Print.PrinterApi.Helpers;
 using Navigator.SharedKernel.GlobalHelpers;
 using Melvetor.Squid.Logging.Contract;
 using Melvetor.Squid.Lite.Threading;

@@ -101,7 +101,7 @@ namespace Torrimex.Print.PrinterApi.Implementation
                 // The font is scaled so the file name roughly spans 90% of the width. For example,
                 // a width of 300 and a name of 11 characters give 300 * 0.9 / 11 * 1.5 ≈ 36.8.
                 float fontSize = ((width * 0.9f) / fileName.Length) * 1.5f;
-                var font = SystemFonts.CreateFont("Arial", fontSize);
+                var font = SixLabors.Fonts.SystemFonts.CreateFont("Arial", fontSize);
                 var textGraphicsOptions = new TextGraphicsOptions()
                 {
                     HorizontalAlignment = HorizontalAlignment.Center,

@@ -1,5 +1,4 @@
 using Torrimex.Print.PrinterApi.Enums;
-using Torrimex.Print.PrinterApi.Utilities;
 using System;
 using System.Collections.Generic;
 

@@ -1,6 +1,4 @@
 using Melvetor.Squid.Messaging;
-using Melvetor.Squid.Messaging.MessageTypes;
-using Torrimex.Print.PrinterApi.Utilities;
 
 namespace Torrimex.Print.PrinterApi.Model
 {

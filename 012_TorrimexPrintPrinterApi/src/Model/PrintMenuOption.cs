@@ -1,4 +1,3 @@
-using Torrimex.Client.Model.Application;
 using Torrimex.Print.PrinterApi.Enums;
 
 namespace Torrimex.Print.PrinterApi.Model

@@ -7,7 +7,6 @@ using Newtonsoft.Json.Converters;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Torrimex.Print.PrinterApi.Utilities;
 
 namespace Torrimex.Print.PrinterApi.Model
 {

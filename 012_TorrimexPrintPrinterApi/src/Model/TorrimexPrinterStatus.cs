@@ -1,6 +1,5 @@
 using Torrimex.Print.PrinterApi.Printers;
 using Melvetor.Squid.Lite.Extensions;
-using Torrimex.Print.PrinterApi.Utilities;
 using System;
 
 namespace Torrimex.Print.PrinterApi.Model

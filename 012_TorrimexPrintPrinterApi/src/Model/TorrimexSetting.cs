@@ -1,10 +1,7 @@
 using Melvetor.Squid.Lite.Extensions;
 using Melvetor.Squid.Logging;
-using Torrimex.Print.PrinterApi.Utilities;
 using System;
 using System.Collections.Generic;
-using Torrimex.Client.Model.Application;
-using Torrimex.Client.Model.Printing;
 using Torrimex.Print.PrinterApi.Enums;
 
 namespace Torrimex.Print.PrinterApi.Model

@@ -1,4 +1,3 @@
-using Torrimex.Client.Model.ResponseObjects;
 using Torrimex.Print.PrinterApi.Contract;
 using Torrimex.Print.PrinterApi.Extensions;
 using Torrimex.Print.PrinterApi.Implementation;

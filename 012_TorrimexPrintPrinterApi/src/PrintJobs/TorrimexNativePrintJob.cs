@@ -5,7 +5,6 @@ using System;
 using System.Threading.Tasks;
 using Torrimex.Printer.State.Contract;
 using Torrimex.Print.PrinterApi.Model;
-using Torrimex.Client.Model.ResponseObjects;
 using Torrimex.Print.PrinterApi.Printers.Status;
 using Melvetor.Squid.Logging.Contract;
 using Torrimex.Common;

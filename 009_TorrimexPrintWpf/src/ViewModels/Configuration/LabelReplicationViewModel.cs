@@ -400,7 +400,7 @@ namespace Torrimex.Print.Wpf.ViewModels.Configuration
                 _labelReplicationLabelsVm.SetConfig(_selectedTemplate, customLabel);
                 // After the dialog returns, labels are reloaded from storage to pick up changes
                 // made in it.
-                ShowDialog(_labelReplicationLabelsVm,  width: 600, height: 700, new()
+                ShowDialog(_labelReplicationLabelsVm,  width: 600, height: 700, additionalSettings: new Dictionary<string, object>()
                 {
                     { "Title", "" }
                 });

@@ -1,0 +1,72 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.IO;
+using System.Threading.Tasks;
+using Navigator.SharedKernel.Integration.Dto.IntegrationDtos;
+using OfficeOpenXml;
+using Torrimex.Print.PrinterApi;
+using Torrimex.Print.PrinterApi.Contract;
+using Torrimex.Print.PrinterApi.Implementation;
+using Torrimex.Print.PrinterApi.Model;
+using Xunit;
+
+namespace PrinterApi.Tests
+{
+    /// <summary>
+    /// An order's export to an Excel workbook, as OrderExporter builds it before saving.
+    /// </summary>
+    public class OrderExportTests
+    {
+        private static IntegrationExtendedProperty Property(Guid id, string name, string value)
+        {
+            return new IntegrationExtendedProperty { ExtendedPropertyId = id, ExtendedPropertyName = name, ExtendedPropertyDataType = "String", ExtendedPropertyValue = value };
+        }
+
+        [Fact]
+        public async Task UniqueItemsExportOneRowEachWithOrderAndPropertyColumns()
+        {
+            var colour = Guid.NewGuid();
+            var order = new OrderIntegrationDto { Id = Guid.NewGuid(), CustomerOrderNumber = "PO-77" };
+            foreach (var (itemColour, skuColour) in new[] { ("Red", "Grey"), ((string)null, "Blue") })
+            {
+                var sku = new SkuIntegrationDto { Id = Guid.NewGuid(), SkuNumber = "SKU-" + skuColour };
+                sku.ExtendedPropertyList.Add(Property(colour, "Colour", skuColour));
+                var item = new ItemIntegrationDto { Id = Guid.NewGuid(), Sku = sku };
+                if (itemColour != null)
+                {
+                    item.ExtendedPropertyList.Add(Property(colour, "Colour", itemColour));
+                }
+
+                order.UniqueItems.Add(new OrderIntegrationItemDto { Item = item });
+            }
+
+            var export = new ExportModel
+            {
+                MappedColumns = new ObservableCollection<ExportMappedColumn>
+                {
+                    new ExportMappedColumn { ColumnName = "Order", MappedField = new ObjectFlatProperty("Order", "CustomerOrderNumber") },
+                    new ExportMappedColumn { ColumnName = "Colour", MappedField = new ObjectFlatProperty("Colour", "Colour"), BelongsTo = ExtendedPropertyBelongsTo.Sku }
+                }
+            };
+            var file = new FileInfo(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xlsx"));
+            IOrderExporterStrategy strategy = new OrderUniqueItemExporterStrategy();
+
+            using (var package = new ExcelPackage())
+            {
+                await strategy.ProcessOrderComponentAsync(export, order, package);
+                package.SaveAs(file);
+            }
+
+            using (var package = new ExcelPackage(file))
+            {
+                var sheet = package.Workbook.Worksheets["Items"];
+                Assert.Equal(new object[] { "Order", "Colour" }, new[] { sheet.Cells[1, 1].Value, sheet.Cells[1, 2].Value });
+                // The item's own value wins over its SKU's; an item without one takes the SKU's.
+                Assert.Equal(new object[] { "PO-77", "Red" }, new[] { sheet.Cells[2, 1].Value, sheet.Cells[2, 2].Value });
+                Assert.Equal(new object[] { "PO-77", "Blue" }, new[] { sheet.Cells[3, 1].Value, sheet.Cells[3, 2].Value });
+                Assert.Null(sheet.Cells[4, 1].Value);
+            }
+        }
+    }
+}
