@@ -2,6 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
+using System.Linq;
+using Autofac;
+using Torrimex.Client.Contract.Repo;
 using System.Threading.Tasks;
 using Navigator.SharedKernel.Integration.Dto.IntegrationDtos;
 using OfficeOpenXml;
@@ -66,6 +69,58 @@ namespace PrinterApi.Tests
                 Assert.Equal(new object[] { "PO-77", "Red" }, new[] { sheet.Cells[2, 1].Value, sheet.Cells[2, 2].Value });
                 Assert.Equal(new object[] { "PO-77", "Blue" }, new[] { sheet.Cells[3, 1].Value, sheet.Cells[3, 2].Value });
                 Assert.Null(sheet.Cells[4, 1].Value);
+            }
+        }
+    }
+
+    /// <summary>
+    /// An order's SKU lines exported with tag numbers reserved on the (stand-in) server.
+    /// </summary>
+    public class OrderSkuExportTests : IClassFixture<StandInServer>
+    {
+        private readonly StandInServer _server;
+
+        public OrderSkuExportTests(StandInServer server)
+        {
+            _server = server;
+        }
+
+        [Fact]
+        public async Task EachSkuLineGetsASheetWithOneReservedTagPerRequiredLabel()
+        {
+            var pipeline = new PrintPipeline();
+            var skus = (await _server.Container.Resolve<ISkuRepo>().QuerySkus()).Items.Take(2).ToList();
+            var order = new OrderIntegrationDto { Id = Guid.NewGuid(), CustomerOrderNumber = "PO-88" };
+            for (var i = 0; i < skus.Count; i++)
+            {
+                order.Skus.Add(new OrderIntegrationSkuDto { Sku = new SkuIntegrationDto { Id = skus[i].Id, SkuNumber = skus[i].SkuNumber }, RequiredCount = 3 - i, PackSequence = i });
+            }
+
+            var export = new ExportModel
+            {
+                MappedColumns = new ObservableCollection<ExportMappedColumn>
+                {
+                    new ExportMappedColumn { ColumnName = "Tag", MappedField = new ObjectFlatProperty("Tag", "Export_TagNumber") },
+                    new ExportMappedColumn { ColumnName = "Order", MappedField = new ObjectFlatProperty("Order", "CustomerOrderNumber") },
+                    new ExportMappedColumn { ColumnName = "SKU", MappedField = new ObjectFlatProperty("SKU", "Sku.SkuNumber"), BelongsTo = ExtendedPropertyBelongsTo.Sku }
+                }
+            };
+            var tags = new TagDistributorFactory(_server.Container.Resolve<ITagReservationRepo>(), pipeline.Config, null, pipeline.Log);
+            IOrderExporterStrategy strategy = new OrderSkuExporterStrategy(tags, pipeline.State<OverageSettings>());
+
+            using (var package = new ExcelPackage())
+            {
+                await strategy.ProcessOrderComponentAsync(export, order, package);
+
+                Assert.Equal(skus.Select(s => s.SkuNumber), package.Workbook.Worksheets.Select(w => w.Name));
+                for (var i = 0; i < skus.Count; i++)
+                {
+                    var sheet = package.Workbook.Worksheets[skus[i].SkuNumber];
+                    var rows = Enumerable.Range(2, 3 - i).Select(r => (Tag: sheet.Cells[r, 1].Text, Order: sheet.Cells[r, 2].Text, Sku: sheet.Cells[r, 3].Text)).ToList();
+                    Assert.All(rows, r => Assert.Equal(("PO-88", skus[i].SkuNumber), (r.Order, r.Sku)));
+                    Assert.Equal(3 - i, rows.Select(r => r.Tag).Where(t => t.Length == 24).Distinct().Count());
+                    Assert.Equal("", sheet.Cells[5 - i, 1].Text);
+                }
             }
         }
     }

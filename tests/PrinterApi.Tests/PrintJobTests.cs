@@ -64,6 +64,25 @@ namespace PrinterApi.Tests
         }
 
         [Fact]
+        public async Task SavedQueueIsPrintedByTheNextManagerOfThePrinter()
+        {
+            var printer = "Mock-" + Guid.NewGuid().ToString("N");
+            var marker = Guid.NewGuid().ToString("N");
+            await _pipeline.Printers.AddStateEntryAsync(new PrinterSettingModel { Name = printer, PrinterType = PrinterDriverType.Mock });
+            var template = PrintPipeline.NativeTemplate("RESUMED ~Marker~", "~Marker~");
+            var first = _pipeline.Managers.Create(printer);
+            await first.AddToPrintBufferAsync(_pipeline.Jobs.Create(Model(printer, template, 1, ("Marker", marker))));
+            ((IDisposable)first).Dispose();
+
+            var next = _pipeline.Managers.Create(printer);
+            await next.LoadJobsFromStateMachineAsync();
+
+            Assert.Equal(1, next.GetPendingJobCount());
+            Assert.Equal(0, await _pipeline.RunAsync(next, TimeSpan.FromSeconds(30)));
+            Assert.Single(await MockPrintedAsync("RESUMED " + marker, 1));
+        }
+
+        [Fact]
         public async Task CsvFileRowsBecomeJobsWithTheirQuantities()
         {
             var printer = "Mock-" + Guid.NewGuid().ToString("N");

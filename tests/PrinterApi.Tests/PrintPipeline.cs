@@ -85,6 +85,15 @@ namespace PrinterApi.Tests
                 await manager.AddToPrintBufferAsync(job);
             }
 
+            return await RunAsync(manager, timeout);
+        }
+
+        /// <summary>
+        /// Runs the manager until its queue is empty (or the timeout), then pauses and disposes
+        /// it; returns the jobs left.
+        /// </summary>
+        public async Task<int> RunAsync(IPrintManager manager, TimeSpan timeout)
+        {
             manager.IsPaused = false;
             var run = manager.StartAsync();
             var deadline = DateTime.UtcNow + timeout;

@@ -14,12 +14,12 @@ public class TemplateWithImage
 
     public PrinterDriverType PrinterDriverType { get; private set; }
 
-    public TemplateWithImage(string path, PrintTemplateType templateType, string imagePath,
+    public TemplateWithImage(string templatePath, PrintTemplateType templateType, string imagePath,
         PrinterDriverType printerDriverType)
     {
         // The file name keeps its extension: C:\t\a.btw gives a.btw.
-        TemplateName = System.IO.Path.GetFileName(path);
-        TemplatePath = path;
+        TemplateName = System.IO.Path.GetFileName(templatePath);
+        TemplatePath = templatePath;
         TemplateType = templateType;
         ImagePath = imagePath;
         PrinterDriverType = printerDriverType;
