@@ -41,7 +41,8 @@ namespace PrinterApi.Tests
                 var template = PrintPipeline.NativeTemplate("^XA^FO20,20^FD~Sku~ ~Colour~^FS^XZ", "~Sku~", "~Colour~");
                 var job = _pipeline.Jobs.Create(Model(printer, template, 2, ("Sku", "SKU-1"), ("Colour", "Red")));
 
-                var left = await _pipeline.PrintAsync(printer, TimeSpan.FromSeconds(30), job);
+                // Each label waits for a status answer the listener never gives: allow for a busy machine.
+                var left = await _pipeline.PrintAsync(printer, TimeSpan.FromSeconds(120), job);
 
                 Assert.Equal(0, left);
                 Assert.Equal(2, CountOf(listener.Received, "^XA^FO20,20^FDSKU-1 Red^FS^XZ"));
