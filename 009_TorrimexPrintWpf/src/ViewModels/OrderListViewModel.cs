@@ -1,7 +1,6 @@
 using Caliburn.Micro;
 using Torrimex.Client.Contract.Repo;
 using Torrimex.Client.Contract.Service;
-using Torrimex.Client.Implementation.Service;
 using Torrimex.Client.Model;
 using Torrimex.Client.Model.Dto.Orders;
 using Torrimex.Client.Model.Query;

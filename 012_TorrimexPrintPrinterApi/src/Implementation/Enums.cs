@@ -39,7 +39,19 @@ namespace Torrimex.Print.PrinterApi.Implementation
         /// <summary>
         /// Looks up SKUs, prints, then creates and prints matching items.
         /// </summary>
-        SkuLookupPrintAndCreateItem
+        SkuLookupPrintAndCreateItem,
+        /// <summary>
+        /// Same as DirectFilePrint (the name the WPF screens use).
+        /// </summary>
+        BarcodeValue = DirectFilePrint,
+        /// <summary>
+        /// Same as SkuLookupAndPrint.
+        /// </summary>
+        SkuId = SkuLookupAndPrint,
+        /// <summary>
+        /// Same as SkuLookupPrintAndCreateItem.
+        /// </summary>
+        CreateSkuItems = SkuLookupPrintAndCreateItem
     }
 
     /// <summary>

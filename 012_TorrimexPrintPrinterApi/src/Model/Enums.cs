@@ -12,7 +12,19 @@ namespace Torrimex.Print.PrinterApi.Model
         /// <summary>
         /// Value is entered into the custom part during print preparation.
         /// </summary>
-        Constant
+        Constant,
+        /// <summary>
+        /// Same as LabelField (the name the WPF screens use).
+        /// </summary>
+        Field = LabelField,
+        /// <summary>
+        /// Same as Constant (fixed text).
+        /// </summary>
+        Literal = Constant,
+        /// <summary>
+        /// Same as Constant (fixed text).
+        /// </summary>
+        Static = Constant
     }
 
     /// <summary>
@@ -145,7 +157,19 @@ namespace Torrimex.Print.PrinterApi.Model
         /// <summary>
         /// Returned when no templates are found/configured.
         /// </summary>
-        Missing_Default_Template
+        Missing_Default_Template,
+        /// <summary>
+        /// The server did not answer or failed a request.
+        /// </summary>
+        ServerDown,
+        /// <summary>
+        /// The app's local services (repos, scanner) could not be reached.
+        /// </summary>
+        CouldNotConnectToLocalServices,
+        /// <summary>
+        /// The connection failed while loading data.
+        /// </summary>
+        ConnectionIssue
     }
 
     /// <summary>
@@ -184,7 +208,11 @@ namespace Torrimex.Print.PrinterApi.Model
         /// <summary>
         /// Fast tag print for tag distribution and create the corresponding item.
         /// </summary>
-        FastTagAndCreate
+        FastTagAndCreate,
+        /// <summary>
+        /// Any print type: the caller does not narrow the request.
+        /// </summary>
+        Any
     }
 
     /// <summary>

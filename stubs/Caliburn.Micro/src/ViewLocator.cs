@@ -3,6 +3,7 @@ using System;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Interop;
 
 namespace Caliburn.Micro
 {
@@ -40,12 +41,13 @@ namespace Caliburn.Micro
 
         /// <summary>
         /// The view for the model: the one it already has for the context when that is not in use
-        /// elsewhere, else a new one; a TextBlock telling the missing name when there is none.
+        /// elsewhere (a window only while it has a handle and is not loaded: a closed one cannot
+        /// show again), else a new one; a TextBlock telling the missing name when there is none.
         /// </summary>
         public static UIElement LocateForModel(object model, object context = null)
         {
             if (model is IViewAware viewAware && viewAware.GetView(context) is UIElement existing
-                && !(existing is Window window && window.IsLoaded)
+                && !(existing is Window window && (window.IsLoaded || new WindowInteropHelper(window).Handle == IntPtr.Zero))
                 && !(existing is FrameworkElement element && element.Parent != null))
             {
                 return existing;

@@ -10,7 +10,6 @@ using Torrimex.Print.PrinterApi.Messenger.Messages;
 using Torrimex.Print.PrinterApi.Model;
 using Torrimex.Print.Wpf.Messages;
 using Torrimex.Print.Wpf.Model;
-using Torrimex.Print.Wpf.Screenshoting;
 using Torrimex.Printer.State.Contract;
 using Polly;
 using Melvetor.Squid.Logging.Contract;

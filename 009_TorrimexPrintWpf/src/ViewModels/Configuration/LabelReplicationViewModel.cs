@@ -4,13 +4,10 @@ using Torrimex.Print.PrinterApi.Extensions;
 using Torrimex.Print.PrinterApi.Implementation;
 using Torrimex.Print.PrinterApi.Model;
 using Torrimex.Print.Wpf.Model;
-using Torrimex.Print.Wpf.Views.Dialogs;
 using Torrimex.Printer.State.Contract;
-using Torrimex.Printer.State.Integration.Model;
 using Melvetor.Squid.Lite.Extensions;
 using Melvetor.Squid.Lite.Threading;
 using Melvetor.Squid.Logging.Contract;
-using Melvetor.Squid.Messaging.Contract;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -327,8 +324,8 @@ namespace Torrimex.Print.Wpf.ViewModels.Configuration
                 RunOnDispatcher(() =>
                 {
                     TemplateList = _templateServiceFactory.GetAvailableTemplates(
-                        locationId: Guid.Empty,
-                        requiredPrinterTypes: default)
+                        skuId: Guid.Empty,
+                        driverTypes: default)
                             .ToObservableCollection();
                 });
                 Logger.LogMessage($"Loaded '{TemplateList.Count}' print templates");

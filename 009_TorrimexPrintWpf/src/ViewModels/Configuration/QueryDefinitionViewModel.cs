@@ -216,7 +216,7 @@ namespace Torrimex.Print.Wpf.ViewModels.Configuration
 
                 // Asks the server for every custom property defined for items, with no paging
                 // limit.
-                var query = QueryBuilder<ExtendedPropertySummaryDto>.NewQuery(t => t.TemplateType, (Torrimex.Client.Model.Enums.TemplateFor?)Torrimex.Client.Model.Enums.TemplateFor.Items).TakeAll().Build();
+                var query = QueryBuilder<ExtendedPropertySummaryDto>.NewQuery(t => t.TemplateType, (Torrimex.Client.Model.Enums.TemplateFor?)Torrimex.Client.Model.Enums.TemplateFor.Item).TakeAll().Build();
 
                 var extendedProperties = await _extendedPropertyRepo.QueryExtendedProperties(query.AsRestQuery());
 

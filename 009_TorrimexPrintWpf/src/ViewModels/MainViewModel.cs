@@ -1,0 +1,281 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Caliburn.Micro;
+using Torrimex.Print.PrinterApi.Contract;
+using Torrimex.Print.PrinterApi.Extensions;
+using Torrimex.Print.PrinterApi.Implementation;
+using Torrimex.Print.PrinterApi.Model;
+using Torrimex.Print.Wpf.Ioc;
+using Torrimex.Print.Wpf.Messages;
+using Torrimex.Print.Wpf.Model;
+using Torrimex.Print.Wpf.Services.Messaging.Message;
+using Torrimex.Print.Wpf.ViewModels.Configuration;
+using Melvetor.Squid.Contract.Enums;
+using Melvetor.Squid.Logging.Contract;
+using Melvetor.Squid.Messaging.Registration;
+
+namespace Torrimex.Print.Wpf.ViewModels
+{
+    /// <summary>
+    /// The main window: shows the menu and the screen picked from it, opens the wizards and dialogs
+    /// the screens ask for, and queues every print job on its printer's print manager.
+    /// </summary>
+    public class MainViewModel : Conductor<object>,
+        IHandle<MenuSelectionChangedMessage>, IHandle<PrintOrderRequestMessage>, IHandle<ExportOrderRequestMessage>,
+        IHandle<OrderDetailLoadMessage>, IHandle<PrintAppErrorMessage>, IHandle<ToastMessage>,
+        IHandle<PrintSingleSerialTagMessage>, IHandle<OrderBatchPrintAndCreateConfirmationMessage>, IHandle<IPrintJob>
+    {
+        /// <summary>
+        /// The login screen that opened this window (set by LoginViewModel).
+        /// </summary>
+        internal LoginViewModel _loginViewModel;
+
+        private readonly IEventAggregator _eventAggregator;
+        private readonly IWindowManager _windowManager;
+        private readonly ILogService _logger;
+        private readonly IOrderPrintWizardViewModelFactory _orderPrintWizardFactory;
+        private readonly IReconnectViewModelFactory _reconnectFactory;
+        private readonly IOrderExporter _orderExporter;
+        private readonly IPrintJobFactory _printJobFactory;
+        private readonly IPrintSchedulerFactory _printSchedulerFactory;
+        private readonly ITagDistributorFactory _tagDistributorFactory;
+        private readonly SettingsViewModel _settingsViewModel;
+        private readonly ToastViewModel _toastViewModel;
+        private readonly Dictionary<string, IPrintManager> _printManagers = new Dictionary<string, IPrintManager>();
+        private string _printStatus;
+
+        public MainViewModel(MenuManagerViewModel menuManager,
+            IEventAggregator eventAggregator,
+            IWindowManager windowManager,
+            ILogService logger,
+            IOrderPrintWizardViewModelFactory orderPrintWizardFactory,
+            IReconnectViewModelFactory reconnectFactory,
+            IOrderExporter orderExporter,
+            IPrintJobFactory printJobFactory,
+            IPrintSchedulerFactory printSchedulerFactory,
+            ITagDistributorFactory tagDistributorFactory,
+            SettingsViewModel settingsViewModel)
+        {
+            MenuManager = menuManager;
+            _eventAggregator = eventAggregator;
+            _windowManager = windowManager;
+            _logger = logger;
+            _orderPrintWizardFactory = orderPrintWizardFactory;
+            _reconnectFactory = reconnectFactory;
+            _orderExporter = orderExporter;
+            _printJobFactory = printJobFactory;
+            _printSchedulerFactory = printSchedulerFactory;
+            _tagDistributorFactory = tagDistributorFactory;
+            _settingsViewModel = settingsViewModel;
+            _toastViewModel = new ToastViewModel(logger);
+            DisplayName = "Melvetor Print";
+            _eventAggregator.Subscribe(this);
+            // The settings dialog is asked for through the messenger.
+            this.Register<ShowDialogMessage>(m => Execute.OnUIThread(() => ShowDialog(m.Dialog)));
+        }
+
+        /// <summary>
+        /// The menu of print jobs.
+        /// </summary>
+        public MenuManagerViewModel MenuManager { get; }
+
+        /// <summary>
+        /// The latest print queue message.
+        /// </summary>
+        public string PrintStatus
+        {
+            get => _printStatus;
+            set
+            {
+                _printStatus = value;
+                NotifyOfPropertyChange(nameof(PrintStatus));
+            }
+        }
+
+        protected override async void OnActivate()
+        {
+            base.OnActivate();
+            await MenuManager.RefreshMenuAsync();
+        }
+
+        /// <summary>
+        /// Opens the settings dialog and refreshes the menu afterwards.
+        /// </summary>
+        public async void ShowSettings()
+        {
+            ShowDialog(Dialog.Settings);
+            await MenuManager.RefreshMenuAsync();
+        }
+
+        /// <summary>
+        /// Goes back to the menu.
+        /// </summary>
+        public void ShowMenu()
+        {
+            ActivateItem(null);
+        }
+
+        /// <summary>
+        /// Logs out: the login window comes back and this window closes.
+        /// </summary>
+        public void Logout()
+        {
+            _windowManager.ShowWindow(_loginViewModel);
+            TryClose();
+        }
+
+        private void ShowDialog(Dialog dialog)
+        {
+            switch (dialog)
+            {
+                case Dialog.Settings:
+                    _windowManager.ShowDialog(_settingsViewModel);
+                    break;
+            }
+        }
+
+        public void Handle(MenuSelectionChangedMessage message)
+        {
+            ActivateItem(message.ViewModel);
+        }
+
+        public void Handle(PrintOrderRequestMessage message)
+        {
+            _windowManager.ShowDialog(_orderPrintWizardFactory.Create(message.Order));
+        }
+
+        public async void Handle(ExportOrderRequestMessage message)
+        {
+            if (message.Order == null || message.ExportModel == null)
+            {
+                return;
+            }
+            try
+            {
+                await _orderExporter.ExportOrderAsync(message.Order.Id, message.ExportModel);
+                ShowToast(ToastType.Success, "Export", $"Order {message.Order.CustomerOrderNumber} exported");
+            }
+            catch (Exception e)
+            {
+                _logger.LogMessage("Error exporting order", ErrorLevel.Error, e);
+                ShowToast(ToastType.Error, "Export Error", e.Message);
+            }
+        }
+
+        public void Handle(OrderDetailLoadMessage message)
+        {
+            MenuManager.ActivateOrderDetailView(message.OrderId);
+        }
+
+        public void Handle(PrintAppErrorMessage message)
+        {
+            _logger.LogMessage($"Print app error: {message.ErrorType}", ErrorLevel.Error);
+            switch (message.ErrorType)
+            {
+                case PrintAppErrorType.ServerDown:
+                case PrintAppErrorType.ConnectionIssue:
+                case PrintAppErrorType.Could_not_connect_to_server:
+                    Execute.OnUIThread(() => _windowManager.ShowDialog(_reconnectFactory.Create()));
+                    break;
+                default:
+                    ShowToast(ToastType.Error, "Error", message.ErrorType.ToString().Replace('_', ' '));
+                    break;
+            }
+        }
+
+        public void Handle(ToastMessage message)
+        {
+            ShowToast(message.Type, message.Title, message.Description);
+        }
+
+        public async void Handle(PrintSingleSerialTagMessage message)
+        {
+            // One label for the scanned serial number.
+            message.Model.PrintQuantity = 1;
+            message.Model.SerializedList = new List<string> { message.SerialNumber };
+            await QueuePrintModelAsync(message.Model);
+        }
+
+        public async void Handle(OrderBatchPrintAndCreateConfirmationMessage message)
+        {
+            foreach (var printModel in await message.PrintListViewModel.GetPrintModelsAsync())
+            {
+                await QueuePrintModelAsync(printModel);
+            }
+        }
+
+        public async void Handle(IPrintJob message)
+        {
+            await QueuePrintJobAsync(message);
+        }
+
+        private async Task QueuePrintModelAsync(PrintModel printModel)
+        {
+            var printJob = _printJobFactory.Create(printModel);
+            if (printJob == null)
+            {
+                ShowToast(ToastType.Error, "Print Error", $"Could not create a print job for {printModel.Name}");
+                return;
+            }
+            await QueuePrintJobAsync(printJob);
+        }
+
+        /// <summary>
+        /// Gives the job its tag numbers (the existing item's tag, or numbers reserved for its SKU)
+        /// and adds it to its printer's queue; the queue starts, with its saved jobs, on first use.
+        /// </summary>
+        private async Task QueuePrintJobAsync(IPrintJob printJob)
+        {
+            try
+            {
+                var model = printJob.PrintModel;
+                if (printJob.TagDistributor == null && !string.IsNullOrEmpty(model.ExistingItemTag))
+                {
+                    printJob.TagDistributor = _tagDistributorFactory.CreateMappedTagDistributor(model.ExistingItemTag);
+                }
+                else if (printJob.TagDistributor == null && model.SkuSummary != null)
+                {
+                    printJob.TagDistributor = _tagDistributorFactory.CreateOnDemandTagDistributor(model, model.SkuSummary.Id, model.PrintQuantity);
+                }
+
+                if (!_printManagers.TryGetValue(model.Printer, out var printManager))
+                {
+                    printManager = _printSchedulerFactory.Create(model.Printer);
+                    printManager.PrintManagerError += (s, e) => Handle(new PrintAppErrorMessage(e.ExceptionType));
+                    printManager.JobListUpdated += (s, e) => PrintStatus = $"{printManager.PrinterName}: {printManager.GetPendingJobCount()} job(s) pending";
+                    _printManagers[model.Printer] = printManager;
+                    await printManager.LoadJobsFromStateMachineAsync();
+                    _ = printManager.StartAsync();
+                }
+                await printManager.AddToPrintBufferAsync(printJob);
+                ShowToast(ToastType.Information, "Print", $"{model.PrintQuantity} label(s) of {model.Name} queued on {model.Printer}");
+            }
+            catch (Exception e)
+            {
+                _logger.LogMessage("Error queueing print job", ErrorLevel.Error, e);
+                ShowToast(ToastType.Error, "Print Error", e.Message);
+            }
+        }
+
+        private void ShowToast(ToastType type, string title, string description)
+        {
+            Execute.OnUIThread(() => _toastViewModel.ShowNotification(type, title, description));
+        }
+
+        protected override void OnDeactivate(bool close)
+        {
+            if (close)
+            {
+                // The queues stop (saving their progress) and start again on the next print.
+                foreach (var printManager in _printManagers.Values)
+                {
+                    printManager.TerminateSchedulerAsync();
+                }
+                _printManagers.Clear();
+            }
+            base.OnDeactivate(close);
+        }
+    }
+}
