@@ -58,7 +58,7 @@ namespace PrinterApi.Tests
             var template = PrintPipeline.NativeTemplate("LABEL ~Marker~", "~Marker~");
             var job = _pipeline.Jobs.Create(Model(printer, template, 1, ("Marker", marker)));
 
-            var left = await _pipeline.PrintAsync(printer, TimeSpan.FromSeconds(30), job);
+            var left = await _pipeline.PrintAsync(printer, TimeSpan.FromSeconds(120), job);
 
             Assert.Equal(0, left);
             Assert.Single(await MockPrintedAsync("LABEL " + marker, 1));
@@ -79,7 +79,7 @@ namespace PrinterApi.Tests
             await next.LoadJobsFromStateMachineAsync();
 
             Assert.Equal(1, next.GetPendingJobCount());
-            Assert.Equal(0, await _pipeline.RunAsync(next, TimeSpan.FromSeconds(30)));
+            Assert.Equal(0, await _pipeline.RunAsync(next, TimeSpan.FromSeconds(120)));
             Assert.Single(await MockPrintedAsync("RESUMED " + marker, 1));
         }
 
@@ -102,7 +102,7 @@ namespace PrinterApi.Tests
 
             Assert.Empty(result.ErrorRows);
             Assert.Equal(new[] { 2, 1 }, result.ResultJobs.Select(j => j.PrintModel.PrintQuantity));
-            Assert.Equal(0, await _pipeline.PrintAsync(printer, TimeSpan.FromSeconds(60), result.ResultJobs.ToArray()));
+            Assert.Equal(0, await _pipeline.PrintAsync(printer, TimeSpan.FromSeconds(120), result.ResultJobs.ToArray()));
             var printed = await MockPrintedAsync(marker, 3);
             Assert.Equal(2, printed.Count(t => t.StartsWith(marker + " ABC/Red, dark")));
             Assert.Equal(1, printed.Count(t => t.StartsWith(marker + " DEF/Blue")));

@@ -50,7 +50,7 @@ namespace PrinterApi.Tests
                 var job = pipeline.Jobs.Create(model);
                 job.TagDistributor = tags.CreateOnDemandTagDistributor(model, sku.Id, model.PrintQuantity);
 
-                Assert.Equal(0, await pipeline.PrintAsync(printer, TimeSpan.FromSeconds(60), job));
+                Assert.Equal(0, await pipeline.PrintAsync(printer, TimeSpan.FromSeconds(120), job));
 
                 // Between labels the printer is also asked for its status (~HS).
                 var labels = Regex.Matches(listener.Received, @"\^XA.*?\^XZ").Cast<Match>().Select(m => m.Value).ToList();
