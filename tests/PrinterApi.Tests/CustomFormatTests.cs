@@ -14,14 +14,15 @@ namespace PrinterApi.Tests
         public void PreviewComposesFieldsThroughTheirConversions()
         {
             var preview = new CustomFormatPreviewService(new PrintPipeline().Log);
-            var json = "{\"FormatString\":\"{0}-{1}-{2}\",\"FormatValues\":["
+            var json = "{\"FormatString\":\"{0}-{1}-{2}-{3}\",\"FormatValues\":["
                 + "{\"Selector\":\"Batch\",\"ConversionString\":\"Batch.Substring(0,3)\"},"
                 + "{\"Selector\":\"Colour\",\"ConversionString\":\"iif(Colour.Length > 9, Colour.Substring(0,9), Colour).ToUpper()\"},"
-                + "{\"Selector\":null,\"ConversionString\":\"X\"}]}";
+                + "{\"Selector\":null,\"ConversionString\":\"X\"},"
+                + "{\"Selector\":\"Made\",\"ConversionString\":\"(DynamicLinqExtensions.DateOnly(Made))\"}]}";
 
-            var result = preview.PreviewJson(json, null, new Dictionary<string, string> { ["Batch"] = "ABC123", ["Colour"] = "Red" });
+            var result = preview.PreviewJson(json, null, new Dictionary<string, string> { ["Batch"] = "ABC123", ["Colour"] = "Red", ["Made"] = "2024-03-05T10:00:00" });
 
-            Assert.Equal("ABC-RED-X", result.Typical.Output);
+            Assert.Equal("ABC-RED-X-05/03/2024", result.Typical.Output);
         }
     }
 }

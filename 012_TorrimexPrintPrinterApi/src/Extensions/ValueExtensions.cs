@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Dynamic.Core;
+using System.Linq.Dynamic.Core.CustomTypeProviders;
 using System.Linq.Expressions;
+using Torrimex.Common.Utilities;
 
 namespace Torrimex.Print.PrinterApi.Extensions
 {
@@ -11,6 +13,19 @@ namespace Torrimex.Print.PrinterApi.Extensions
     /// </summary>
     public static class ValueExtensions
     {
+        /// <summary>
+        /// Knows the DynamicLinqExtensions helpers the conversions call, whether or not their
+        /// assembly was loaded when dynamic LINQ first looked for such types.
+        /// </summary>
+        private static readonly ParsingConfig _parsingConfig = CreateParsingConfig();
+
+        private static ParsingConfig CreateParsingConfig()
+        {
+            var config = new ParsingConfig();
+            config.CustomTypeProvider = new DefaultDynamicLinqCustomTypeProvider(config, new[] { typeof(DynamicLinqExtensions) }, true);
+            return config;
+        }
+
         /// <summary>
         /// The value in the given format (a null format gives its plain text, an enum its name);
         /// null when there is no value.
@@ -32,7 +47,7 @@ namespace Torrimex.Print.PrinterApi.Extensions
         public static object EvaluatePropertyValue(this Dictionary<string, string> properties, string expression)
         {
             var externals = properties.ToDictionary(p => p.Key, p => (object)p.Value);
-            var lambda = DynamicExpressionParser.ParseLambda(new ParameterExpression[0], null, expression, externals);
+            var lambda = DynamicExpressionParser.ParseLambda(_parsingConfig, new ParameterExpression[0], null, expression, externals);
             return lambda.Compile().DynamicInvoke();
         }
     }
