@@ -24,6 +24,13 @@ namespace PrinterApi.Tests
     {
         private readonly string _run = Guid.NewGuid().ToString("N");
 
+        static PrintPipeline()
+        {
+            // The printers and schedulers block pool threads (status probes wait on a connect for
+            // up to 2 s); on a busy machine Mono adds pool threads too slowly for those waits.
+            System.Threading.ThreadPool.SetMinThreads(64, 64);
+        }
+
         public PrintPipeline()
         {
             var builder = new ContainerBuilder();
