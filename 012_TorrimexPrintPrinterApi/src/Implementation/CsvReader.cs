@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Dynamic;
 using System.IO;
 using System.Linq;
+using Melvetor.Squid.Lite.Files;
 
 namespace Torrimex.Print.PrinterApi.Implementation
 {

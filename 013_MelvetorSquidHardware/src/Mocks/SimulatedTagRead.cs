@@ -1,5 +1,7 @@
 namespace Melvetor.Squid.Hardware.Mocks
 {
+    using System;
+    using System.Linq;
     using Melvetor.Squid.Lite.Files;
 
     /// <summary>
@@ -31,14 +33,17 @@ namespace Melvetor.Squid.Hardware.Mocks
         /// </summary>
         public SimulatedTagRead(DynamicDelimitedFileRow row)
         {
-            Epc = SimulatedUhfReader.GetTagNo(row["EPC"]);
-            TimestampMs = SimulatedUhfReader.GetTimeStamp(row["Timestamp"]);
-            Rssi = SimulatedUhfReader.GetRssi(row["RSSI"]);
-            AntennaNo = SimulatedUhfReader.GetAntennaNo(row["Antenna"]);
-            Tid = row["TID"];
-            Pc = row["PC"];
-            Crc = row["CRC"];
-            UserMemory = row["UserMemory"];
+            // A column the file lacks reads as null, which the parsers turn into their defaults.
+            string Column(string name) => row.GetHeaderColumns().Any(h => string.Equals(h, name, StringComparison.OrdinalIgnoreCase)) ? row[name] : null;
+
+            Epc = SimulatedUhfReader.GetTagNo(Column("EPC"));
+            TimestampMs = SimulatedUhfReader.GetTimeStamp(Column("Timestamp"));
+            Rssi = SimulatedUhfReader.GetRssi(Column("RSSI"));
+            AntennaNo = SimulatedUhfReader.GetAntennaNo(Column("Antenna"));
+            Tid = Column("TID");
+            Pc = Column("PC");
+            Crc = Column("CRC");
+            UserMemory = Column("UserMemory");
         }
     }
 }

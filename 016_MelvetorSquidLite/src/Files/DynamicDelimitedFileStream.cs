@@ -11,9 +11,9 @@ namespace Melvetor.Squid.Lite.Files
     {
         /// <summary>
         /// Returns one row per non-empty line after the header line. Fields may be wrapped in
-        /// double quotes, with "" standing for a quote inside them.
+        /// double quotes, with "" standing for a quote inside them, unless ignoreQuotes is true.
         /// </summary>
-        public static List<DynamicDelimitedFileRow> Load(StreamReader reader, char delimiter)
+        public static List<DynamicDelimitedFileRow> Load(StreamReader reader, char delimiter, bool ignoreQuotes = false)
         {
             var rows = new List<DynamicDelimitedFileRow>();
             var headerLine = reader.ReadLine();
@@ -22,20 +22,20 @@ namespace Melvetor.Squid.Lite.Files
                 return rows;
             }
 
-            var headers = SplitLine(headerLine, delimiter);
+            var headers = SplitLine(headerLine, delimiter, ignoreQuotes);
             string line;
             while ((line = reader.ReadLine()) != null)
             {
                 if (line.Trim().Length > 0)
                 {
-                    rows.Add(new DynamicDelimitedFileRow(headers, SplitLine(line, delimiter)));
+                    rows.Add(new DynamicDelimitedFileRow(headers, SplitLine(line, delimiter, ignoreQuotes)));
                 }
             }
 
             return rows;
         }
 
-        private static List<string> SplitLine(string line, char delimiter)
+        private static List<string> SplitLine(string line, char delimiter, bool ignoreQuotes)
         {
             var fields = new List<string>();
             var field = new StringBuilder();
@@ -59,7 +59,7 @@ namespace Melvetor.Squid.Lite.Files
                         field.Append(c);
                     }
                 }
-                else if (c == '"')
+                else if (c == '"' && !ignoreQuotes)
                 {
                     quoted = true;
                 }
