@@ -4,18 +4,15 @@ using System.Linq;
 using System.Reflection;
 using System.Windows;
 using Autofac;
-using Autofac.Core;
 using Caliburn.Micro;
 using Melvetor.Squid.Logging.Log4Net.Glue;
 using Torrimex.Client.Glue;
-using Torrimex.Print.PrinterApi.Contract;
-using Torrimex.Print.PrinterApi.Implementation;
+using Torrimex.Print.PrinterApi.Glue;
 using Torrimex.Print.PrinterApi.Model;
 using Torrimex.Print.Wpf.Ioc;
 using Torrimex.Print.Wpf.Services;
 using Torrimex.Print.Wpf.ViewModels;
 using Torrimex.Printer.State.Contract;
-using Torrimex.Printer.State.Implementation;
 
 namespace Torrimex.Print.Wpf
 {
@@ -38,20 +35,7 @@ namespace Torrimex.Print.Wpf
             builder.RegisterType<EventAggregator>().As<IEventAggregator>().SingleInstance();
             builder.RegisterLog4NetLoggingService();
             builder.RegisterTorrimexRepos(typeof(AppConfigServerLocationService));
-
-            // Each saved state gets its own file, named after the type it holds.
-            builder.RegisterGeneric(typeof(StateMachine<>)).As(typeof(IStateMachine<>)).SingleInstance()
-                .WithParameter(new ResolvedParameter((p, c) => p.Name == "fileName",
-                    (p, c) => p.Member.DeclaringType.GetGenericArguments()[0].Name + ".json"));
-
-            // The printer back end: its services, factories and repos are shared; each print
-            // manager gets its own scheduler.
-            var suffixes = new[] { "Service", "Factory", "Repo", "Exporter", "Processor", "Watcher", "Provider", "Reader", "Engine", "Strategy", "Manager" };
-            builder.RegisterAssemblyTypes(typeof(PrintJobFactory).Assembly)
-                .Where(t => t.Namespace != null && (t.Namespace.EndsWith(".Implementation") || t.Namespace.EndsWith(".Service"))
-                    && suffixes.Any(s => t.Name.EndsWith(s)) && t != typeof(PrintManager))
-                .AsSelf().AsImplementedInterfaces().SingleInstance();
-            builder.RegisterType<PrintJobScheduler>().As<IPrintJobScheduler>().InstancePerDependency();
+            builder.RegisterPrinterApi();
 
             // The screens: one of each, as the menu shares them; wizards and dialogs are built by
             // the factories with their runtime data.

@@ -1,8 +1,10 @@
 // Stand-in for CefSharp.OffScreen and the CefSharp.Common types it uses (a Chromium renderer that
 // is not here): only the members Torrimex Print calls. The browser has no page engine: a load
-// finishes at once, scripts answer with Success = false, and no screenshot or download arrives.
+// finishes at once and scripts answer with Success = false, except a page's saveAs, whose download
+// arrives as a blank PNG placeholder; no screenshot arrives.
 using System;
 using System.Drawing;
+using System.Drawing.Imaging;
 using System.Threading.Tasks;
 
 namespace CefSharp
@@ -152,13 +154,14 @@ namespace CefSharp.OffScreen
     public class ChromiumWebBrowser : IWebBrowser
     {
         private readonly object _sync = new object();
-        private readonly Frame _mainFrame = new Frame();
+        private readonly Frame _mainFrame;
         private EventHandler<LoadingStateChangedEventArgs> _loadingStateChanged;
         private bool _isLoading = true;
 
         public ChromiumWebBrowser(string address = "", BrowserSettings browserSettings = null, IRequestContext requestContext = null, bool automaticallyCreateBrowser = true)
         {
             Address = address;
+            _mainFrame = new Frame(this);
             if (automaticallyCreateBrowser)
                 Load(address);
         }
@@ -219,9 +222,55 @@ namespace CefSharp.OffScreen
 
         private class Frame : IFrame
         {
+            private readonly ChromiumWebBrowser _browser;
+
+            public Frame(ChromiumWebBrowser browser)
+            {
+                _browser = browser;
+            }
+
+            /// <summary>
+            /// A script that calls saveAs starts a download (after this returns, as a page's blob
+            /// save does): the handler is asked where to put it, a blank PNG is written there and
+            /// the handler is told it is complete. Any other script fails.
+            /// </summary>
             public Task<JavascriptResponse> EvaluateScriptAsync(string script)
             {
-                return Task.FromResult(new JavascriptResponse { Success = false, Message = "No script engine in this stand-in." });
+                var handler = _browser.DownloadHandler;
+                if (!script.Contains("saveAs(") || handler == null)
+                    return Task.FromResult(new JavascriptResponse { Success = false, Message = "No script engine in this stand-in." });
+
+                Task.Run(() =>
+                {
+                    var item = new DownloadItem { SuggestedFileName = "label.png" };
+                    var callback = new BeforeDownloadCallback();
+                    handler.OnBeforeDownload(_browser, null, item, callback);
+                    if (callback.DownloadPath == null)
+                        return;
+                    using (var image = new Bitmap(1, 1))
+                        image.Save(callback.DownloadPath, ImageFormat.Png);
+                    item.FullPath = callback.DownloadPath;
+                    item.IsComplete = true;
+                    handler.OnDownloadUpdated(_browser, null, item, null);
+                });
+                return Task.FromResult(new JavascriptResponse { Success = true });
+            }
+        }
+
+        private class BeforeDownloadCallback : IBeforeDownloadCallback
+        {
+            public string DownloadPath { get; private set; }
+
+            public bool IsDisposed { get; private set; }
+
+            public void Continue(string downloadPath, bool showDialog)
+            {
+                DownloadPath = downloadPath;
+            }
+
+            public void Dispose()
+            {
+                IsDisposed = true;
             }
         }
     }

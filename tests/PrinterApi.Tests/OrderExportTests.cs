@@ -88,8 +88,8 @@ namespace PrinterApi.Tests
         [Fact]
         public async Task EachSkuLineGetsASheetWithOneReservedTagPerRequiredLabel()
         {
-            var pipeline = new PrintPipeline();
-            var skus = (await _server.Container.Resolve<ISkuRepo>().QuerySkus()).Items.Take(2).ToList();
+            var pipeline = await _server.PipelineAsync();
+            var skus = (await pipeline.Container.Resolve<ISkuRepo>().QuerySkus()).Items.Take(2).ToList();
             var order = new OrderIntegrationDto { Id = Guid.NewGuid(), CustomerOrderNumber = "PO-88" };
             for (var i = 0; i < skus.Count; i++)
             {
@@ -105,8 +105,7 @@ namespace PrinterApi.Tests
                     new ExportMappedColumn { ColumnName = "SKU", MappedField = new ObjectFlatProperty("SKU", "Sku.SkuNumber"), BelongsTo = ExtendedPropertyBelongsTo.Sku }
                 }
             };
-            var tags = new TagDistributorFactory(_server.Container.Resolve<ITagReservationRepo>(), pipeline.Config, null, pipeline.Log);
-            IOrderExporterStrategy strategy = new OrderSkuExporterStrategy(tags, pipeline.State<OverageSettings>());
+            IOrderExporterStrategy strategy = pipeline.Container.Resolve<OrderSkuExporterStrategy>();
 
             using (var package = new ExcelPackage())
             {

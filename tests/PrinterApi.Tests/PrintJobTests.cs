@@ -3,7 +3,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using Autofac;
 using Torrimex.Client.Model.Enums;
+using Torrimex.Print.PrinterApi.Contract;
 using Torrimex.Print.PrinterApi.Implementation;
 using Torrimex.Print.PrinterApi.Model;
 using Xunit;
@@ -36,41 +38,56 @@ namespace PrinterApi.Tests
         {
             using (var listener = new PrinterListener())
             {
-                var printer = "Zebra-" + Guid.NewGuid().ToString("N");
-                await _pipeline.Printers.AddStateEntryAsync(new PrinterSettingModel { Name = printer, PrinterType = PrinterDriverType.Zebra, PrinterCommsType = PrinterCommsType.Network, PortConnectionString = "127.0.0.1:" + listener.Port });
-                var template = PrintPipeline.NativeTemplate("^XA^FO20,20^FD~Sku~ ~Colour~^FS^XZ", "~Sku~", "~Colour~");
+                var printer = await _pipeline.AddPrinterAsync(PrinterDriverType.Zebra, listener);
+                var template = _pipeline.NativeTemplate("^XA^FO20,20^FD~Sku~ ~Colour~^FS^XZ", "~Sku~", "~Colour~");
                 var job = _pipeline.Jobs.Create(Model(printer, template, 2, ("Sku", "SKU-1"), ("Colour", "Red")));
 
                 // Each label waits for a status answer the listener never gives: allow for a busy machine.
                 var left = await _pipeline.PrintAsync(printer, TimeSpan.FromSeconds(120), job);
 
                 Assert.Equal(0, left);
-                Assert.Equal(2, CountOf(listener.Received, "^XA^FO20,20^FDSKU-1 Red^FS^XZ"));
+                Assert.Equal(2, PrintPipeline.CountOf(listener.Received, "^XA^FO20,20^FDSKU-1 Red^FS^XZ"));
+            }
+        }
+
+        [Fact]
+        public async Task ZplPrinterWaitsForItsStatusToShowIdleBeforeTheNextLabel()
+        {
+            // ~HS answers as a printer gives them: three lines framed by STX/ETX; the second
+            // field of the first line is 1 while busy and 0 once idle.
+            const string busy = "\u0002030,1,0,0245,000,0,0,0,000,0,0,0\u0003\r\n\u0002000,0,0,0,0,2,4,0,00000000,1,000\u0003\r\n\u00021234,0\u0003\r\n";
+            using (var listener = new PrinterListener(busy, busy.Replace("030,1,", "030,0,")))
+            {
+                var printer = await _pipeline.AddPrinterAsync(PrinterDriverType.Zebra, listener);
+                var job = _pipeline.Jobs.Create(Model(printer, _pipeline.NativeTemplate("^XA^FD~Sku~^FS^XZ", "~Sku~"), 1, ("Sku", "SKU-9")));
+
+                Assert.Equal(0, await _pipeline.PrintAsync(printer, TimeSpan.FromSeconds(120), job));
+
+                Assert.Equal(1, PrintPipeline.CountOf(listener.Received, "^XA^FDSKU-9^FS^XZ"));
+                Assert.Equal(2, listener.StatusQueries);
             }
         }
 
         [Fact]
         public async Task NativeJobPrintsToMockPrinterFile()
         {
-            var printer = "Mock-" + Guid.NewGuid().ToString("N");
+            var printer = await _pipeline.AddPrinterAsync(PrinterDriverType.Mock);
             var marker = Guid.NewGuid().ToString("N");
-            await _pipeline.Printers.AddStateEntryAsync(new PrinterSettingModel { Name = printer, PrinterType = PrinterDriverType.Mock });
-            var template = PrintPipeline.NativeTemplate("LABEL ~Marker~", "~Marker~");
+            var template = _pipeline.NativeTemplate("LABEL ~Marker~", "~Marker~");
             var job = _pipeline.Jobs.Create(Model(printer, template, 1, ("Marker", marker)));
 
             var left = await _pipeline.PrintAsync(printer, TimeSpan.FromSeconds(120), job);
 
             Assert.Equal(0, left);
-            Assert.Single(await MockPrintedAsync("LABEL " + marker, 1));
+            Assert.Single(await PrintPipeline.MockPrintedAsync("LABEL " + marker, 1));
         }
 
         [Fact]
         public async Task SavedQueueIsPrintedByTheNextManagerOfThePrinter()
         {
-            var printer = "Mock-" + Guid.NewGuid().ToString("N");
+            var printer = await _pipeline.AddPrinterAsync(PrinterDriverType.Mock);
             var marker = Guid.NewGuid().ToString("N");
-            await _pipeline.Printers.AddStateEntryAsync(new PrinterSettingModel { Name = printer, PrinterType = PrinterDriverType.Mock });
-            var template = PrintPipeline.NativeTemplate("RESUMED ~Marker~", "~Marker~");
+            var template = _pipeline.NativeTemplate("RESUMED ~Marker~", "~Marker~");
             var first = _pipeline.Managers.Create(printer);
             await first.AddToPrintBufferAsync(_pipeline.Jobs.Create(Model(printer, template, 1, ("Marker", marker))));
             ((IDisposable)first).Dispose();
@@ -80,57 +97,31 @@ namespace PrinterApi.Tests
 
             Assert.Equal(1, next.GetPendingJobCount());
             Assert.Equal(0, await _pipeline.RunAsync(next, TimeSpan.FromSeconds(120)));
-            Assert.Single(await MockPrintedAsync("RESUMED " + marker, 1));
+            Assert.Single(await PrintPipeline.MockPrintedAsync("RESUMED " + marker, 1));
         }
 
         [Fact]
         public async Task CsvFileRowsBecomeJobsWithTheirQuantities()
         {
-            var printer = "Mock-" + Guid.NewGuid().ToString("N");
+            var printer = await _pipeline.AddPrinterAsync(PrinterDriverType.Mock);
             var marker = Guid.NewGuid().ToString("N");
-            await _pipeline.Printers.AddStateEntryAsync(new PrinterSettingModel { Name = printer, PrinterType = PrinterDriverType.Mock });
             var csv = Path.Combine(Path.GetTempPath(), marker + ".csv");
             File.WriteAllText(csv, "Sku,Colour,Qty,Ignored\nABC,\"Red, dark\",2,x\nDEF,Blue,1,y\n");
             var import = ImportModel.GetNewImportModel();
             import.MappedProperties.Add(new ImportModelMap { Key = "Sku", MapAction = MapActionTypes.PassThrough });
             import.MappedProperties.Add(new ImportModelMap { Key = "Colour", MapAction = MapActionTypes.PassThrough });
             import.MappedProperties.Add(new ImportModelMap { Key = "Qty", MapAction = MapActionTypes.Quantity });
-            var input = new PrintFromFileInputModel { Printer = printer, ImportTemplate = import, PrintTemplate = PrintPipeline.NativeTemplate(marker + " ~Sku~/~Colour~", "~Sku~", "~Colour~") };
-            var processor = new DirectFilePrintProcessor(_pipeline.Log, new CsvReader(), _pipeline.Jobs, null);
+            var input = new PrintFromFileInputModel { Printer = printer, ImportTemplate = import, PrintTemplate = _pipeline.NativeTemplate(marker + " ~Sku~/~Colour~", "~Sku~", "~Colour~") };
+            var processor = _pipeline.Container.Resolve<IFileImportProcessorFactory>().Resolve(FileImportType.DirectFilePrint);
 
             var result = await processor.GeneratePrintJobsAsync(input, csv);
 
             Assert.Empty(result.ErrorRows);
             Assert.Equal(new[] { 2, 1 }, result.ResultJobs.Select(j => j.PrintModel.PrintQuantity));
             Assert.Equal(0, await _pipeline.PrintAsync(printer, TimeSpan.FromSeconds(120), result.ResultJobs.ToArray()));
-            var printed = await MockPrintedAsync(marker, 3);
+            var printed = await PrintPipeline.MockPrintedAsync(marker, 3);
             Assert.Equal(2, printed.Count(t => t.StartsWith(marker + " ABC/Red, dark")));
             Assert.Equal(1, printed.Count(t => t.StartsWith(marker + " DEF/Blue")));
-        }
-
-        /// <summary>
-        /// The labels the mock printer wrote (to C:\MockPrinter\&lt;job&gt;.txt, a relative folder
-        /// off Windows) that contain the text, once there are at least the expected number.
-        /// </summary>
-        private static async Task<string[]> MockPrintedAsync(string text, int expected)
-        {
-            var deadline = DateTime.UtcNow.AddSeconds(15);
-            string[] printed;
-            do
-            {
-                await Task.Delay(200);
-                printed = Directory.Exists(@"C:\MockPrinter")
-                    ? Directory.GetFiles(@"C:\MockPrinter").Select(File.ReadAllText).Where(t => t.Contains(text)).ToArray()
-                    : new string[0];
-            }
-            while (printed.Length < expected && DateTime.UtcNow < deadline);
-
-            return printed;
-        }
-
-        private static int CountOf(string text, string part)
-        {
-            return (text.Length - text.Replace(part, "").Length) / part.Length;
         }
     }
 }

@@ -1,24 +1,35 @@
 using System;
 using System.Collections.Concurrent;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using Autofac;
+using Autofac.Core;
+using Client.Tests.Shared;
+using Melvetor.Squid.Contract.Services;
 using Melvetor.Squid.Logging.Contract;
 using Melvetor.Squid.Logging.Log4Net.Glue;
+using Torrimex.Client.Contract.Config;
+using Torrimex.Client.Contract.Service;
+using Torrimex.Client.Glue;
 using Torrimex.Print.PrinterApi.Contract;
+using Torrimex.Print.PrinterApi.Glue;
 using Torrimex.Print.PrinterApi.Implementation;
 using Torrimex.Print.PrinterApi.Model;
+using Torrimex.Printer.State.Contract;
 using Torrimex.Printer.State.Implementation;
+using Xunit;
 
 namespace PrinterApi.Tests
 {
     /// <summary>
-    /// The print back end wired as the program wires it: job factory, template services, printer
-    /// factory and one print manager per printer; state files get names unique to the run.
+    /// The print back end composed as the program composes it (logging, the Torrimex repos and
+    /// the 012 glue); only the server location and the state file names (unique to the run) are
+    /// the tests' own.
     /// </summary>
     public class PrintPipeline
     {
@@ -31,42 +42,66 @@ namespace PrinterApi.Tests
             System.Threading.ThreadPool.SetMinThreads(64, 64);
         }
 
-        public PrintPipeline()
+        public PrintPipeline(string serverAddress = null)
         {
             var builder = new ContainerBuilder();
             builder.RegisterLog4NetLoggingService();
-            Log = builder.Build().Resolve<ILogService>();
-            Config = new LocalConfigService();
-            var dependencies = new DependencyService(Config);
-            var engines = new PrintEngineFactory(dependencies, Log);
-            var templates = new TemplateServiceFactory(new BartenderTemplateService(engines, Config), new TorrimexPrinterTemplateService(engines, Config), dependencies, Config);
-            Orders = new OrderProcessorService(null, State<TorrimexSetting>(), State<OrderPrintModel>(), Log, State<PrintedOrderItem>());
-            Printers = State<PrinterSettingModel>();
-            Jobs = new PrintJobFactory(engines, templates, dependencies, Config, Orders, Log, State<LabelReplicationConfig>());
-            var printedTags = new TagPrintedPersistedMessageService(Config);
-            Managers = new PrintManagerFactory(new TorrimexPrinterFactory(Printers, dependencies, Log), Jobs, () => new PrintJobScheduler(Orders, printedTags), Config, Orders);
+            builder.RegisterTorrimexRepos(typeof(TestServerLocationService));
+            builder.RegisterPrinterApi();
+            builder.RegisterGeneric(typeof(StateMachine<>)).As(typeof(IStateMachine<>)).SingleInstance()
+                .WithParameter(new ResolvedParameter((p, c) => p.Name == "fileName",
+                    (p, c) => $"{p.Member.DeclaringType.GetGenericArguments()[0].Name}-{_run}.json"));
+            Container = builder.Build();
+            Container.Resolve<IServerLocationService>().SetServerLocation(serverAddress);
         }
 
-        public ILogService Log { get; }
+        public IContainer Container { get; }
 
-        public LocalConfigService Config { get; }
+        public ILogService Log => Container.Resolve<ILogService>();
 
-        public OrderProcessorService Orders { get; }
+        public IStateMachine<PrinterSettingModel> Printers => State<PrinterSettingModel>();
 
-        public StateMachine<PrinterSettingModel> Printers { get; }
+        public IPrintJobFactory Jobs => Container.Resolve<IPrintJobFactory>();
 
-        public PrintJobFactory Jobs { get; }
+        public IPrintSchedulerFactory Managers => Container.Resolve<IPrintSchedulerFactory>();
 
-        public PrintManagerFactory Managers { get; }
-
-        public StateMachine<T> State<T>() where T : class => new StateMachine<T>($"{typeof(T).Name}-{_run}.json", false);
+        public IStateMachine<T> State<T>() where T : class => Container.Resolve<IStateMachine<T>>();
 
         /// <summary>
-        /// A native (JSON) label template file whose format prints the given fields.
+        /// Logs the admin user in to the stand-in server, as the login screen does.
         /// </summary>
-        public static TemplateWithImage NativeTemplate(string formatString, params string[] fields)
+        public async Task<PrintPipeline> LoginAsync()
         {
-            var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".label");
+            Assert.True(await Container.Resolve<IOnlineConnectivityService>().CheckOnlineNowAsync());
+            Assert.True((await Container.Resolve<IAuthorizationService>().UserLogin("admin", "Torrimex1!")).Success);
+            return this;
+        }
+
+        /// <summary>
+        /// A printer's settings saved under a name unique to the test; a Zebra printer is reached
+        /// over the network at the listener.
+        /// </summary>
+        public async Task<string> AddPrinterAsync(PrinterDriverType type, PrinterListener listener = null, string templatePath = null)
+        {
+            var printer = type + "-" + Guid.NewGuid().ToString("N");
+            await Printers.AddStateEntryAsync(new PrinterSettingModel
+            {
+                Name = printer,
+                PrinterType = type,
+                PrinterCommsType = listener != null ? PrinterCommsType.Network : PrinterCommsType.Usb,
+                PortConnectionString = listener != null ? "127.0.0.1:" + listener.Port : null,
+                TemplatePath = templatePath
+            });
+            return printer;
+        }
+
+        /// <summary>
+        /// Writes a native (JSON) label template file whose format prints the given fields and
+        /// loads it as the program does (its thumbnail is rendered on first load).
+        /// </summary>
+        public TemplateWithImage NativeTemplate(string formatString, params string[] fields)
+        {
+            var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".lfpt");
             File.WriteAllText(path, Newtonsoft.Json.JsonConvert.SerializeObject(new
             {
                 Version = 1,
@@ -77,7 +112,7 @@ namespace PrinterApi.Tests
                 FormatString = formatString,
                 FormatProperties = fields
             }));
-            return new TemplateWithImage(path, PrintTemplateType.TorrimexNative, null, PrinterDriverType.Zebra);
+            return Container.Resolve<ITemplateServiceFactory>().LoadTemplate(path);
         }
 
         /// <summary>
@@ -115,19 +150,49 @@ namespace PrinterApi.Tests
             ((IDisposable)manager).Dispose();
             return left;
         }
+
+        /// <summary>
+        /// The labels the mock printer wrote (to C:\MockPrinter\&lt;job&gt;.txt, a relative folder
+        /// off Windows) that contain the text, once there are at least the expected number.
+        /// </summary>
+        public static async Task<string[]> MockPrintedAsync(string text, int expected)
+        {
+            var deadline = DateTime.UtcNow.AddSeconds(15);
+            string[] printed;
+            do
+            {
+                await Task.Delay(200);
+                printed = Directory.Exists(@"C:\MockPrinter")
+                    ? Directory.GetFiles(@"C:\MockPrinter").Select(File.ReadAllText).Where(t => t.Contains(text)).ToArray()
+                    : new string[0];
+            }
+            while (printed.Length < expected && DateTime.UtcNow < deadline);
+
+            return printed;
+        }
+
+        public static int CountOf(string text, string part)
+        {
+            return (text.Length - text.Replace(part, "").Length) / part.Length;
+        }
     }
 
     /// <summary>
-    /// A network label printer on 127.0.0.1: accepts connections and keeps all it receives.
+    /// A network label printer on 127.0.0.1: accepts connections and keeps all it receives. Given
+    /// status answers, it answers each ~HS on its connection with the next one (the last one
+    /// repeats); without them it never answers.
     /// </summary>
     public sealed class PrinterListener : IDisposable
     {
         private readonly TcpListener _listener = new TcpListener(IPAddress.Loopback, 0);
         private readonly ConcurrentQueue<string> _received = new ConcurrentQueue<string>();
         private readonly CancellationTokenSource _stop = new CancellationTokenSource();
+        private readonly string[] _statusAnswers;
+        private int _statusQueries;
 
-        public PrinterListener()
+        public PrinterListener(params string[] statusAnswers)
         {
+            _statusAnswers = statusAnswers;
             _listener.Start();
             Task.Run(AcceptAsync);
         }
@@ -135,6 +200,8 @@ namespace PrinterApi.Tests
         public int Port => ((IPEndPoint)_listener.LocalEndpoint).Port;
 
         public string Received => string.Concat(_received);
+
+        public int StatusQueries => _statusQueries;
 
         private async Task AcceptAsync()
         {
@@ -150,18 +217,38 @@ namespace PrinterApi.Tests
                     return;
                 }
 
-                _ = Task.Run(async () =>
+                _ = Task.Run(() => ServeAsync(client));
+            }
+        }
+
+        private async Task ServeAsync(TcpClient client)
+        {
+            using (client)
+            {
+                var stream = client.GetStream();
+                var text = new StringBuilder();
+                var buffer = new byte[4096];
+                var answered = 0;
+                int read;
+                while ((read = await stream.ReadAsync(buffer, 0, buffer.Length)) > 0)
                 {
-                    using (client)
-                    using (var reader = new StreamReader(client.GetStream(), Encoding.UTF8))
+                    text.Append(Encoding.UTF8.GetString(buffer, 0, read));
+                    var queries = (text.Length - text.ToString().Replace("~HS", "").Length) / 3;
+                    for (; answered < queries; answered++)
                     {
-                        var text = await reader.ReadToEndAsync();
-                        if (text.Length > 0)
+                        Interlocked.Increment(ref _statusQueries);
+                        if (_statusAnswers.Length > 0)
                         {
-                            _received.Enqueue(text);
+                            var answer = Encoding.UTF8.GetBytes(_statusAnswers[Math.Min(answered, _statusAnswers.Length - 1)]);
+                            await stream.WriteAsync(answer, 0, answer.Length);
                         }
                     }
-                });
+                }
+
+                if (text.Length > 0)
+                {
+                    _received.Enqueue(text.ToString());
+                }
             }
         }
 

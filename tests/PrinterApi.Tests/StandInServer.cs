@@ -2,27 +2,19 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Threading.Tasks;
-using Autofac;
-using Melvetor.Squid.Contract.Services;
-using Melvetor.Squid.Logging.Log4Net.Glue;
-using Torrimex.Client.Contract.Config;
-using Torrimex.Client.Contract.Service;
-using Torrimex.Client.Glue;
 using Xunit;
 
 namespace PrinterApi.Tests
 {
     /// <summary>
-    /// The stand-in Torrimex server as its own process on a free 127.0.0.1 port, and a client
-    /// container glued to it with the admin user logged in.
+    /// The stand-in Torrimex server as its own process on a free 127.0.0.1 port; each test gets a
+    /// print back end logged in to it.
     /// </summary>
     public class StandInServer : IAsyncLifetime
     {
         private Process _process;
 
         public string Address { get; private set; }
-
-        public IContainer Container { get; private set; }
 
         public async Task InitializeAsync()
         {
@@ -38,19 +30,15 @@ namespace PrinterApi.Tests
 
             Assert.NotNull(line);
             Address = line.Substring("Listening on ".Length).Trim();
-            var builder = new ContainerBuilder();
-            builder.RegisterLog4NetOutputter();
-            builder.RegisterTorrimexLogService();
-            builder.RegisterTorrimexRepos(typeof(Client.Tests.Shared.TestServerLocationService));
-            Container = builder.Build();
-            Container.Resolve<IServerLocationService>().SetServerLocation(Address);
-            Assert.True(await Container.Resolve<IOnlineConnectivityService>().CheckOnlineNowAsync());
-            Assert.True((await Container.Resolve<IAuthorizationService>().UserLogin("admin", "Torrimex1!")).Success);
         }
+
+        /// <summary>
+        /// A print back end of its own, with the admin user logged in to this server.
+        /// </summary>
+        public Task<PrintPipeline> PipelineAsync() => new PrintPipeline(Address).LoginAsync();
 
         public Task DisposeAsync()
         {
-            Container?.Dispose();
             if (_process != null && !_process.HasExited)
             {
                 _process.Kill();
