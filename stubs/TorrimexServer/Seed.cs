@@ -40,7 +40,7 @@ namespace TorrimexServer
                 {
                     ["Name"] = s.Item1, ["SkuNumber"] = s.Item2, ["CompanyPrefix"] = "9312345", ["ItemReference"] = s.Item3, ["TemplateId"] = EntitySet.IdOf(template),
                     ["SkuType"] = "Standard", ["SkuEncodingType"] = "Sgtin", ["Description"] = s.Item1,
-                    ["SkuExtendedPropertyList"] = new JsonArray(new JsonObject { ["ExtendedPropertyId"] = EntitySet.IdOf(colour), ["Name"] = "Colour", ["Value"] = s.Item4 }),
+                    ["SkuExtendedPropertyList"] = new JsonArray(new JsonObject { ["ExtendedPropertyId"] = EntitySet.IdOf(colour), ["ExtendedPropertyName"] = "Colour", ["ExtendedPropertyDataType"] = "String", ["Value"] = s.Item4 }),
                 };
                 sku["BarcodeNumber"] = Gtin(sku);
                 return Add("Skus", sku);

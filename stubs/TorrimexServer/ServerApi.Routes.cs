@@ -612,7 +612,8 @@ namespace TorrimexServer
         /// <summary>
         /// Imports item rows keyed by UniqueProperty. CreateOrUpdate (and any other operation)
         /// creates or updates, UpdateOnly skips unknown rows, CreateIgnoreExisting skips known rows,
-        /// Delete removes. SkuNumber and rows with a TemplateField resolve to references by name.
+        /// Delete removes. SkuNumber and rows with a TemplateField resolve to references by name (an
+        /// empty one to none).
         /// </summary>
         private JsonObject ImportItems(JsonObject body, Guid? userId)
         {
@@ -638,14 +639,22 @@ namespace TorrimexServer
                         }
                         else if (field != null && !string.IsNullOrEmpty(Text(field, "MappedFieldName")))
                         {
-                            var set = name is "AssignedPlace" or "Place" ? "Places" : name is "ParentItem" ? "Items" : name + "s";
+                            // An item's template is its SKU.
+                            var set = name is "AssignedPlace" or "Place" ? "Places" : name is "ParentItem" ? "Items" : name is "Template" ? "Skus" : name + "s";
                             var mapped = Text(field, "MappedFieldValue") ?? value;
+                            if (string.IsNullOrEmpty(mapped))
+                            {
+                                // No value: the row sets no such reference.
+                                continue;
+                            }
+
                             var target = _store[set].All().FirstOrDefault(e => Text(e, Text(field, "MappedFieldName")) == mapped)
                                          ?? throw new ApiException(400, "InvalidReference", $"No {name} with {Text(field, "MappedFieldName")} {mapped}", name);
-                            entity[name + "Id"] = EntitySet.IdOf(target);
+                            entity[name is "Template" ? "SkuId" : name + "Id"] = EntitySet.IdOf(target);
                         }
-                        else
+                        else if (!string.IsNullOrEmpty(value))
                         {
+                            // An empty cell sets nothing.
                             entity[name] = value;
                         }
                     }

@@ -14,6 +14,7 @@ using Melvetor.Squid.Contract.Services;
 using Melvetor.Squid.Logging.Contract;
 using Melvetor.Squid.Logging.Log4Net.Glue;
 using Torrimex.Client.Contract.Config;
+using Torrimex.Client.Contract.Repo;
 using Torrimex.Client.Contract.Service;
 using Torrimex.Client.Glue;
 using Torrimex.Print.PrinterApi.Contract;
@@ -31,7 +32,7 @@ namespace PrinterApi.Tests
     /// the 012 glue); only the server location and the state file names (unique to the run) are
     /// the tests' own.
     /// </summary>
-    public class PrintPipeline
+    public class PrintPipeline : IDisposable
     {
         private readonly string _run = Guid.NewGuid().ToString("N");
 
@@ -53,6 +54,10 @@ namespace PrinterApi.Tests
                     (p, c) => $"{p.Member.DeclaringType.GetGenericArguments()[0].Name}-{_run}.json"));
             Container = builder.Build();
             Container.Resolve<IServerLocationService>().SetServerLocation(serverAddress);
+
+            // A first run's settings, as the program's start gives them.
+            State<TorrimexSetting>().AddStateEntryAsync(new TorrimexSetting()).Wait();
+            State<BarcodeScannerSetting>().AddStateEntryAsync(new BarcodeScannerSetting()).Wait();
         }
 
         public IContainer Container { get; }
@@ -67,14 +72,26 @@ namespace PrinterApi.Tests
 
         public IStateMachine<T> State<T>() where T : class => Container.Resolve<IStateMachine<T>>();
 
+        public TorrimexSetting Settings => State<TorrimexSetting>().GetStateCollection().First();
+
         /// <summary>
-        /// Logs the admin user in to the stand-in server, as the login screen does.
+        /// Logs the admin user in to the stand-in server, as the login screen does, and makes its
+        /// first place the printer's place (a setting).
         /// </summary>
         public async Task<PrintPipeline> LoginAsync()
         {
             Assert.True(await Container.Resolve<IOnlineConnectivityService>().CheckOnlineNowAsync());
             Assert.True((await Container.Resolve<IAuthorizationService>().UserLogin("admin", "Torrimex1!")).Success);
+            Settings.PrinterPlaceId = (await Container.Resolve<IPlaceRepo>().QueryPlaces()).Items.First().Id;
             return this;
+        }
+
+        /// <summary>
+        /// Stops the print queues and the after-print work with the container.
+        /// </summary>
+        public void Dispose()
+        {
+            Container.Dispose();
         }
 
         /// <summary>
@@ -113,6 +130,46 @@ namespace PrinterApi.Tests
                 FormatProperties = fields
             }));
             return Container.Resolve<ITemplateServiceFactory>().LoadTemplate(path);
+        }
+
+        /// <summary>
+        /// A print model of the server's first SKU (SKU-0001) with its substrings, as the print
+        /// screens build it.
+        /// </summary>
+        public async Task<PrintModel> SkuModelAsync(PrintModelType type, string printer, TemplateWithImage template, int quantity)
+        {
+            var skus = Container.Resolve<ISkuRepo>();
+            var sku = await skus.GetSku((await skus.QuerySkus()).Items.First(s => s.SkuNumber == "SKU-0001").Id);
+            return new PrintModel
+            {
+                Id = Guid.NewGuid(),
+                Name = sku.Name,
+                Printer = printer,
+                PrintType = type,
+                PrintQuantity = quantity,
+                SkuSummary = sku,
+                PrintTemplate = template,
+                PrintProperties = Container.Resolve<ISubStringService>().GetSubStringList(sku)
+            };
+        }
+
+        /// <summary>
+        /// Waits (up to a minute) until the condition holds.
+        /// </summary>
+        public static async Task<bool> EventuallyAsync(Func<Task<bool>> condition)
+        {
+            var deadline = DateTime.UtcNow.AddSeconds(60);
+            while (!await condition())
+            {
+                if (DateTime.UtcNow > deadline)
+                {
+                    return false;
+                }
+
+                await Task.Delay(200);
+            }
+
+            return true;
         }
 
         /// <summary>

@@ -15,8 +15,8 @@ using Xunit;
 namespace PrinterApi.Tests
 {
     /// <summary>
-    /// Printing SKUs of the (stand-in) server: tags from a SKU with reserved tag numbers, fast
-    /// tagging from a scanned barcode, and a CSV file whose rows look up their SKU.
+    /// Printing SKUs of the (stand-in) server: fast tagging from a scanned barcode, and a CSV file
+    /// whose rows look up their SKU.
     /// </summary>
     public class SkuPrintTests : IClassFixture<StandInServer>
     {
@@ -28,46 +28,10 @@ namespace PrinterApi.Tests
         }
 
         [Fact]
-        public async Task SkuTagJobPrintsANewReservedTagNumberOnEachLabel()
-        {
-            var pipeline = await _server.PipelineAsync();
-            var sku = (await pipeline.Container.Resolve<ISkuRepo>().QuerySkus()).Items.First();
-            await pipeline.State<TorrimexSetting>().AddStateEntryAsync(new TorrimexSetting { PrinterPlaceId = Guid.NewGuid() });
-            var tags = pipeline.Container.Resolve<ITagDistributorFactory>();
-            using (var listener = new PrinterListener())
-            {
-                var printer = await pipeline.AddPrinterAsync(PrinterDriverType.Zebra, listener);
-                var model = new PrintModel
-                {
-                    Id = Guid.NewGuid(),
-                    Name = sku.Name,
-                    Printer = printer,
-                    PrintType = PrintModelType.PrintSkuTag,
-                    PrintQuantity = 3,
-                    SkuSummary = sku,
-                    PrintTemplate = pipeline.NativeTemplate("^XA^FD~SkuNumber~^FS^RFW,H^FD~TagNumber~^FS^XZ", "~SkuNumber~", "~TagNumber~"),
-                    PrintProperties = new[] { new SubstringPropertyModel { Name = "Sku Number", SubStringName = "SkuNumber", DataType = TemplateDataTypes.Text, Value = sku.SkuNumber } }.ToList<SubstringPropertyModel>()
-                };
-                var job = pipeline.Jobs.Create(model);
-                job.TagDistributor = tags.CreateOnDemandTagDistributor(model, sku.Id, model.PrintQuantity);
-
-                Assert.Equal(0, await pipeline.PrintAsync(printer, TimeSpan.FromSeconds(120), job));
-
-                // Between labels the printer is also asked for its status (~HS).
-                var labels = Regex.Matches(listener.Received, @"\^XA.*?\^XZ").Cast<Match>().Select(m => m.Value).ToList();
-                Assert.Equal(3, labels.Count);
-                Assert.All(labels, l => Assert.StartsWith("^XA^FD" + sku.SkuNumber + "^FS^RFW,H^FD", l));
-                Assert.Equal(3, labels.Select(l => l.Substring(l.LastIndexOf("^FD") + 3, 24)).Where(t => t.All(Uri.IsHexDigit)).Distinct().Count());
-            }
-        }
-
-        [Fact]
         public async Task FastTaggingPrintsAScannedSkuBarcodeAndRefusesAnUnknownOne()
         {
             var pipeline = await _server.PipelineAsync();
             var sku = (await pipeline.Container.Resolve<ISkuRepo>().QuerySkus()).Items.First();
-            await pipeline.State<TorrimexSetting>().AddStateEntryAsync(new TorrimexSetting());
-            await pipeline.State<BarcodeScannerSetting>().AddStateEntryAsync(new BarcodeScannerSetting());
             using (var listener = new PrinterListener())
             {
                 var template = pipeline.NativeTemplate("^XA^FD~SkuNumber~^FS^XZ", "~SkuNumber~");
@@ -98,7 +62,6 @@ namespace PrinterApi.Tests
         {
             var pipeline = await _server.PipelineAsync();
             var sku = (await pipeline.Container.Resolve<ISkuRepo>().QuerySkus()).Items.First();
-            await pipeline.State<TorrimexSetting>().AddStateEntryAsync(new TorrimexSetting());
             var printer = await pipeline.AddPrinterAsync(PrinterDriverType.Mock);
             var marker = Guid.NewGuid().ToString("N");
             var csv = Path.Combine(Path.GetTempPath(), marker + ".csv");

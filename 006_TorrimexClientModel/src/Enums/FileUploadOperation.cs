@@ -10,8 +10,9 @@ namespace Torrimex.Client.Model.Enums
         CreateIgnoreExisting,
         Delete,
         /// <summary>
-        /// Update existing entities only; the same value as UpdateOnly.
+        /// Creates the rows not found by the unique property and updates the others (bulk item
+        /// creation keyed by tag number); the same value as CreateOrUpdate.
         /// </summary>
-        Update = UpdateOnly,
+        Update = CreateOrUpdate,
     }
 }

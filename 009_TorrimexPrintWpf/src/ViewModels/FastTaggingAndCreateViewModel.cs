@@ -142,7 +142,7 @@ namespace Torrimex.Print.Wpf.ViewModels
             {
                 FastTagModel.IsInitializing = true;
 
-                await _fastTaggingService.StartServiceAsync(PrintModelType.Any);
+                await _fastTaggingService.StartServiceAsync(PrintModelType.FastTagAndCreate);
 
                 // Each handler is removed before it is added so that a retry or a second printer
                 // change never subscribes twice and fires the same message twice. Removing a

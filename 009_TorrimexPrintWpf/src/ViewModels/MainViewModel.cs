@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Caliburn.Micro;
+using Torrimex.Client.Model.Enums;
 using Torrimex.Print.PrinterApi.Contract;
 using Torrimex.Print.PrinterApi.Extensions;
 using Torrimex.Print.PrinterApi.Implementation;
@@ -39,11 +40,9 @@ namespace Torrimex.Print.Wpf.ViewModels
         private readonly IReconnectViewModelFactory _reconnectFactory;
         private readonly IOrderExporter _orderExporter;
         private readonly IPrintJobFactory _printJobFactory;
-        private readonly IPrintSchedulerFactory _printSchedulerFactory;
-        private readonly ITagDistributorFactory _tagDistributorFactory;
+        private readonly PrintQueueService _printQueueService;
         private readonly SettingsViewModel _settingsViewModel;
         private readonly ToastViewModel _toastViewModel;
-        private readonly Dictionary<string, IPrintManager> _printManagers = new Dictionary<string, IPrintManager>();
         private string _printStatus;
 
         public MainViewModel(MenuManagerViewModel menuManager,
@@ -54,8 +53,7 @@ namespace Torrimex.Print.Wpf.ViewModels
             IReconnectViewModelFactory reconnectFactory,
             IOrderExporter orderExporter,
             IPrintJobFactory printJobFactory,
-            IPrintSchedulerFactory printSchedulerFactory,
-            ITagDistributorFactory tagDistributorFactory,
+            PrintQueueService printQueueService,
             SettingsViewModel settingsViewModel)
         {
             MenuManager = menuManager;
@@ -66,8 +64,9 @@ namespace Torrimex.Print.Wpf.ViewModels
             _reconnectFactory = reconnectFactory;
             _orderExporter = orderExporter;
             _printJobFactory = printJobFactory;
-            _printSchedulerFactory = printSchedulerFactory;
-            _tagDistributorFactory = tagDistributorFactory;
+            _printQueueService = printQueueService;
+            _printQueueService.PrintManagerError += (s, e) => Handle(new PrintAppErrorMessage(e.ExceptionType));
+            _printQueueService.JobListUpdated += (s, e) => PrintStatus = $"{((IPrintManager)s).PrinterName}: {e.JobCount} job(s) pending";
             _settingsViewModel = settingsViewModel;
             _toastViewModel = new ToastViewModel(logger);
             DisplayName = "Melvetor Print";
@@ -97,6 +96,8 @@ namespace Torrimex.Print.Wpf.ViewModels
         protected override async void OnActivate()
         {
             base.OnActivate();
+            // The saved print queues resume and the after-print work starts.
+            await _printQueueService.StartAsync();
             await MenuManager.RefreshMenuAsync();
         }
 
@@ -118,10 +119,11 @@ namespace Torrimex.Print.Wpf.ViewModels
         }
 
         /// <summary>
-        /// Logs out: the login window comes back and this window closes.
+        /// Logs out: the print queues stop, the login window comes back and this window closes.
         /// </summary>
-        public void Logout()
+        public async void Logout()
         {
+            await _printQueueService.StopAsync();
             _windowManager.ShowWindow(_loginViewModel);
             TryClose();
         }
@@ -177,7 +179,14 @@ namespace Torrimex.Print.Wpf.ViewModels
                 case PrintAppErrorType.ServerDown:
                 case PrintAppErrorType.ConnectionIssue:
                 case PrintAppErrorType.Could_not_connect_to_server:
-                    Execute.OnUIThread(() => _windowManager.ShowDialog(_reconnectFactory.Create()));
+                    // The queues that stopped start again once the server is back.
+                    Execute.OnUIThread(async () =>
+                    {
+                        if (_windowManager.ShowDialog(_reconnectFactory.Create()) == true)
+                        {
+                            await _printQueueService.StartPausedQueuesAsync();
+                        }
+                    });
                     break;
                 default:
                     ShowToast(ToastType.Error, "Error", message.ErrorType.ToString().Replace('_', ' '));
@@ -194,7 +203,7 @@ namespace Torrimex.Print.Wpf.ViewModels
         {
             // One label for the scanned serial number.
             message.Model.PrintQuantity = 1;
-            message.Model.SerializedList = new List<string> { message.SerialNumber };
+            PrintPropertyExtensions.UpdateSgtinProperty(message.Model.PrintProperties, TemplateDataTypes.SerialNumber, message.SerialNumber);
             await QueuePrintModelAsync(message.Model);
         }
 
@@ -223,34 +232,14 @@ namespace Torrimex.Print.Wpf.ViewModels
         }
 
         /// <summary>
-        /// Gives the job its tag numbers (the existing item's tag, or numbers reserved for its SKU)
-        /// and adds it to its printer's queue; the queue starts, with its saved jobs, on first use.
+        /// Adds the job to its printer's queue.
         /// </summary>
         private async Task QueuePrintJobAsync(IPrintJob printJob)
         {
             try
             {
-                var model = printJob.PrintModel;
-                if (printJob.TagDistributor == null && !string.IsNullOrEmpty(model.ExistingItemTag))
-                {
-                    printJob.TagDistributor = _tagDistributorFactory.CreateMappedTagDistributor(model.ExistingItemTag);
-                }
-                else if (printJob.TagDistributor == null && model.SkuSummary != null)
-                {
-                    printJob.TagDistributor = _tagDistributorFactory.CreateOnDemandTagDistributor(model, model.SkuSummary.Id, model.PrintQuantity);
-                }
-
-                if (!_printManagers.TryGetValue(model.Printer, out var printManager))
-                {
-                    printManager = _printSchedulerFactory.Create(model.Printer);
-                    printManager.PrintManagerError += (s, e) => Handle(new PrintAppErrorMessage(e.ExceptionType));
-                    printManager.JobListUpdated += (s, e) => PrintStatus = $"{printManager.PrinterName}: {printManager.GetPendingJobCount()} job(s) pending";
-                    _printManagers[model.Printer] = printManager;
-                    await printManager.LoadJobsFromStateMachineAsync();
-                    _ = printManager.StartAsync();
-                }
-                await printManager.AddToPrintBufferAsync(printJob);
-                ShowToast(ToastType.Information, "Print", $"{model.PrintQuantity} label(s) of {model.Name} queued on {model.Printer}");
+                await _printQueueService.QueueAsync(printJob);
+                ShowToast(ToastType.Information, "Print", $"{printJob.PrintModel.PrintQuantity} label(s) of {printJob.PrintModel.Name} queued on {printJob.PrintModel.Printer}");
             }
             catch (Exception e)
             {
@@ -268,12 +257,8 @@ namespace Torrimex.Print.Wpf.ViewModels
         {
             if (close)
             {
-                // The queues stop (saving their progress) and start again on the next print.
-                foreach (var printManager in _printManagers.Values)
-                {
-                    printManager.TerminateSchedulerAsync();
-                }
-                _printManagers.Clear();
+                // Each queue saves its progress and stops; they resume at the next login.
+                _ = _printQueueService.StopAsync();
             }
             base.OnDeactivate(close);
         }

@@ -8,6 +8,8 @@ using Torrimex.Client.Model.Model;
 using Torrimex.Print.PrinterApi.EventArgs;
 using Torrimex.Print.PrinterApi.Extensions;
 using Torrimex.Print.PrinterApi.Implementation;
+using Torrimex.Print.PrinterApi.Messenger;
+using Torrimex.Print.PrinterApi.Messenger.Messages;
 using Torrimex.Print.PrinterApi.Model;
 
 namespace Torrimex.Print.PrinterApi.Contract
@@ -238,6 +240,7 @@ namespace Torrimex.Print.PrinterApi.Contract
                     label.ModelSnapshot,
                     label.TagNumber
                     );
+                new TagPrintedMessage(label.ModelSnapshot, label.TagNumber).Send();
 
                 _tagNumberBatch.RemoveBy(x => x.Key == label.TagNumber);
                 

@@ -208,11 +208,7 @@ namespace Torrimex.Print.PrinterApi.Model
         /// <summary>
         /// Fast tag print for tag distribution and create the corresponding item.
         /// </summary>
-        FastTagAndCreate,
-        /// <summary>
-        /// Any print type: the caller does not narrow the request.
-        /// </summary>
-        Any
+        FastTagAndCreate
     }
 
     /// <summary>
