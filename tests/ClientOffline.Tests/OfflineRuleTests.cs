@@ -104,6 +104,20 @@ namespace ClientOffline.Tests
             Assert.Equal(agentId, auth.GetLoggedInAgentId());
         }
 
+        [Fact]
+        public async Task AnAgentLogsInWhileAUserIsLoggedIn_AndItsHeartbeatReachesTheServer()
+        {
+            await using var client = await OfflineClient.StartAsync();
+            var auth = client.Get<IAuthorizationService>();
+            auth.AllowOffline = true;
+            var login = await auth.AgentLogin("AGENT-0001");
+            Assert.True(login.Success, string.Join(", ", login.Messages));
+
+            var agents = client.Get<IAgentRepo>();
+            Assert.True(await agents.SendHeartBeat(new Torrimex.Client.Model.Dto.Agent.AgentHeartBeatDto()));
+            Assert.NotNull((await agents.GetLoggedInAgent()).LastHeartBeatDateTime);
+        }
+
         public class CachedClusterEntity : SqliteCacheEntity
         {
         }

@@ -30,6 +30,8 @@ namespace Torrimex.Client.Repo
         {
         }
 
+        protected override bool SendsAgentToken => true;
+
         public async Task<AgentDetailDto> GetLoggedInAgent() => await Get<AgentDetailDto>("GetLoggedInAgent");
 
         public async Task<bool> SendHeartBeat(AgentHeartBeatDto heartBeat) => await Post(heartBeat, "SendHeartBeat");

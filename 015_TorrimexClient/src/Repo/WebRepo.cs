@@ -73,6 +73,12 @@ namespace Torrimex.Client.Repo
         {
         }
 
+        /// <summary>
+        /// True in the repo of the agent's own calls: they carry the agent's token even while a
+        /// user is logged in.
+        /// </summary>
+        protected virtual bool SendsAgentToken => false;
+
         #region IBaseWebRepo
 
         /// <inheritdoc />
@@ -255,7 +261,7 @@ namespace Torrimex.Client.Repo
         {
             var tokens = await GetFreshTokensAsync();
             var url = await BuildUrlAsync(relativeUrl);
-            return await _transferer.GetResponse(method, url, content, tokens?.UserTokens?.Token, null, tokens?.AgentTokens?.Token);
+            return await _transferer.GetResponse(method, url, content, SendsAgentToken ? null : tokens?.UserTokens?.Token, null, tokens?.AgentTokens?.Token);
         }
 
         /// <summary>
