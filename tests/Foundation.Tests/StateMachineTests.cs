@@ -48,5 +48,14 @@ namespace Foundation.Tests
             Assert.Empty(new StateMachine<Entry>(fileName).GetStateCollection());
             Assert.Null(await new StateMachine<Entry>(fileName).GetState(e => true));
         }
+
+        [Fact]
+        public async Task ACollectionSetBeforeAnyReadIsWrittenToANewFolder()
+        {
+            var fileName = Path.Combine(Guid.NewGuid().ToString("N"), "state.json");
+            await new StateMachine<Entry>(fileName, false).SetStateCollection(new[] { new Entry { Name = "a" } }.ToList());
+
+            Assert.Equal("a", new StateMachine<Entry>(fileName).GetStateCollection().Single().Name);
+        }
     }
 }

@@ -426,6 +426,8 @@ namespace Torrimex.Printer.State.Implementation
 
                 await Task.Run(() =>
                 {
+                    // A collection set before any was read may be the first write of the file.
+                    Directory.CreateDirectory(Path.GetDirectoryName(_fullFilePath));
                     // The whole collection is rewritten on every change; the file always holds a
                     // single JSON array.
                     File.WriteAllText(_fullFilePath, JsonConvert.SerializeObject(_stateCollection));
