@@ -13,6 +13,7 @@ using Torrimex.Print.Wpf.Messages;
 using Torrimex.Print.Wpf.Model;
 using Torrimex.Print.Wpf.Services.Messaging.Message;
 using Torrimex.Print.Wpf.ViewModels.Configuration;
+using Torrimex.Printer.State.Contract;
 using Melvetor.Squid.Contract.Enums;
 using Melvetor.Squid.Logging.Contract;
 using Melvetor.Squid.Messaging.Registration;
@@ -41,6 +42,8 @@ namespace Torrimex.Print.Wpf.ViewModels
         private readonly IOrderExporter _orderExporter;
         private readonly IPrintJobFactory _printJobFactory;
         private readonly PrintQueueService _printQueueService;
+        private readonly ICloudLabelTemplateService _cloudLabelTemplateService;
+        private readonly IStateMachine<TorrimexSetting> _settings;
         private readonly SettingsViewModel _settingsViewModel;
         private readonly ToastViewModel _toastViewModel;
         private string _printStatus;
@@ -54,6 +57,8 @@ namespace Torrimex.Print.Wpf.ViewModels
             IOrderExporter orderExporter,
             IPrintJobFactory printJobFactory,
             PrintQueueService printQueueService,
+            ICloudLabelTemplateService cloudLabelTemplateService,
+            IStateMachine<TorrimexSetting> settings,
             SettingsViewModel settingsViewModel)
         {
             MenuManager = menuManager;
@@ -65,6 +70,8 @@ namespace Torrimex.Print.Wpf.ViewModels
             _orderExporter = orderExporter;
             _printJobFactory = printJobFactory;
             _printQueueService = printQueueService;
+            _cloudLabelTemplateService = cloudLabelTemplateService;
+            _settings = settings;
             _printQueueService.PrintManagerError += (s, e) => Handle(new PrintAppErrorMessage(e.ExceptionType));
             _printQueueService.JobListUpdated += (s, e) => PrintStatus = $"{((IPrintManager)s).PrinterName}: {e.JobCount} job(s) pending";
             _settingsViewModel = settingsViewModel;
@@ -98,6 +105,11 @@ namespace Torrimex.Print.Wpf.ViewModels
             base.OnActivate();
             // The saved print queues resume and the after-print work starts.
             await _printQueueService.StartAsync();
+            var setting = (await _settings.GetStateCollectionAsync()).FirstOrDefault();
+            if (setting != null && (setting.UseSkuCloudTemplates || setting.UseOrderCloudTemplates))
+            {
+                await _cloudLabelTemplateService.SyncLabelTemplateCatalogueAsync();
+            }
             await MenuManager.RefreshMenuAsync();
         }
 

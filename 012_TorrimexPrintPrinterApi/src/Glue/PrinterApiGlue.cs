@@ -1,6 +1,8 @@
 using System.Linq;
+using System.Net.Http;
 using Autofac;
 using Autofac.Core;
+using Microsoft.Extensions.DependencyInjection;
 using Torrimex.Print.PrinterApi.Contract;
 using Torrimex.Print.PrinterApi.Implementation;
 using Torrimex.Printer.State.Contract;
@@ -15,8 +17,8 @@ namespace Torrimex.Print.PrinterApi.Glue
     {
         /// <summary>
         /// Registers each saved state (one file per type it holds), the services, factories and
-        /// repos of the Implementation and Service namespaces (shared), and a print job scheduler
-        /// for each print manager. Needs the logging service and the Torrimex repos registered.
+        /// repos of the Implementation and Service namespaces (shared), a print job scheduler for
+        /// each print manager, and the HTTP client factory of the cloud template downloads. Needs the logging service and the Torrimex repos registered.
         /// </summary>
         public static ContainerBuilder RegisterPrinterApi(this ContainerBuilder builder)
         {
@@ -33,6 +35,10 @@ namespace Torrimex.Print.PrinterApi.Glue
                     && suffixes.Any(s => t.Name.EndsWith(s)) && t != typeof(PrintManager))
                 .AsSelf().AsImplementedInterfaces().SingleInstance();
             builder.RegisterType<PrintJobScheduler>().As<IPrintJobScheduler>().InstancePerDependency();
+
+            // The HTTP clients that download the cloud label templates.
+            builder.Register(c => new ServiceCollection().AddHttpClient().BuildServiceProvider().GetRequiredService<IHttpClientFactory>())
+                .As<IHttpClientFactory>().SingleInstance();
             return builder;
         }
     }
