@@ -39,7 +39,8 @@ namespace Torrimex.Print.Wpf
 
             // The screens: one of each, as the menu shares them; wizards and dialogs are built by
             // the factories with their runtime data.
-            var perUse = new[] { "SelectDialogViewModel", "ReconnectViewModel", "QueryDefinitionViewModel", "PrinterTemplateSelectionViewModel" };
+            var perUse = new[] { "SelectDialogViewModel", "ReconnectViewModel", "QueryDefinitionViewModel", "PrinterTemplateSelectionViewModel",
+                "CustomFormatBuilderViewModel", "ImportTemplateViewModel", "ExportTemplateViewModel" };
             builder.RegisterAssemblyTypes(typeof(AppBootstrapper).Assembly)
                 .Where(t => t.Name.EndsWith("ViewModel") && !t.IsAbstract && !t.Namespace.Contains("Wizard") && !perUse.Contains(t.Name))
                 .AsSelf().SingleInstance();

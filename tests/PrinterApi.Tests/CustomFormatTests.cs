@@ -1,4 +1,5 @@
-using Torrimex.Print.PrinterApi.Implementation;
+using Autofac;
+using Torrimex.Print.PrinterApi.Contract;
 using System.Collections.Generic;
 using Xunit;
 
@@ -13,7 +14,7 @@ namespace PrinterApi.Tests
         [Fact]
         public void PreviewComposesFieldsThroughTheirConversions()
         {
-            var preview = new CustomFormatPreviewService(new PrintPipeline().Log);
+            var preview = new PrintPipeline().Container.Resolve<ICustomFormatPreviewService>();
             var json = "{\"FormatString\":\"{0}-{1}-{2}-{3}\",\"FormatValues\":["
                 + "{\"Selector\":\"Batch\",\"ConversionString\":\"Batch.Substring(0,3)\"},"
                 + "{\"Selector\":\"Colour\",\"ConversionString\":\"iif(Colour.Length > 9, Colour.Substring(0,9), Colour).ToUpper()\"},"

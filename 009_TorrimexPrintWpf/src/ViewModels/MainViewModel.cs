@@ -47,6 +47,7 @@ namespace Torrimex.Print.Wpf.ViewModels
         private readonly SettingsViewModel _settingsViewModel;
         private readonly ToastViewModel _toastViewModel;
         private string _printStatus;
+        private bool _loggedIn;
 
         public MainViewModel(MenuManagerViewModel menuManager,
             IEventAggregator eventAggregator,
@@ -103,12 +104,17 @@ namespace Torrimex.Print.Wpf.ViewModels
         protected override async void OnActivate()
         {
             base.OnActivate();
-            // The saved print queues resume and the after-print work starts.
-            await _printQueueService.StartAsync();
-            var setting = (await _settings.GetStateCollectionAsync()).FirstOrDefault();
-            if (setting != null && (setting.UseSkuCloudTemplates || setting.UseOrderCloudTemplates))
+            // Once a login (the window is activated again whenever it regains focus): the saved
+            // print queues resume, the after-print work starts and the cloud templates sync.
+            if (!_loggedIn)
             {
-                await _cloudLabelTemplateService.SyncLabelTemplateCatalogueAsync();
+                _loggedIn = true;
+                await _printQueueService.StartAsync();
+                var setting = (await _settings.GetStateCollectionAsync()).FirstOrDefault();
+                if (setting != null && (setting.UseSkuCloudTemplates || setting.UseOrderCloudTemplates))
+                {
+                    await _cloudLabelTemplateService.SyncLabelTemplateCatalogueAsync();
+                }
             }
             await MenuManager.RefreshMenuAsync();
         }
@@ -270,6 +276,7 @@ namespace Torrimex.Print.Wpf.ViewModels
             if (close)
             {
                 // Each queue saves its progress and stops; they resume at the next login.
+                _loggedIn = false;
                 _ = _printQueueService.StopAsync();
             }
             base.OnDeactivate(close);

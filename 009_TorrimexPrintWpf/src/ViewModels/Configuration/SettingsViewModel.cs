@@ -3,7 +3,9 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO.Ports;
 using System.Linq;
+using System.Threading.Tasks;
 using Caliburn.Micro;
+using Torrimex.Print.PrinterApi.Contract;
 using Torrimex.Print.PrinterApi.Enums;
 using Torrimex.Print.PrinterApi.Implementation;
 using Torrimex.Print.PrinterApi.Messenger.Messages;
@@ -11,6 +13,7 @@ using Torrimex.Print.PrinterApi.Model;
 using Torrimex.Print.Wpf.Ioc;
 using Torrimex.Print.Wpf.Messages;
 using Torrimex.Print.Wpf.Model;
+using Torrimex.Print.Wpf.WpfHelpers;
 using Torrimex.Printer.State.Contract;
 using Melvetor.Squid.Contract.Enums;
 using Melvetor.Squid.Logging.Contract;
@@ -19,8 +22,12 @@ using Melvetor.Squid.Messaging.Messages;
 namespace Torrimex.Print.Wpf.ViewModels.Configuration
 {
     /// <summary>
-    /// The settings window: general settings (place, menu options, default printer), the printers
-    /// and the barcode scanner. Save writes them and tells the screens they changed.
+    /// The settings window: general settings (place, menu options, default printer and template,
+    /// item query definitions), the printers and their templates, the barcode scanner, and the
+    /// configuration screens on their own tabs (file import, export templates, overage, label
+    /// template property mapping, label replication), which save themselves. Save writes the
+    /// settings, brings the cloud label templates up to date when they are used, and tells the
+    /// screens the settings changed.
     /// </summary>
     public class SettingsViewModel : TorrimexViewModelBase
     {
@@ -30,6 +37,9 @@ namespace Torrimex.Print.Wpf.ViewModels.Configuration
         private readonly ISelectDialogViewModelFactory _selectDialogFactory;
         private readonly IEventAggregator _eventAggregator;
         private readonly MenuManagerViewModel _menuManager;
+        private readonly ITemplateServiceFactory _templateServiceFactory;
+        private readonly ICloudLabelTemplateService _cloudLabelTemplateService;
+        private readonly Func<QueryDefinitionType, QueryDefinitionViewModel> _queryDefinitionFactory;
         private TorrimexSetting _setting;
         private BarcodeScannerSetting _scannerSetting;
         private ObservableCollection<PrinterSettingModel> _printers = new ObservableCollection<PrinterSettingModel>();
@@ -45,10 +55,22 @@ namespace Torrimex.Print.Wpf.ViewModels.Configuration
             IEventAggregator eventAggregator,
             MenuManagerViewModel menuManager,
             LabelReplicationViewModel labelReplication,
-            OverageSettingsViewModel overageSettings) : base(windowManager, logger)
+            OverageSettingsViewModel overageSettings,
+            ImportTemplateSettingViewModel importTemplateSetting,
+            ExportTemplateListViewModel exportTemplateList,
+            LabelTemplatePropertyMappingViewModel labelTemplatePropertyMapping,
+            ITemplateServiceFactory templateServiceFactory,
+            ICloudLabelTemplateService cloudLabelTemplateService,
+            Func<QueryDefinitionType, QueryDefinitionViewModel> queryDefinitionFactory) : base(windowManager, logger)
         {
             LabelReplication = labelReplication;
             OverageSettings = overageSettings;
+            ImportTemplateSetting = importTemplateSetting;
+            ExportTemplateList = exportTemplateList;
+            LabelTemplatePropertyMapping = labelTemplatePropertyMapping;
+            _templateServiceFactory = templateServiceFactory;
+            _cloudLabelTemplateService = cloudLabelTemplateService;
+            _queryDefinitionFactory = queryDefinitionFactory;
             _torrimexConfig = torrimexConfig;
             _printerConfig = printerConfig;
             _scannerConfig = scannerConfig;
@@ -68,6 +90,21 @@ namespace Torrimex.Print.Wpf.ViewModels.Configuration
         /// The export overage screen, shown on its own tab.
         /// </summary>
         public OverageSettingsViewModel OverageSettings { get; }
+
+        /// <summary>
+        /// The file import settings (the CSV import mappings), shown on their own tab.
+        /// </summary>
+        public ImportTemplateSettingViewModel ImportTemplateSetting { get; }
+
+        /// <summary>
+        /// The export templates (CSV export mapping), shown on their own tab out of select mode.
+        /// </summary>
+        public ExportTemplateListViewModel ExportTemplateList { get; }
+
+        /// <summary>
+        /// The label template property mapping, shown on its own tab.
+        /// </summary>
+        public LabelTemplatePropertyMappingViewModel LabelTemplatePropertyMapping { get; }
 
         /// <summary>
         /// The general settings being edited.
@@ -117,8 +154,24 @@ namespace Torrimex.Print.Wpf.ViewModels.Configuration
             {
                 _selectedPrinter = value;
                 NotifyOfPropertyChange(nameof(SelectedPrinter));
+                NotifyOfPropertyChange(nameof(PrinterTemplatePath));
             }
         }
+
+        /// <summary>
+        /// The selected printer's template (chosen in ChoosePrinterTemplate).
+        /// </summary>
+        public string PrinterTemplatePath => SelectedPrinter?.TemplatePath;
+
+        /// <summary>
+        /// The default template, used with the default printer (chosen in ChooseDefaultTemplate).
+        /// </summary>
+        public string DefaultTemplatePath => Setting?.SelectedTemplate;
+
+        /// <summary>
+        /// How many conditions the item query definition has (edited in EditItemQueryDefinition).
+        /// </summary>
+        public string ItemQueryDefinitionText => $"{Setting?.ItemQueryDefinition?.Count ?? 0} condition(s)";
 
         /// <summary>
         /// The print menu's options; unticked ones are hidden.
@@ -151,7 +204,13 @@ namespace Torrimex.Print.Wpf.ViewModels.Configuration
             base.OnActivate();
             ScreenExtensions.TryActivate(LabelReplication);
             ScreenExtensions.TryActivate(OverageSettings);
+            ScreenExtensions.TryActivate(ImportTemplateSetting);
+            ExportTemplateList.SelectMode = false;
+            ScreenExtensions.TryActivate(ExportTemplateList);
+            ScreenExtensions.TryActivate(LabelTemplatePropertyMapping);
             Setting = (await _torrimexConfig.GetStateCollectionAsync()).FirstOrDefault() ?? new TorrimexSetting();
+            NotifyOfPropertyChange(nameof(DefaultTemplatePath));
+            NotifyOfPropertyChange(nameof(ItemQueryDefinitionText));
             ScannerSetting = (await _scannerConfig.GetStateCollectionAsync()).FirstOrDefault() ?? new BarcodeScannerSetting();
             Printers = (await _printerConfig.GetStateCollectionAsync()).ToObservableCollection();
             PlaceName = Setting.PrinterPlaceId == Guid.Empty ? "None" : Setting.PrinterPlaceId.ToString();
@@ -170,6 +229,58 @@ namespace Torrimex.Print.Wpf.ViewModels.Configuration
             {
                 Setting.PrinterPlaceId = dialog.SelectedItem.Id;
                 PlaceName = dialog.SelectedItem.Name;
+            }
+        }
+
+        /// <summary>
+        /// Picks the selected printer's template among those its driver can print; Clear leaves it
+        /// without one.
+        /// </summary>
+        public void ChoosePrinterTemplate()
+        {
+            if (SelectedPrinter == null)
+            {
+                return;
+            }
+            var templates = _templateServiceFactory.GetAvailableTemplates(null, SelectedPrinter.PrinterType);
+            var dialog = new PrinterTemplateSelectionViewModel(WindowManager, Logger, templates, SelectedPrinter.Name, SelectedPrinter.TemplatePath);
+            if (ShowDialog(dialog))
+            {
+                SelectedPrinter.TemplatePath = dialog.SelectedTemplate?.TemplatePath;
+                NotifyOfPropertyChange(nameof(PrinterTemplatePath));
+            }
+        }
+
+        /// <summary>
+        /// Picks the default template among those the default printer's driver can print (all
+        /// templates when no default printer is chosen); Clear leaves none.
+        /// </summary>
+        public void ChooseDefaultTemplate()
+        {
+            var printer = Printers.FirstOrDefault(p => p.Name == Setting.SelectedPrinter);
+            var templates = printer == null
+                ? _templateServiceFactory.GetAvailableTemplates(null)
+                : _templateServiceFactory.GetAvailableTemplates(null, printer.PrinterType);
+            var dialog = new PrinterTemplateSelectionViewModel(WindowManager, Logger, templates, printer?.Name ?? "Default", Setting.SelectedTemplate);
+            if (ShowDialog(dialog))
+            {
+                Setting.SelectedTemplate = dialog.SelectedTemplate?.TemplatePath;
+                NotifyOfPropertyChange(nameof(DefaultTemplatePath));
+            }
+        }
+
+        /// <summary>
+        /// Edits a copy of the item query definition; the rows the dialog hands back on save
+        /// become the setting, written with the others on Save.
+        /// </summary>
+        public void EditItemQueryDefinition()
+        {
+            var dialog = _queryDefinitionFactory(QueryDefinitionType.Item);
+            dialog.QueryDefinitionList = (Setting.ItemQueryDefinition ?? new List<QueryDefinition>()).Select(q => q.Clone()).ToObservableCollection();
+            if (ShowDialog(dialog))
+            {
+                Setting.ItemQueryDefinition = dialog.QueryDefinitionList.ToList();
+                NotifyOfPropertyChange(nameof(ItemQueryDefinitionText));
             }
         }
 
@@ -199,6 +310,7 @@ namespace Torrimex.Print.Wpf.ViewModels.Configuration
                 await _torrimexConfig.SetStateCollection(new List<TorrimexSetting> { Setting });
                 await _printerConfig.SetStateCollection(Printers.ToList());
                 await _scannerConfig.SetStateCollection(new List<BarcodeScannerSetting> { ScannerSetting });
+                await SyncCloudTemplatesAsync();
                 new BarcodeSettingsChangedMessage().Send();
                 _eventAggregator.PublishOnCurrentThread(new TorrimexConfigurationChangedMessage());
                 TryClose(true);
@@ -207,6 +319,25 @@ namespace Torrimex.Print.Wpf.ViewModels.Configuration
             {
                 Logger.LogMessage("Error saving settings", ErrorLevel.Error, e);
                 CreateToastNotification(ToastType.Error, "Error", "Unable to save settings");
+            }
+        }
+
+        /// <summary>
+        /// With SKU or order cloud templates in use, brings the cloud label templates up to date
+        /// with the saved settings.
+        /// </summary>
+        private async Task SyncCloudTemplatesAsync()
+        {
+            if (!Setting.UseSkuCloudTemplates && !Setting.UseOrderCloudTemplates)
+            {
+                return;
+            }
+            using (new WaitCursor())
+            {
+                if (!await _cloudLabelTemplateService.SyncLabelTemplateCatalogueAsync())
+                {
+                    CreateToastNotification(ToastType.Warning, "Cloud templates", "Unable to update the cloud label templates");
+                }
             }
         }
 
@@ -219,6 +350,9 @@ namespace Torrimex.Print.Wpf.ViewModels.Configuration
         {
             ScreenExtensions.TryDeactivate(LabelReplication, close);
             ScreenExtensions.TryDeactivate(OverageSettings, close);
+            ScreenExtensions.TryDeactivate(ImportTemplateSetting, close);
+            ScreenExtensions.TryDeactivate(ExportTemplateList, close);
+            ScreenExtensions.TryDeactivate(LabelTemplatePropertyMapping, close);
             base.OnDeactivate(close);
         }
     }
