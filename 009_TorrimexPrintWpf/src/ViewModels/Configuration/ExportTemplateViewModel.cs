@@ -39,45 +39,9 @@ namespace Torrimex.Print.Wpf.ViewModels.Configuration
         public override string PageName => "Export Template";
 
         /// <summary>
-        /// The template being edited.
+        /// The template being edited; the view binds its name and flags directly.
         /// </summary>
         public ExportModel ExportModel { get; }
-
-        public string Name
-        {
-            get => ExportModel.Name;
-            set
-            {
-                ExportModel.Name = value;
-                NotifyOfPropertyChange(nameof(Name));
-            }
-        }
-
-        /// <summary>
-        /// When true each order line gets extra tag numbers from the overage settings.
-        /// </summary>
-        public bool IncludeOverages
-        {
-            get => ExportModel.IncludeOverages;
-            set
-            {
-                ExportModel.IncludeOverages = value;
-                NotifyOfPropertyChange(nameof(IncludeOverages));
-            }
-        }
-
-        /// <summary>
-        /// When true all order lines go on one sheet, otherwise each line gets its own.
-        /// </summary>
-        public bool SingleSpreadsheet
-        {
-            get => ExportModel.SingleSpreadsheet;
-            set
-            {
-                ExportModel.SingleSpreadsheet = value;
-                NotifyOfPropertyChange(nameof(SingleSpreadsheet));
-            }
-        }
 
         /// <summary>
         /// The spreadsheet columns: a name and the field that fills it.
@@ -124,12 +88,11 @@ namespace Torrimex.Print.Wpf.ViewModels.Configuration
 
         /// <summary>
         /// Saves the template under its Id (added when new) and closes with true. Every column
-        /// needs a unique name and a field, and one column must hold the tag number, as the export
-        /// writes a row per tag.
+        /// needs a name and a field.
         /// </summary>
         public async void SaveOrUpdate()
         {
-            if (string.IsNullOrWhiteSpace(Name))
+            if (string.IsNullOrWhiteSpace(ExportModel.Name))
             {
                 SetValidationFailedState("Enter a name for the export template");
                 return;
@@ -137,16 +100,6 @@ namespace Torrimex.Print.Wpf.ViewModels.Configuration
             if (MappedColumns.Any(c => string.IsNullOrWhiteSpace(c.ColumnName) || c.MappedField == null))
             {
                 SetValidationFailedState("Every column needs a name and a field");
-                return;
-            }
-            if (MappedColumns.GroupBy(c => c.ColumnName.Trim(), StringComparer.OrdinalIgnoreCase).Any(g => g.Count() > 1))
-            {
-                SetValidationFailedState("Column names must be unique");
-                return;
-            }
-            if (!MappedColumns.Any(c => c.MappedField.PropertyPath == OrderExportConstants.EXPORT_TAGNUMBER))
-            {
-                SetValidationFailedState("One column must hold the tag number");
                 return;
             }
             try

@@ -31,55 +31,10 @@ namespace Torrimex.Print.Wpf.ViewModels.Configuration
         public override string PageName => "Import Template";
 
         /// <summary>
-        /// The mapping being edited.
+        /// The mapping being edited; the view binds its name, column mapper, print type and
+        /// pass-through flag directly.
         /// </summary>
         public ImportModel ImportModel { get; }
-
-        public string Name
-        {
-            get => ImportModel.Name;
-            set
-            {
-                ImportModel.Name = value;
-                NotifyOfPropertyChange(nameof(Name));
-            }
-        }
-
-        /// <summary>
-        /// Whether a row's key is the column's index or its name.
-        /// </summary>
-        public ImportColumnMapperTypes ColumnMapper
-        {
-            get => ImportModel.ColumnMapper;
-            set
-            {
-                ImportModel.ColumnMapper = value;
-                NotifyOfPropertyChange(nameof(ColumnMapper));
-            }
-        }
-
-        public ImportTemplateFor ImportTemplateFor
-        {
-            get => ImportModel.ImportTemplateFor;
-            set
-            {
-                ImportModel.ImportTemplateFor = value;
-                NotifyOfPropertyChange(nameof(ImportTemplateFor));
-            }
-        }
-
-        /// <summary>
-        /// When true every column of the file is passed to the label, not only the mapped ones.
-        /// </summary>
-        public bool PassThroughAllFields
-        {
-            get => ImportModel.PassThroughAllFields;
-            set
-            {
-                ImportModel.PassThroughAllFields = value;
-                NotifyOfPropertyChange(nameof(PassThroughAllFields));
-            }
-        }
 
         public IEnumerable<ImportColumnMapperTypes> ColumnMapperTypes => Enum.GetValues(typeof(ImportColumnMapperTypes)).Cast<ImportColumnMapperTypes>();
 
@@ -123,7 +78,7 @@ namespace Torrimex.Print.Wpf.ViewModels.Configuration
         /// </summary>
         public async void SaveOrUpdate()
         {
-            if (string.IsNullOrWhiteSpace(Name))
+            if (string.IsNullOrWhiteSpace(ImportModel.Name))
             {
                 SetValidationFailedState("Enter a name for the import template");
                 return;
