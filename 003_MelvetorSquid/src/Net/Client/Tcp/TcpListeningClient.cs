@@ -100,7 +100,15 @@ namespace Melvetor.Squid.Net.Client.Tcp
             {
                 if (_listeningThread != null)
                 {
-                    _listeningThread.Abort();
+                    // .NET Core has no thread abort; the earlier loop ends once it sees
+                    // _isListening cleared by the disconnect.
+                    try
+                    {
+                        _listeningThread.Abort();
+                    }
+                    catch (PlatformNotSupportedException)
+                    {
+                    }
                 }
 
                 _listeningThread = new Thread(Listen);
