@@ -81,7 +81,7 @@ namespace Hardware.Tests
         public async Task SensorDebounce_DropsShortPulses_AndPassesHeldChanges()
         {
             var settings = NewSettings(
-                new SensorConfig { PortNo = 1, InputActiveDebounceMs = 600, InputInactiveDebounceMs = 600 },
+                new SensorConfig { PortNo = 1, InputActiveDebounceMs = 1500, InputInactiveDebounceMs = 1500 },
                 new SensorConfig { PortNo = 2, ActiveState = false });
             var (device, sensorEvents, _) = await StartedDeviceAsync(settings);
             try
@@ -90,7 +90,7 @@ namespace Hardware.Tests
                 device.SetGpi(1, GpioStatus.Active);
                 await Task.Delay(100);
                 device.SetGpi(1, GpioStatus.Inactive);
-                await Task.Delay(800);
+                await Task.Delay(1700);
                 Assert.Empty(sensorEvents);
 
                 // A change held past the debounce time is raised once.

@@ -54,6 +54,8 @@ namespace Squid.Tests
         {
             var port = FreeTcpPort();
             var server = new TcpServer(NewLog());
+            var accepted = 0;
+            server.OnTcpServerClientConnected += (s, e) => accepted++;
             server.Start(port);
             var client = new TcpListeningClient("127.0.0.1", port);
             var states = new ConcurrentQueue<bool>();
@@ -63,6 +65,8 @@ namespace Squid.Tests
             try
             {
                 Assert.True(client.Start(true));
+                // A server disposed before it accepts the client leaves that connection open.
+                Assert.True(WaitFor(() => accepted == 1));
                 server.Dispose();
                 Assert.True(WaitFor(() => states.Contains(false)));
 
