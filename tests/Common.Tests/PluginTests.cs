@@ -8,6 +8,10 @@ using Melvetor.Squid.Logging.Contract;
 using Torrimex.Common.Plugins;
 using Xunit;
 
+// Loading the plugin assembly while Dynamic LINQ probes for its optional assemblies on another
+// thread can fail in the runtime's loader, so this project's tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Common.Tests
 {
     public class PluginTests
