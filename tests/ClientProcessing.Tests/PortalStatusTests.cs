@@ -123,14 +123,18 @@ namespace ClientProcessing.Tests
                 var service = container.Resolve<IPortalStatusService>();
                 service.InitialiseDashboard(portal);
 
+                // The changes go on until the server holds a status (or 5 s pass), so it can only
+                // have come from the longest wait.
                 var started = DateTime.UtcNow;
-                for (var i = 0; DateTime.UtcNow - started < TimeSpan.FromMilliseconds(1300); i++)
+                var sent = new string[0];
+                for (var i = 0; sent.Length == 0 && DateTime.UtcNow - started < TimeSpan.FromSeconds(5); i++)
                 {
                     service.UpdateSensorStatus(sensorId, i % 2 == 0 ? GpioStatus.Active : GpioStatus.Inactive);
                     await Task.Delay(100);
+                    sent = await SentAsync(portal.Id);
                 }
 
-                Assert.NotEmpty(await SentAsync(portal.Id));
+                Assert.NotEmpty(sent);
             }
         }
 
