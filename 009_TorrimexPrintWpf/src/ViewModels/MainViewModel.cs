@@ -137,11 +137,10 @@ namespace Torrimex.Print.Wpf.ViewModels
         }
 
         /// <summary>
-        /// Logs out: the print queues stop, the login window comes back and this window closes.
+        /// Logs out: the login window comes back and this window closes (its queues stop).
         /// </summary>
-        public async void Logout()
+        public void Logout()
         {
-            await _printQueueService.StopAsync();
             _windowManager.ShowWindow(_loginViewModel);
             TryClose();
         }

@@ -18,7 +18,8 @@ namespace Torrimex.Print.PrinterApi.Glue
         /// <summary>
         /// Registers each saved state (one file per type it holds), the services, factories and
         /// repos of the Implementation and Service namespaces (shared), a print job scheduler for
-        /// each print manager, and the HTTP client factory of the cloud template downloads. Needs the logging service and the Torrimex repos registered.
+        /// each print manager, and the HTTP client factory of the cloud template downloads. Needs
+        /// the logging service and the Torrimex repos registered.
         /// </summary>
         public static ContainerBuilder RegisterPrinterApi(this ContainerBuilder builder)
         {
