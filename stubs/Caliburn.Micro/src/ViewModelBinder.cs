@@ -18,8 +18,9 @@ namespace Caliburn.Micro
     /// </summary>
     public static class ViewModelBinder
     {
-        // The model a view's conventions were applied for, so a reused view is not hooked twice.
-        private static readonly DependencyProperty BoundModelProperty = DependencyProperty.RegisterAttached(
+        // The model a view's conventions were applied for, so a reused view is not hooked twice;
+        // Message.Attach finds its target through it.
+        internal static readonly DependencyProperty BoundModelProperty = DependencyProperty.RegisterAttached(
             "BoundModel", typeof(object), typeof(ViewModelBinder));
 
         public static void Bind(object viewModel, DependencyObject view, object context = null)

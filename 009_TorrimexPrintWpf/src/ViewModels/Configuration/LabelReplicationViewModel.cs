@@ -53,6 +53,7 @@ namespace Torrimex.Print.Wpf.ViewModels.Configuration
                 // setter returns.
                 LoadCustomLabels(_selectedTemplate?.TemplatePath);
                 NotifyOfPropertyChange(nameof(IsEditable));
+                NotifyOfPropertyChange(nameof(CanSave));
             }
         }
 

@@ -3,17 +3,20 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Caliburn.Micro;
+using Torrimex.Print.PrinterApi.Enums;
 using Torrimex.Print.PrinterApi.Model;
 using Torrimex.Print.Wpf.Model;
 using Torrimex.Printer.State.Contract;
 using Melvetor.Squid.Contract.Enums;
+using Melvetor.Squid.Lite.Extensions;
 using Melvetor.Squid.Logging.Contract;
 
 namespace Torrimex.Print.Wpf.ViewModels.Configuration
 {
     /// <summary>
-    /// Edits the overage added to exported tag numbers: a percentage and quantity ranges with their
-    /// extra count. Only the first saved setting is used by the export.
+    /// Edits the overage added to exported tag numbers: its type (a percentage, or quantity ranges
+    /// with their extra count; none until one is chosen), the percentage and the ranges. Only the
+    /// first saved setting is used by the export; edits stay on a copy until Save.
     /// </summary>
     public class OverageSettingsViewModel : TorrimexViewModelBase
     {
@@ -28,6 +31,21 @@ namespace Torrimex.Print.Wpf.ViewModels.Configuration
         }
 
         public override string PageName => "Overage Settings";
+
+        public IEnumerable<OverageType> OverageTypes => Enum.GetValues(typeof(OverageType)).Cast<OverageType>();
+
+        /// <summary>
+        /// Which overage the export adds.
+        /// </summary>
+        public OverageType? OverageType
+        {
+            get => _settings.OverageType;
+            set
+            {
+                _settings.OverageType = value;
+                NotifyOfPropertyChange(nameof(OverageType));
+            }
+        }
 
         public double Percentage
         {
@@ -55,8 +73,9 @@ namespace Torrimex.Print.Wpf.ViewModels.Configuration
         protected override async void OnActivate()
         {
             base.OnActivate();
-            _settings = (await _overageSettingsState.GetStateCollectionAsync()).FirstOrDefault()
+            _settings = (await _overageSettingsState.GetStateCollectionAsync()).FirstOrDefault()?.DeepCopy()
                 ?? new OverageSettings { Id = Guid.NewGuid() };
+            NotifyOfPropertyChange(nameof(OverageType));
             NotifyOfPropertyChange(nameof(Percentage));
             Ranges = (_settings.Ranges ?? new List<OverageRange>()).ToObservableCollection();
         }

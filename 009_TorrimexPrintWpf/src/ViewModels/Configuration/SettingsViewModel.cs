@@ -16,6 +16,7 @@ using Torrimex.Print.Wpf.Model;
 using Torrimex.Print.Wpf.WpfHelpers;
 using Torrimex.Printer.State.Contract;
 using Melvetor.Squid.Contract.Enums;
+using Melvetor.Squid.Lite.Extensions;
 using Melvetor.Squid.Logging.Contract;
 using Melvetor.Squid.Messaging.Messages;
 
@@ -27,7 +28,7 @@ namespace Torrimex.Print.Wpf.ViewModels.Configuration
     /// configuration screens on their own tabs (file import, export templates, overage, label
     /// template property mapping, label replication), which save themselves. Save writes the
     /// settings, brings the cloud label templates up to date when they are used, and tells the
-    /// screens the settings changed.
+    /// screens the settings changed; Cancel leaves the stored settings as they were.
     /// </summary>
     public class SettingsViewModel : TorrimexViewModelBase
     {
@@ -208,11 +209,12 @@ namespace Torrimex.Print.Wpf.ViewModels.Configuration
             ExportTemplateList.SelectMode = false;
             ScreenExtensions.TryActivate(ExportTemplateList);
             ScreenExtensions.TryActivate(LabelTemplatePropertyMapping);
-            Setting = (await _torrimexConfig.GetStateCollectionAsync()).FirstOrDefault() ?? new TorrimexSetting();
+            // The tabs edit copies of the stored settings: Save stores them, Cancel drops them.
+            Setting = (await _torrimexConfig.GetStateCollectionAsync()).FirstOrDefault()?.DeepCopy() ?? new TorrimexSetting();
             NotifyOfPropertyChange(nameof(DefaultTemplatePath));
             NotifyOfPropertyChange(nameof(ItemQueryDefinitionText));
-            ScannerSetting = (await _scannerConfig.GetStateCollectionAsync()).FirstOrDefault() ?? new BarcodeScannerSetting();
-            Printers = (await _printerConfig.GetStateCollectionAsync()).ToObservableCollection();
+            ScannerSetting = (await _scannerConfig.GetStateCollectionAsync()).FirstOrDefault()?.DeepCopy() ?? new BarcodeScannerSetting();
+            Printers = (await _printerConfig.GetStateCollectionAsync()).Select(p => p.DeepCopy()).ToObservableCollection();
             PlaceName = Setting.PrinterPlaceId == Guid.Empty ? "None" : Setting.PrinterPlaceId.ToString();
             MenuOptions = _menuManager.MenuOptions
                 .Select(o => new PrintMenuOption(null, Setting.PrintMenuList?.FirstOrDefault(m => m.Id == o.Id)?.IsSelected ?? true) { Id = o.Id, Name = o.Text })
