@@ -50,6 +50,22 @@ namespace Foundation.Tests
         }
 
         [Fact]
+        public async Task AReadThatFailsWhileTheFileIsLockedDoesNotEraseTheStoredEntries()
+        {
+            var fileName = $"state-{Guid.NewGuid()}.json";
+            await new StateMachine<Entry>(fileName, false).AddStateEntryAsync(new Entry { Name = "a" });
+
+            var state = new StateMachine<Entry>(fileName, false);
+            using (new FileStream(Path.Combine(state.FullDirPath, fileName), FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+            {
+                Assert.Null(await state.GetState(e => true));
+            }
+            await state.AddStateEntryAsync(new Entry { Name = "b" });
+
+            Assert.Equal(new[] { "a", "b" }, new StateMachine<Entry>(fileName, false).GetStateCollection().Select(e => e.Name));
+        }
+
+        [Fact]
         public async Task ACollectionSetBeforeAnyReadIsWrittenToANewFolder()
         {
             var fileName = Path.Combine(Guid.NewGuid().ToString("N"), "state.json");

@@ -312,8 +312,8 @@ namespace Torrimex.Printer.State.Implementation
             try
             {
                 // Unlike the other public methods, this lets exceptions reach the caller. The
-                // returned list is the cached instance, not a copy.
-                return await GetStateCollectionInternal();
+                // returned list is a copy of the cached instance.
+                return new List<T>(await GetStateCollectionInternal());
             }
             finally
             {
@@ -361,17 +361,19 @@ namespace Torrimex.Printer.State.Implementation
         /// <returns></returns>
         private async Task<IList<T>> GetStateCollectionInternal()
         {
-            // Only the first load touches the disk; after that every caller works on the same
-            // cached list, so changes made to it outside the lock are shared.
+            // Only the first load touches the disk; after that every call works on the cached
+            // list under the lock.
             if (_stateCollection != null)
                 return _stateCollection;
 
             if (!File.Exists(_fullFilePath))
                 CreateStateMachine();
 
-            // The field is cleared before the read so that a failed read or a file holding no JSON
-            // leaves it null, and the check below then substitutes an empty list; a freshly
-            // created empty file therefore loads as zero entries.
+            // The field is cleared before the read so that a file holding no JSON, or text that is
+            // not JSON, leaves it null, and the check below then substitutes an empty list; a
+            // freshly created empty file therefore loads as zero entries. Any other failed read
+            // (the file locked or unreadable) is not cached: an empty list is returned and the next
+            // call reads again, so no write replaces entries that were never loaded.
             _stateCollection = null;
 
             try
@@ -384,8 +386,12 @@ namespace Torrimex.Printer.State.Implementation
                     _stateCollection = JsonConvert.DeserializeObject<IList<T>>(jsonString);
                 });
             }
+            catch (JsonException)
+            {
+            }
             catch
             {
+                return new List<T>();
             }
 
             if (_stateCollection == null)
