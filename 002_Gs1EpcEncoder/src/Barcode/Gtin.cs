@@ -55,7 +55,7 @@ namespace Gs1EpcEncoder.Barcode
 
                 case GtinType.GTIN_14:
                     trimTo = 13;
-                    isValidInput = code.Length <= trimTo;
+                    isValidInput = code.Length <= trimTo - 1;
                     // GTIN-14 keeps one position for the indicator, so the payload is padded to 12
                     // digits, not 13. For example, "0614141" + "12345" with indicator "1" gives
                     // "1061414112345" before the check digit.
@@ -295,7 +295,7 @@ namespace Gs1EpcEncoder.Barcode
             var sw = System.Diagnostics.Stopwatch.StartNew();
             // find which company prefix is the basis for barcodee
             // Start from 12 digits and work our way backwards to account for implicit leading zeroes.
-            for (int i = maxLen-1; i >= 0; i--)
+            for (int i = maxLen; i >= 0; i--)
             {
                 string prefix = barcode.Substring(0, i);
                 if (gcpMap.ContainsKey(prefix))
