@@ -74,8 +74,8 @@ namespace Melvetor.Squid.Net.Client.Http.Auth {
                 client_secret = _authConfig.ClientSecret,
                 grant_type = "client_credentials"
             };
-            // The body format follows ContentType. The URLEncoded form sends only grant_type and
-            // client_id, without escaping, and any other type sends no body.
+            // The body format follows ContentType. The URLEncoded form escapes each value, and any
+            // other type sends no body.
             switch (_authConfig.ContentType) {
                 case HttpRequestMimeTypes.JSON:
                     request.AddParameter("", NewtonsoftSerialiser.Current.SerializeObject(requestData), ParameterType.RequestBody);
@@ -91,7 +91,7 @@ namespace Melvetor.Squid.Net.Client.Http.Auth {
                     request.AddParameter("", xmlData, ParameterType.RequestBody);
                     break;
                 case HttpRequestMimeTypes.URLEncoded:
-                    var urlEncodedData = $"grant_type={requestData.grant_type}&client_id={requestData.client_id}";
+                    var urlEncodedData = $"grant_type={Uri.EscapeDataString(requestData.grant_type)}&audience={Uri.EscapeDataString(requestData.audience ?? "")}&client_id={Uri.EscapeDataString(requestData.client_id ?? "")}&client_secret={Uri.EscapeDataString(requestData.client_secret ?? "")}";
                     request.AddParameter("", urlEncodedData, ParameterType.RequestBody);
                     break;
             }
