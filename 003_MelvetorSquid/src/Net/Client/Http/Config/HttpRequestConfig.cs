@@ -135,7 +135,7 @@ namespace Melvetor.Squid.Net.Client.Http.Config
         /// <summary>
         /// If the slot does not already hold T, converts it in place using AuthorizationType and
         /// checks again. Throws ArgumentException rather than returning null, and the message
-        /// includes the config serialized as JSON.
+        /// includes the type name of the stored config.
         /// </summary>
         public static T GetAuthConfig<T>(this HttpRequestConfig httpRequestConfig) where T : HttpRequestAuthConfigBase {
             var ret = httpRequestConfig.AuthorizationConfig as T;
@@ -145,7 +145,7 @@ namespace Melvetor.Squid.Net.Client.Http.Config
 
             ret = httpRequestConfig.AuthorizationConfig as T;
             if (ret == null) {
-                throw new System.ArgumentException("Unable to resolve AuthConfig of type '" +  typeof(T).Name  +  "' from '" + Newtonsoft.Json.JsonConvert.SerializeObject(httpRequestConfig.AuthorizationConfig) + "'");
+                throw new System.ArgumentException("Unable to resolve AuthConfig of type '" +  typeof(T).Name  +  "' from '" + (httpRequestConfig.AuthorizationConfig?.GetType().Name ?? "null") + "'");
             }
 
             return ret;
