@@ -184,7 +184,7 @@ namespace Melvetor.Squid.Net.Client.Tcp
                     }
                     catch (Exception ex)
                     {
-
+                        await Task.Delay(50);
                     }
                 }
             }
