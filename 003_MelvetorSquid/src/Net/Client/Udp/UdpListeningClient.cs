@@ -41,7 +41,8 @@ namespace Melvetor.Squid.Net.Client.Udp
             }
             catch (Exception e)
             {
-
+                _udpServer.Close();
+                throw;
             }
         }
 
