@@ -38,7 +38,9 @@ namespace Melvetor.Squid.Net.Server.Tcp
             _tcpListener.ConnectionReceived -= _tcpListener_ConnectionReceived;
             _tcpListener.ConnectionReceived += _tcpListener_ConnectionReceived;
 
-            _tcpListener.StartListeningAsync(port);
+            _tcpListener.StartListeningAsync(port)
+                .ContinueWith(x => _logService.LogMessage("Error in TcpServer.Start", ErrorLevel.Information, x.Exception),
+                    System.Threading.Tasks.TaskContinuationOptions.OnlyOnFaulted);
         }
 
         public void Stop()
@@ -47,12 +49,13 @@ namespace Melvetor.Squid.Net.Server.Tcp
             {
                 DisconnectAllClients();
 
-                _tcpListener?
+                var listener = _tcpListener;
+                listener?
                     .StopListeningAsync()
                     .ContinueWith(x =>
                     {
-                        _tcpListener?.Dispose();
-                        _tcpListener = null;
+                        listener.Dispose();
+                        System.Threading.Interlocked.CompareExchange(ref _tcpListener, null, listener);
                     });
             }
         }
