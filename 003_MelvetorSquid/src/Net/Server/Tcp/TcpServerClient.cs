@@ -28,7 +28,7 @@ namespace Melvetor.Squid.Net.Server.Tcp
         private Action<ITcpSocketClient> _onClientDisconnect;
 
         private Timer _connectCheckTimer;
-        private int _connectionCheckIntervalMs = 5000;
+
 
         private ILogService _logService;
 
@@ -67,7 +67,7 @@ namespace Melvetor.Squid.Net.Server.Tcp
             _readSocketTokenSource = new CancellationTokenSource();
             if (_clientConfig.ConnectionCheckIntervalMs > 0)
             {
-                _ = _connectCheckTimer.Change(15000, Timeout.Infinite); // Timeout.Infinite => prevents re-registering the callback
+                _ = _connectCheckTimer.Change(_clientConfig.ConnectionCheckIntervalMs, Timeout.Infinite); // Timeout.Infinite => prevents re-registering the callback
             }
             _readTask = Task.Run(() =>
             {
@@ -153,7 +153,7 @@ namespace Melvetor.Squid.Net.Server.Tcp
 
             if (!_readSocketTokenSource?.IsCancellationRequested ?? false)
             {
-                _ = _connectCheckTimer?.Change(_connectionCheckIntervalMs, Timeout.Infinite);
+                _ = _connectCheckTimer?.Change(_clientConfig.ConnectionCheckIntervalMs, Timeout.Infinite);
             }
         }
 
