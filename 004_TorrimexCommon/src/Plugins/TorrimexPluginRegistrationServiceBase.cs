@@ -23,7 +23,7 @@ namespace Torrimex.Common.Plugins
 
         public TorrimexPluginRegistrationServiceBase(TorrimexPluginRegistrationServiceConfig config)
         {
-            // Any error while reading or loading is swallowed. The finally block still leaves an
+            // Any error while reading or loading is traced and otherwise swallowed. The finally block still leaves an
             // empty list, so later calls never see null.
             try
             {
@@ -44,9 +44,9 @@ namespace Torrimex.Common.Plugins
 
                 LoadPlugins();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                Trace.WriteLine($"Error reading plugin configuration or loading plugins, Exception: {ex}");
             }
             finally
             {
