@@ -186,13 +186,13 @@ namespace Torrimex.Common.Utilities
                 default:
                     return ExtendedPropertyValue;
                 case TemplateDataTypes.Long:
-                    if (long.TryParse(ExtendedPropertyValue, out long parsedLong))
+                    if (long.TryParse(ExtendedPropertyValue, NumberStyles.Integer, CultureInfo.InvariantCulture, out long parsedLong))
                     {
                         return parsedLong;
                     }
                     break;
                 case TemplateDataTypes.Decimal:
-                    if (decimal.TryParse(ExtendedPropertyValue, out decimal parsedDecimal))
+                    if (decimal.TryParse(ExtendedPropertyValue, NumberStyles.Number, CultureInfo.InvariantCulture, out decimal parsedDecimal))
                     {
                         return parsedDecimal;
                     }
