@@ -369,15 +369,15 @@ namespace Torrimex.Client.Model.Conversion
                 var forAddingOptions = updateProp.EpOptions
                                                  .Where(p => !prop.EpOptions.Any(
                                                      p1 => p1.UserDefinedId.Equals(p.UserDefinedId) && p1.Value.Equals(p.Value))).ToList();
-                // New options are linked to updateProp.Id, which is the edited entry's Id, not the
-                // Id of the stored property they are added to.
+                // New options are linked to prop.Id, the Id of the stored property they are added
+                // to.
                 forAddingOptions.ForEach(op => prop.EpOptions.Add(new EpOptionsDto()
                                                                   {
                                                                       DbState = TrackingState.Added,
                                                                       Id = Guid.NewGuid(),
                                                                       UserDefinedId = op.UserDefinedId,
                                                                       Value = op.Value,
-                                                                      ReadEntityExtendedPropertyDtoId = updateProp.Id
+                                                                      ReadEntityExtendedPropertyDtoId = prop.Id
                                                                   }));
             }
 
