@@ -51,15 +51,14 @@ namespace Torrimex.Client.Model.Dto.Collections
                         .Where(p => !extPropToUpdate.EpOptions.Any(p1 => p1.UserDefinedId.Equals(p.UserDefinedId) && p1.Value.Equals(p.Value)))
                         .ToList();
 
-                    // Options added here get a fresh Id and point at the incoming property's Id,
-                    // not at the existing property's Id.
+                    // Options added here get a fresh Id and point at the existing property's Id.
                     optionsToAdd.ForEach(op => extPropToUpdate.EpOptions.Add(new Dto.ExtendedProperties.EpOptionsDto
                     {
                         DbState = TrackingState.Added,
                         Id = Guid.NewGuid(),
                         UserDefinedId = op.UserDefinedId,
                         Value = op.Value,
-                        ReadEntityExtendedPropertyDtoId = updatedExtProp.Id
+                        ReadEntityExtendedPropertyDtoId = extPropToUpdate.Id
                     }));
                 }
             }
@@ -81,7 +80,8 @@ namespace Torrimex.Client.Model.Dto.Collections
             var added = newProps
                 .Where(p => !currProps.Select(p1 => p1.ExtendedPropertyId).Contains(p.ExtendedPropertyId))
                 .ToList();
-            // A new property gets a fresh Id, and its referenced summaries are marked Added. The
+            // A new property gets a fresh Id, and its options and referenced summaries are marked
+            // Added, with the options pointing at the new Id. The
             // option list and summary objects are shared with the incoming entry, so these DbState
             // changes show on it too.
             added.ForEach(prop => {
@@ -109,6 +109,12 @@ namespace Torrimex.Client.Model.Dto.Collections
                     if (newProp.Person != null) { newProp.Person.DbState = TrackingState.Added; }
                     if (newProp.Place != null) { newProp.Place.DbState = TrackingState.Added; }
                     if (newProp.Collection != null) { newProp.Collection.DbState = TrackingState.Added; }
+
+                foreach (var op in newProp.EpOptions)
+                {
+                    op.DbState = TrackingState.Added;
+                    op.ReadEntityExtendedPropertyDtoId = newProp.Id;
+                }
 
                 // Adding after the removal step keeps new entries out of the removed list, and the
                 // added list was built before any add.
