@@ -7,7 +7,7 @@ namespace Torrimex.Client.Model.Dto.Departments
     /// </summary>
     public class DepartmentSummaryDto : EntityDtoBase
     {
-        public Guid Id { get; set; }
+        public new Guid Id { get => base.Id; set => base.Id = value; }
 
         public string Name { get; set; }
 
