@@ -57,7 +57,10 @@ namespace Torrimex.Client.Model.Dto.ExtendedProperties
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            unchecked
+            {
+                return ((UserDefinedId != null ? UserDefinedId.GetHashCode() : 0) * 397) ^ (Value != null ? Value.GetHashCode() : 0);
+            }
         }
     }
 }
