@@ -108,7 +108,7 @@ namespace Torrimex.Client.Model.Dto.Items
                             Id = Guid.NewGuid(),
                             UserDefinedId = op.UserDefinedId,
                             Value = op.Value,
-                            ReadItemExtendedPropertyDtoId = updatedExtProp.Id
+                            ReadItemExtendedPropertyDtoId = extPropToUpdate.Id
                         });
                     });
                 }
