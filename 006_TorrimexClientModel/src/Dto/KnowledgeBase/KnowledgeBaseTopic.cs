@@ -37,7 +37,7 @@ public enum KnowledgeBaseTopic
 
     #region RetailApp
     [Description("General")]
-    RetailApp_Generic = 200,
+    RetailApp_Generic = 100,
     /// <summary>
     /// The app regions use explicit numbers in blocks of hundreds, independent of the CoreApp
     /// numbering.
