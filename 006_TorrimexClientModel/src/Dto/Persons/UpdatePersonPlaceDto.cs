@@ -9,11 +9,11 @@ namespace Torrimex.Client.Model.Dto.Persons
         public Guid? TagId { get; set; }
         public DateTime MovedOn { get; set; }
         /// <summary>
-        /// These four have private setters, so only code inside this class can assign them.
+        /// These four have public setters, so callers and serializers can assign them.
         /// </summary>
-        public string Notes { get; private set; }
-        public string ReferenceId { get; private set; }
-        public double? Latitude { get; private set; }
-        public double? Longitude { get; private set; }
+        public string Notes { get; set; }
+        public string ReferenceId { get; set; }
+        public double? Latitude { get; set; }
+        public double? Longitude { get; set; }
     }
 }
