@@ -23,12 +23,12 @@ namespace Torrimex.Client.Model.Dto.Portals
             PortalRules = new List<PortalRuleDetailDto>();
 
             if (dto == null) return;
-            // DeclaredProperties on both types excludes inherited members.
+            // GetRuntimeProperties on both types includes inherited members.
             var currentType = typeof(PortalDetailedDetailDto);
-            var currentProperties = currentType.GetTypeInfo().DeclaredProperties;
+            var currentProperties = currentType.GetRuntimeProperties();
 
             var baseType = typeof(PortalDetailDto);
-            var baseProperties = baseType.GetTypeInfo().DeclaredProperties;
+            var baseProperties = baseType.GetRuntimeProperties();
 
             foreach (var baseProperty in baseProperties)
             {
