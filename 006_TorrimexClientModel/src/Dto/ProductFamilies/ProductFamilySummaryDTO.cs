@@ -77,7 +77,7 @@ namespace Torrimex.Client.Model.Dto.ProductFamilies
             {
                 // Properties flagged by IsNonStringEnumerable are skipped and keep their current
                 // values.
-                if (prop.IsNonStringEnumerable()) continue;
+                if (prop.IsNonStringEnumerable() || !(this is ProductFamilyDetailDto)) continue;
                 if (prop.CanWrite && prop.CanRead)
                 {
                     var val = prop.GetValue(dto); //copy the property value over
