@@ -98,7 +98,7 @@ namespace Torrimex.Client.Model.Dto.Skus
                         Id = Guid.NewGuid(),
                         UserDefinedId = op.UserDefinedId,
                         Value = op.Value,
-                        ReadSkuExtendedPropertyDtoId = updatedExtProp.Id
+                        ReadSkuExtendedPropertyDtoId = extPropToUpdate.Id
                     }));
                 }
             }
