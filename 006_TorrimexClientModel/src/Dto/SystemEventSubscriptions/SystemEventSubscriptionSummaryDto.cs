@@ -12,9 +12,9 @@ namespace Torrimex.Client.Model.Dto.SystemEventSubscriptions
         public string Name { get; set; }
 
         /// <summary>
-        /// ItemConverterType does not act on a single value, so it has no effect here.
+        /// The converter is applied directly, since ItemConverterType does not act on a single value.
         /// </summary>
-        [JsonProperty(ItemConverterType = typeof(TolerantStringEnumConverter))]
+        [JsonConverter(typeof(TolerantStringEnumConverter))]
         public SystemEventType? EventType { get; set; }
         public string Filter { get; set; }
         public bool AutoDelete { get; set; }
