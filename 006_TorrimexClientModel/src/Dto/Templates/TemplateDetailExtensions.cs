@@ -35,14 +35,14 @@ namespace Torrimex.Client.Model.Dto.Templates
                     var epOptionsToAdd = updatedExtProp.EpOptions.Where(p => !extPropToUpdate.EpOptions.Any(p1 => p1.UserDefinedId.Equals(p.UserDefinedId) && p1.Value.Equals(p.Value))).ToList();
                     epOptionsToAdd.ForEach(op =>
                     {
-                        // Added options get a fresh Id and point at the incoming property's Id.
+                        // Added options get a fresh Id and point at the current property's Id.
                         extPropToUpdate.EpOptions.Add(new EpOptionsDto()
                         {
                             DbState = TrackingState.Added,
                             Id = Guid.NewGuid(),
                             UserDefinedId = op.UserDefinedId,
                             Value = op.Value,
-                            TemplateExtendedPropertyDtoId = updatedExtProp.Id
+                            TemplateExtendedPropertyDtoId = extPropToUpdate.Id
                         });
                     });
                 }
