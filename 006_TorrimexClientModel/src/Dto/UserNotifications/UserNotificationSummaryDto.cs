@@ -14,7 +14,9 @@ namespace Torrimex.Client.Model.Dto.UserNotifications {
         /// <summary>
         /// Subject and Body can be set only within this class.
         /// </summary>
+        [JsonProperty]
         public string Subject { get; private set; }
+        [JsonProperty]
         public string Body { get; private set; }
 
         public Guid? UserId { get; set; }
