@@ -56,10 +56,11 @@ namespace Torrimex.Client.Model.Dto.Users
             var properties = typeof(UserSummaryDto).GetTypeInfo().DeclaredProperties;
             foreach ( var property in properties )
             {
-                if ( property.CanWrite && property.CanRead )
+                var target = typeof(UserSummaryDto_old).GetRuntimeProperty( property.Name );
+                if ( target != null && target.CanWrite && property.CanRead && target.PropertyType == property.PropertyType )
                 {
                     var value = property.GetValue( dto );
-                    property.SetValue( this , value );
+                    target.SetValue( this , value );
                 }
             }
         }
