@@ -364,14 +364,30 @@ namespace Torrimex.Client.Model.Enums
         }
 
         /// <summary>
-        /// The switch matches item-style literal keys, not this class's own constants, so any key
-        /// declared above falls through and returns null.
+        /// The switch matches this class's own constants, with MovedOn parsed as a date, and also
+        /// keeps the item-style literal keys. Unknown keys return null.
         /// </summary>
         public static object ConvertValueToPropertyType(string propName, string propValue)
         {
             object obj = null;
             switch (propName)
             {
+                case Item:
+                case ReferenceId:
+                case TagId:
+                case ReasonId:
+                case NewPlaceName:
+                case Comments:
+                    obj = propValue;
+                    break;
+                case MovedOn:
+                    try
+                    {
+                        if (!string.IsNullOrEmpty(propValue))
+                            obj = Convert.ToDateTime(propValue);
+                    }
+                    catch (Exception) { }
+                    break;
                 case "Name": obj = propValue; break;
                 case "Description": obj = propValue; break;
                 case "TagType":
