@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Reflection;
+using System.Globalization;
 
 namespace Torrimex.Client.Model.Query.Builder
 {
@@ -297,7 +298,7 @@ namespace Torrimex.Client.Model.Query.Builder
                 {
                     // Lower-casing makes bools "true"/"false"; for numbers it only affects
                     // exponent text such as "1e+20".
-                    return p.ToString().ToLower() ?? "";
+                    return Convert.ToString(p, CultureInfo.InvariantCulture).ToLower() ?? "";
                 }
 
                 //support guid, use '{0}' format
@@ -329,7 +330,7 @@ namespace Torrimex.Client.Model.Query.Builder
                 {
                     // Runs after the checks above, so only strings, enums and other struct types
                     // reach it; enums are written by name.
-                    return p.ToString() ?? "";
+                    return Convert.ToString(p, CultureInfo.InvariantCulture) ?? "";
                 }
 
                 throw new NotImplementedException(type.FullName + " is not supported as a queriable property");
@@ -381,9 +382,9 @@ namespace Torrimex.Client.Model.Query.Builder
                 // property is not string or object so get as Convert Expression
                 member = ((UnaryExpression)propertyLambda.Body).Operand as MemberExpression;
                 // A Convert body comes from boxing to object or lifting to a nullable type; only
-                // the generic argument of TProperty is used here, so for object this gives null
-                // and the type check below then accepts it.
-                propertyType = propertyType.GetGenericArguments().FirstOrDefault();
+                // the generic argument of TProperty is used here, and for object TProperty is kept
+                // so the type check below then accepts it.
+                propertyType = propertyType.GetGenericArguments().FirstOrDefault() ?? propertyType;
             }
             else
             {
