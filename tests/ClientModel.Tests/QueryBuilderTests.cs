@@ -140,5 +140,20 @@ namespace ClientModel.Tests
             Assert.Equal(new[] { "Quantity:2", "Fields.ExtendedPropertyNumberValue:5" },
                 group.Rules.Select(r => r.Property + ":" + r.Value));
         }
+
+        [Fact]
+        public void FieldsNamedAtRunTimeFilterWhateverTheirType()
+        {
+            var quantity = ExpressionBuilder.BuildPropertyExpression<ItemSummaryDto>("Quantity");
+            var name = ExpressionBuilder.BuildPropertyExpression<ItemSummaryDto>("Name");
+
+            Assert.EndsWith("$filter=Quantity gt 2 and Name eq 'a'",
+                QueryBuilder<ItemSummaryDto>.NewQuery(quantity, (object)2m, ComparisonOperator.GreaterThan)
+                    .And(name, (object)"a").Build().AsRestQuery());
+
+            var dto = AdvancedSearchQueryBuilder<ItemSummaryDto>.NewAndQuery(quantity, (object)2.5m, ComparisonType.GreaterThan)
+                .AddParameter(name, (object)"a", ComparisonType.Equal).Build();
+            Assert.Equal(new[] { "Quantity:2.5", "Name:a" }, dto.Rules.Select(r => r.Property + ":" + r.Value));
+        }
     }
 }

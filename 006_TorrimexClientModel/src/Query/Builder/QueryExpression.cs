@@ -48,8 +48,8 @@ namespace Torrimex.Client.Model.Query.Builder
     public static class ExpressionBuilder
     {
         /// <summary>
-        /// Member names are case-sensitive, and an unknown name throws. A value-type property is
-        /// not boxed, so Expression.Lambda throws for it; only reference-type properties work.
+        /// Member names are case-sensitive, and an unknown name throws. The property value is
+        /// converted to object, so both value-type and reference-type properties work.
         /// </summary>
         public static Expression<Func<T, object>> BuildPropertyExpression<T>(string field)
         {
@@ -61,7 +61,7 @@ namespace Torrimex.Client.Model.Query.Builder
             Expression getProperty = Expression.Property(param, field.ToString());
             //Final expression for sorting passed property
 
-            return Expression.Lambda<Func<T, object>>(getProperty, param);
+            return Expression.Lambda<Func<T, object>>(Expression.Convert(getProperty, typeof(object)), param);
         }
     }
 }
