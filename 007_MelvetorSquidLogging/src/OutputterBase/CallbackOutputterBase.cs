@@ -95,7 +95,7 @@ namespace Melvetor.Squid.Logging.OutputterBase
         /// </summary>
         private async void QueuedErrorMessageProcessor()
         {
-            WriteDirectToLog("Starting QueuedErrorMessageProcessor thread", ErrorLevel.Debug);
+            TryWriteDirectToLog("Starting QueuedErrorMessageProcessor thread", ErrorLevel.Debug);
 
             while (_internalMessageProcessorCts != null && !_internalMessageProcessorCts.IsCancellationRequested)
             {
@@ -135,7 +135,7 @@ namespace Melvetor.Squid.Logging.OutputterBase
                                                      $"Error Level: {queuedMessage.ErrorLevel}\r\n" +
                                                      $"Callback Count: {queuedMessage.SendCount}\r\n";
 
-                                WriteDirectToLog(failureMessage, ErrorLevel.Info);
+                                TryWriteDirectToLog(failureMessage, ErrorLevel.Info);
 
                                 //sleep for 10 seconds and let the cpu rest, if a filter condition has failed to process, we dont want to send again
                                 await Task.Delay(10000);
@@ -156,7 +156,7 @@ namespace Melvetor.Squid.Logging.OutputterBase
                 }
                 catch (ThreadAbortException e)
                 {
-                    WriteDirectToLog("QueuedErrorMessageProcessor thread aborted", ErrorLevel.Debug);
+                    TryWriteDirectToLog("QueuedErrorMessageProcessor thread aborted", ErrorLevel.Debug);
                 }
                 catch (Exception e)
                 {
@@ -165,7 +165,7 @@ namespace Melvetor.Squid.Logging.OutputterBase
                     }
                     else
                     {
-                        WriteDirectToLog("QueuedErrorMessageProcessor error processing callback, Exception: " + FormatExceptionString(e), ErrorLevel.Warning);
+                        TryWriteDirectToLog("QueuedErrorMessageProcessor error processing callback, Exception: " + FormatExceptionString(e), ErrorLevel.Warning);
                     }
                 }
             }
@@ -175,7 +175,18 @@ namespace Melvetor.Squid.Logging.OutputterBase
 
             _killQueuedErrorMessageProcessorThreadSyncroniser.Set();
 
-            WriteDirectToLog("Exiting QueuedErrorMessageProcessor thread", ErrorLevel.Debug);
+            TryWriteDirectToLog("Exiting QueuedErrorMessageProcessor thread", ErrorLevel.Debug);
+        }
+
+        private void TryWriteDirectToLog(string message, ErrorLevel level)
+        {
+            try
+            {
+                WriteDirectToLog(message, level);
+            }
+            catch (Exception)
+            {
+            }
         }
 
         /// <summary>
