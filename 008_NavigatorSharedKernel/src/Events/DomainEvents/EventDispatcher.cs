@@ -73,9 +73,10 @@ namespace Navigator.SharedKernel.Events.DomainEvents
         {
             try
             {
-                // Blocks while the queue is empty. In practice the loop ends only through
-                // cancellation or an exception, because the queue is never marked complete.
-                foreach (var eventToDispatch in _domainEventQueue.GetConsumingEnumerable(_cts.Token))
+                // Ends once the queue is empty, so no thread stays blocked while waiting; the next
+                // Dispatch starts a new task.
+                IDomainEvent eventToDispatch;
+                while (_domainEventQueue.TryTake(out eventToDispatch, 0, _cts.Token))
                 {
                     // Each event gets its own lifetime scope, so scoped handler dependencies are
                     // not shared between events.
@@ -133,6 +134,12 @@ namespace Navigator.SharedKernel.Events.DomainEvents
                 _syncroniser.Wait();
                 _dispatcherThread = null;
                 _syncroniser.Release();
+
+                // Events added while this task was finishing are picked up by a new one.
+                if (_domainEventQueue.Count > 0)
+                {
+                    KickDispatcher();
+                }
             }
         }
 
