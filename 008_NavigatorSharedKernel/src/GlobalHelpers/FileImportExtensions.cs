@@ -95,7 +95,7 @@ namespace Navigator.SharedKernel.GlobalHelpers
             {
                 case TemplateDataTypes.Decimal:
                     // Fixed format keeps equal values equal as keys: "2", "2.00" and "2.0" all
-                    // become "2.0"; with more decimals, "1.25" becomes "1.3".
+                    // become "2.0"; further decimals are kept, so "1.25" stays "1.25".
                     return uploadValue.ToDecimal().ToDecimalString();
 
                 case TemplateDataTypes.Number:
@@ -204,8 +204,8 @@ namespace Navigator.SharedKernel.GlobalHelpers
         #region Data conversians to strings
         public static string ToDecimalString(this decimal num)
         {
-            // One-decimal format; values differing beyond the first decimal collide as keys.
-            return num.ToString("0.0");
+            // At least one decimal, plus every significant decimal up to the full decimal scale.
+            return num.ToString("0.0" + new string('#', 27));
         }
 
         public static string ToNumberString(this long num)
