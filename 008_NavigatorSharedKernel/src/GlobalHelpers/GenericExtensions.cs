@@ -27,14 +27,13 @@ namespace Navigator.SharedKernel.GlobalHelpers
         }
 
         /// <summary>
-        /// DateTimeOffset? properties are not matched here, so the later DateTimeOffset? test never
-        /// sees them.
+        /// DateTime, DateTime?, DateTimeOffset and DateTimeOffset? properties are all matched here.
         /// </summary>
         public static IEnumerable<PropertyInfo> GetAllDateTimeProperties(this Type type)
         {
             return type
                    .GetProperties(BindingFlags.Public | BindingFlags.Instance)
-                   .Where(p => p.PropertyType == typeof(DateTime) || p.PropertyType == typeof(DateTime?) || p.PropertyType == typeof(DateTimeOffset));
+                   .Where(p => p.PropertyType == typeof(DateTime) || p.PropertyType == typeof(DateTime?) || p.PropertyType == typeof(DateTimeOffset) || p.PropertyType == typeof(DateTimeOffset?));
         }
 
         public static void UpdateDateTimePropertiesToTimeZone(this object a, string timeZone)
