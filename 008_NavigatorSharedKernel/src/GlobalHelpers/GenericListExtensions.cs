@@ -76,7 +76,7 @@ namespace Navigator.SharedKernel.GlobalHelpers
 
         public static IQueryable<T> DistinctBy<T>(this IQueryable<T> items, string propertyName)
         {
-            var comparer = new GeneralPropertyComparer<T, object>(propertyName);
+            var comparer = new GeneralPropertyComparer<T, object>(GetPropertySelector<T>(propertyName).Compile());
             return items.Distinct(comparer);
         }
         
