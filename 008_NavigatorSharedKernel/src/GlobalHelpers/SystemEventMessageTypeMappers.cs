@@ -91,8 +91,7 @@ namespace Navigator.SharedKernel.GlobalHelpers
         /// </summary>
         public static FileIntegrationPreferenceType? ToFileIntegrationPreferenceType(this SystemEventType systemEventMessageType)
         {
-            // CycleCountResolved and InventoryCreated have no case and give null, so a round trip
-            // from a preference can come back as null or a different value.
+            // InventoryCreated has no case and gives null.
             switch (systemEventMessageType)
             {
                 case SystemEventType.ItemCreated:
@@ -235,6 +234,9 @@ namespace Navigator.SharedKernel.GlobalHelpers
 
                 case SystemEventType.InventoryStateChanged:
                     return FileIntegrationPreferenceType.InventoryStateChanged;
+
+                case SystemEventType.CycleCountResolved:
+                    return FileIntegrationPreferenceType.CycleCountResolved;
 
                 //UserNotification
                 case SystemEventType.UserNotificationDeleted:
