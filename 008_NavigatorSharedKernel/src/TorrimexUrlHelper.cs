@@ -25,7 +25,7 @@ namespace Navigator.SharedKernel
             var uri = Message?.RequestUri.AbsoluteUri ?? string.Empty;
             if(uri.ToLower().Contains("/api/") || uri.ToLower().EndsWith("/api"))
             {
-                uri = uri.Substring(0, uri.ToLower().LastIndexOf("api"));
+                uri = uri.Substring(0, uri.ToLower().Contains("/api/") ? uri.ToLower().IndexOf("/api/") + 1 : uri.ToLower().LastIndexOf("/api") + 1);
             }
             // Trimming the slash keeps a single separator when Link joins the segments.
             _baseUri = uri.TrimEnd('/');
