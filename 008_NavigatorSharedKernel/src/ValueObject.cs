@@ -23,8 +23,8 @@ namespace Navigator.SharedKernel
         /// <inheritdoc />
         public override int GetHashCode()
         {
-            // Fields of base types are included here, but Equals reads only GetFields of the
-            // runtime type, so the two may cover different fields.
+            // Fields of base types are included here, and Equals reads the same GetFields,
+            // so the two cover the same fields.
             IEnumerable<FieldInfo> fields = GetFields();
 
             const int startValue = 17;
@@ -63,7 +63,7 @@ namespace Navigator.SharedKernel
                 return false;
             }
 
-            foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public))
+            foreach (FieldInfo field in GetFields())
             {
                 object value1 = field.GetValue(other);
                 object value2 = field.GetValue(this);
