@@ -64,7 +64,7 @@ namespace Torrimex.Print.Wpf.ViewModels.AssetItemPrintWizard
 
         /// <summary>
         /// Number of inner units per outer unit. It is the divisor in CalculatePropValue, so a
-        /// value of zero turns the derived inner values into a divide error.
+        /// value of zero leaves the derived inner values at "0".
         /// </summary>
         public int InnerPrintQuantity
         {
@@ -198,20 +198,29 @@ namespace Torrimex.Print.Wpf.ViewModels.AssetItemPrintWizard
 
         /// <summary>
         /// Apart from checking required fields, this writes the chosen SKU's name, quantity and
-        /// properties into the shared print model. The model is updated even when validation fails.
+        /// properties into the shared print model. The model is updated even when validation fails,
+        /// unless the SKU or the chosen inner property list has not loaded.
         /// </summary>
         internal override bool IsValid()
         {
             var bIsValid = false;
+            if (_skuDetail == null)
+            {
+                return false;
+            }
             if (!UseInnerSku)
             {
+                if (ExtendedPropertiesViewList == null)
+                {
+                    return false;
+                }
                 bIsValid = ExtendedPropertiesViewList?
                            .Where(p => p.IsRequired)
                            .All(z => !string.IsNullOrEmpty(z.Value)) ?? true;
 
                 _printModel.UseInnerSku = UseInnerSku;
-                // _skuDetail is loaded in OnActivate. This relies on that load having succeeded
-                // before validation runs.
+                // _skuDetail is loaded in OnActivate. When that load has not succeeded,
+                // validation returns false above.
                 _printModel.SkuSummary = _skuDetail.AsSkuSummary();
                 _printModel.Name = _skuDetail.Name;
                 _printModel.Description = _skuDetail.TemplateName;
@@ -230,6 +239,10 @@ namespace Torrimex.Print.Wpf.ViewModels.AssetItemPrintWizard
             }
             else
             {
+                if (InnerExtendedPropertiesViewList == null)
+                {
+                    return false;
+                }
                 bIsValid = InnerExtendedPropertiesViewList?
                            .Where(p => p.IsRequired)
                            .All(z => !string.IsNullOrEmpty(z.Value)) ?? true;
@@ -310,22 +323,24 @@ namespace Torrimex.Print.Wpf.ViewModels.AssetItemPrintWizard
                 if ((!UseInnerSku && ExtendedPropertiesViewList == null) || (UseInnerSku && InnerExtendedPropertiesViewList == null))
                 {
                     IList<SubstringPropertyModel> SubStringMergedPropertyList;
-                    var templateSrv = _templateServiceFactory.Resolve(_printModel.PrintTemplate.TemplateType);
+                    var templateSrv = _printModel.PrintTemplate != null ? _templateServiceFactory.Resolve(_printModel.PrintTemplate.TemplateType) : null;
                     if (!UseInnerSku)
                     {
                         SubStringMergedPropertyList = _subStringService.GetSubStringList(_skuDetail);
                         // Each SKU list goes through the same steps: it is built from the SKU,
                         // merged with any properties already on the print model, then combined
-                        // with the template's substrings.
+                        // with the template's substrings when a template is set.
                         SubStringMergedPropertyList = _subStringService.MergeSubStringList(SubStringMergedPropertyList, _printModel.PrintProperties);
-                        SubStringMergedPropertyList = templateSrv.CombineWithTemplateSubstrings(SubStringMergedPropertyList, _printModel.PrintTemplate.TemplatePath);
+                        if (templateSrv != null)
+                            SubStringMergedPropertyList = templateSrv.CombineWithTemplateSubstrings(SubStringMergedPropertyList, _printModel.PrintTemplate.TemplatePath);
                         _extendedPropertiesFullList = SubStringMergedPropertyList;
                     }
                     else
                     {
                         SubStringMergedPropertyList = _subStringService.GetSubStringList(_skuDetail.InnerSku);
                         SubStringMergedPropertyList = _subStringService.MergeSubStringList(SubStringMergedPropertyList, _printModel.PrintProperties);
-                        SubStringMergedPropertyList = templateSrv.CombineWithTemplateSubstrings(SubStringMergedPropertyList, _printModel.PrintTemplate.TemplatePath);
+                        if (templateSrv != null)
+                            SubStringMergedPropertyList = templateSrv.CombineWithTemplateSubstrings(SubStringMergedPropertyList, _printModel.PrintTemplate.TemplatePath);
                         _innerExtendedPropertiesFullList = SubStringMergedPropertyList;
 
                         //Only update if it's not already been initialised or changed via the barcode
@@ -336,10 +351,11 @@ namespace Torrimex.Print.Wpf.ViewModels.AssetItemPrintWizard
                     }
 
                     var updatedList = _subStringService.GetVisibleSubStringList(SubStringMergedPropertyList);
-                    templateSrv.ValidateUsedSubStringInTemplate(_printModel.PrintTemplate.TemplatePath, updatedList);
+                    if (templateSrv != null)
+                        templateSrv.ValidateUsedSubStringInTemplate(_printModel.PrintTemplate.TemplatePath, updatedList);
                     // A setting can hide properties the template does not use. This filter runs
                     // after ValidateUsedSubStringInTemplate, which is what sets IsUsed.
-                    if (await _torrimexConfig.IsShowUsedPropertyOnly())
+                    if (templateSrv != null && await _torrimexConfig.IsShowUsedPropertyOnly())
                     {
                         updatedList = updatedList.Where(x => x.IsUsed).ToList();
                     }
@@ -420,8 +436,12 @@ namespace Torrimex.Print.Wpf.ViewModels.AssetItemPrintWizard
 
         private string CalculatePropValue(SubstringPropertyModel prop)
         {
-            // When the value cannot be parsed, the result is "0".
+            // When the value cannot be parsed, or there are no inner units, the result is "0".
             var val = "0";
+            if (InnerPrintQuantity == 0)
+            {
+                return val;
+            }
 
             switch (prop.DataType.Value)
             {
