@@ -279,10 +279,10 @@ namespace Torrimex.Print.Wpf.ViewModels.Configuration
                     }
                 }
 
-                // When called before opening a label's dialog, a label already stored in the
-                // config needs no save, so the dialog opens without overwriting stored state and
-                // without a toast.
-                if (customLabel is not null && config.CustomLabels.Any(x => x.Id == customLabel.Id))
+                // When called before opening a label's dialog with nothing unsaved, a label already
+                // stored in the config needs no save, so the dialog opens without overwriting stored
+                // state and without a toast.
+                if (customLabel is not null && !_canSave && config.CustomLabels.Any(x => x.Id == customLabel.Id))
                 {
                     return true;
                 }
@@ -375,8 +375,12 @@ namespace Torrimex.Print.Wpf.ViewModels.Configuration
                 Logger.LogMessage("Error loading label replication config", Melvetor.Squid.Contract.Enums.ErrorLevel.Error, e);
             }
 
-            // This runs even when loading failed; the dispatcher block then reads a config that
-            // may still be null.
+            // When loading failed the config is still null and the shown labels stay untouched.
+            if (labelReplicationConfig is null)
+            {
+                return;
+            }
+
             RunOnDispatcher(() =>
             {
                 IncludeOriginalLabel = labelReplicationConfig.IncludeOriginalLabel;
