@@ -8,7 +8,7 @@ namespace Torrimex.Print.Wpf.ViewModels
     {
         public object Convert (object value, Type targetType, object parameter, CultureInfo culture)
         {
-            double decimalVal = (double)(value);
+            double decimalVal = System.Convert.ToDouble (value);
             // Formats to two decimals in the current thread culture, so 3.456 shows as "3.46".
             return string.Format ("{0:0.00}", value);
         }
