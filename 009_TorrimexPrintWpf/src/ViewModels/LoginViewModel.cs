@@ -173,6 +173,7 @@ namespace Torrimex.Print.Wpf.ViewModels
 
         private async void SaveLoginCredentials()
         {
+            var password = Password;
             var printSetting = await _printSettingCollection.GetStateCollectionAsync();
             // If no setting record exists, nothing is stored and none is created.
             if (printSetting.Count <= 0) return;
@@ -184,7 +185,7 @@ namespace Torrimex.Print.Wpf.ViewModels
                 // The password is stored encrypted and only when remember-me is on. When
                 // remember-me is off, the saved name and password are blanked so earlier
                 // remembered credentials do not persist.
-                printSetting[0].Password = Encryptor.Encrypt(Password);
+                printSetting[0].Password = Encryptor.Encrypt(password);
             }
             else
             {
