@@ -360,13 +360,14 @@ namespace Torrimex.Print.Wpf.ViewModels
 
         private void _barcodeScanner_OnBarcodeRead(object sender, Dictionary<AII, string> gs1Values)
         {
+            var filter = string.Empty;
             foreach (KeyValuePair<AII, string> gs1Value in gs1Values)
             {
-                // GS1 values are appended, each followed by a space, to whatever filter text is
-                // already there. Because the whole string is then used as a single contains-match,
-                // several values or the trailing space may stop any order from matching.
-                FilterString += gs1Value.Value + " ";
+                // The GS1 values of this scan are joined by spaces and replace any earlier
+                // filter text. The whole string is then used as a single contains-match.
+                filter += gs1Value.Value + " ";
             }
+            FilterString = filter.Trim();
 
             System.Windows.Application.Current.Dispatcher.Invoke(() =>
             {
