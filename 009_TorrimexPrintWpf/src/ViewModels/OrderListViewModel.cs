@@ -111,15 +111,17 @@ namespace Torrimex.Print.Wpf.ViewModels
         }
 
         /// <summary>
-        /// GS1 values are appended to the existing filter with a trailing space, so repeated scans
-        /// accumulate. For example, values "A" and "B" on an empty filter give "A B ".
+        /// GS1 values from one scan replace the existing filter, joined by single spaces. For
+        /// example, values "A" and "B" give "A B".
         /// </summary>
         private void _barcodeScanner_OnBarcodeRead(object sender, Dictionary<AII, string> gs1Values)
         {
+            FilterString = string.Empty;
             foreach (var gs1 in gs1Values)
             {
                 FilterString += gs1.Value + " ";
             }
+            FilterString = FilterString.Trim();
 
             // Invoke blocks the scanner thread until the dispatcher has started the load; the
             // returned task is not awaited.
