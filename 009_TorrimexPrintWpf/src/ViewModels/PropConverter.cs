@@ -50,7 +50,7 @@ namespace Torrimex.Print.Wpf.ViewModels
                 {
                     case TemplateDataTypes.DateAndTime:
                         // Format outgoing dates into standard format for printing
-                        if (DateTime.TryParse(prop.Value.ToString(), CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal, out var d))
+                        if (DateTime.TryParse(prop.Value?.ToString(), CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal, out var d))
                         {
                             // Values with no zone are read as UTC and then shown in local time.
                             // For example, 10:00 read as UTC shows as 12:00 on a UTC+2 machine.
@@ -68,10 +68,9 @@ namespace Torrimex.Print.Wpf.ViewModels
                     case TemplateDataTypes.Month:
                     case TemplateDataTypes.Year:
                         // Format outgoing dates into standard format for printing
-                        if (DateTime.TryParse(prop.Value.ToString(), CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal, out var e))
+                        if (DateTime.TryParse(prop.Value?.ToString(), CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal, out var e))
                         {
                             e = e.ToUniversalTime();
-                            e = e.ToLocalTime();
                             result.PropertyValue = e.ToString("dd-MM-yyyy");
                         }
                         else
@@ -111,10 +110,9 @@ namespace Torrimex.Print.Wpf.ViewModels
                 {
                     case TemplateDataTypes.DateAndTime:
                         // Convert to Date format, note that just date is always 00:00 so any time related functionality should stick to DateAndTime setting
-                        if (DateTime.TryParse(val.ToString(), CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal, out var j))
+                        if (DateTime.TryParse(val.ToString(), CultureInfo.InvariantCulture, DateTimeStyles.AssumeLocal, out var j))
                         {
                             j = j.ToUniversalTime();
-                            j = j.ToLocalTime();
                             prop.Value = j.ToString("dd-MM-yyyy HH:mm:ss");
                         }
                         else
@@ -125,10 +123,9 @@ namespace Torrimex.Print.Wpf.ViewModels
                     case TemplateDataTypes.Month:
                     case TemplateDataTypes.Year:
                         // Convert to Date format
-                        if (DateTime.TryParse(val.ToString(), CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal, out var d))
+                        if (DateTime.TryParseExact(val, "dd-MM-yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out var d)
+                            || DateTime.TryParse(val, CultureInfo.InvariantCulture, DateTimeStyles.None, out d))
                         {
-                            d = d.ToUniversalTime();
-                            d = d.ToLocalTime();
                             prop.Value = d.ToString("dd-MM-yyyy");
                         }
                         else
