@@ -35,12 +35,13 @@ namespace Navigator.SharedKernel.Integration.Dto.IntegrationDtos
             }
             else if (ExtendedPropertyDataType == "Number")
             {
-                if (long.TryParse(ExtendedPropertyValue, out var number))
+                if (long.TryParse(ExtendedPropertyValue, NumberStyles.Integer, CultureInfo.InvariantCulture, out var number))
                     return number;
             }
             else if (ExtendedPropertyDataType == "Decimal")
             {
-                if (decimal.TryParse(ExtendedPropertyValue, out var number))
+                if (decimal.TryParse(ExtendedPropertyValue, NumberStyles.Number, CultureInfo.InvariantCulture,
+                        out var number))
                     return number;
             }
             else if (ExtendedPropertyDataType == "Bool")
