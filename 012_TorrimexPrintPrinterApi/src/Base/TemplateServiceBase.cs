@@ -109,7 +109,7 @@ namespace Torrimex.Print.PrinterApi.Base
 
                 // Mirrors the template's subfolder under the thumbnail folder, e.g.
                 // Templates\Sku1\a.lfpt gives Thumbnails\Sku1.
-                var outPath = Path.Combine(labelImagePath, file.DirectoryName.Replace(labelFolderPath, ""));
+                var outPath = Path.Combine(labelImagePath, file.DirectoryName.Replace(labelFolderPath, "").TrimStart(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar));
 
                 if (!Directory.Exists(outPath))
                 {
@@ -329,13 +329,15 @@ namespace Torrimex.Print.PrinterApi.Base
                         // and stops the whole listing.
                         var template = (Printers.TorrimexPrintLabelTemplate) OpenTemplateDocument(file.FullName, null);
                         var driverType = PrinterDriverType.Mock;
-                        switch (template.TemplateType)
+                        switch (template?.TemplateType)
                         {
                             case Printers.TorrimexPrintLabelTemplateType.Sbpl:
                                 driverType = PrinterDriverType.Sato;
                                 break;
                             case Printers.TorrimexPrintLabelTemplateType.Zpl:
                                 driverType = PrinterDriverType.Zebra;
+                                break;
+                            case null:
                                 break;
                             default:
                                 throw new NotImplementedException($"Unknown native label template type: {template.TemplateType}");
