@@ -132,11 +132,11 @@ namespace Torrimex.Print.PrinterApi.Extensions
                 return;
             }
 
-            // Only plain and aligned placeholders such as {2} or {2,5} are rewritten; a format
-            // suffix like {2:N} does not match and keeps its old number.
+            // Plain, aligned and formatted placeholders such as {2}, {2,5} or {2:N} are
+            // rewritten, keeping whatever follows the number.
             definition.LiteralPattern = Regex.Replace(
                 definition.LiteralPattern,
-                "\\{(\\d+)(,[^}]*)?\\}",
+                "\\{(\\d+)([,:][^}]*)?\\}",
                 match =>
                 {
                     // The regex only captures digits, so the parse succeeds unless the number
@@ -420,6 +420,12 @@ namespace Torrimex.Print.PrinterApi.Extensions
                 return true;
             }
 
+            // The concatenation the "B{0} SN {1}" pattern compiles to, e.g. `Desc + " "`.
+            if (TryReadConcat(expression, selector, into))
+            {
+                return true;
+            }
+
             // Guards are checked before the call pattern, whose arguments may contain anything.
             if (expression.StartsWith("iif(", StringComparison.Ordinal))
             {
@@ -436,12 +442,6 @@ namespace Torrimex.Print.PrinterApi.Extensions
             if (expression.StartsWith("(DynamicLinqExtensions.", StringComparison.Ordinal))
             {
                 return TryReadTypedWrap(expression, selector, into);
-            }
-
-            // The concatenation the "B{0} SN {1}" pattern compiles to, e.g. `Desc + " "`.
-            if (TryReadConcat(expression, selector, into))
-            {
-                return true;
             }
 
             var tokens = SplitTopLevel(expression, '.');
