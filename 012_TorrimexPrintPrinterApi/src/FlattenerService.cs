@@ -33,7 +33,7 @@ namespace Torrimex.Print.PrinterApi
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return PropertyPath == null ? 0 : PropertyPath.GetHashCode();
         }
     }
 
