@@ -107,7 +107,14 @@ namespace Torrimex.Print.PrinterApi.Implementation
                 // Only these AIs are date fields and get converted to date text.
                 if (key.AI == "11" || key.AI == "13" || key.AI == "17")
                 {
-                    parsedData[key] = Gs1.AI.ToDateTime(parsedData[key]).ToString();
+                    try
+                    {
+                        parsedData[key] = Gs1.AI.ToDateTime(parsedData[key]).ToString();
+                    }
+                    catch (Exception)
+                    {
+                        // A date that does not convert keeps its received text.
+                    }
                 }
             }
             OnGs1ValuesReceived?.Invoke(this, parsedData);
