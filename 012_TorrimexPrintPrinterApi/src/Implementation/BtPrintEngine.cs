@@ -17,6 +17,7 @@ namespace Torrimex.Print.PrinterApi.Implementation
         private Engine _bartenderEngine;
         private readonly ILogService _logService;
         private bool disposedValue;
+        private readonly Task _startTask;
 
         public BtPrintEngine(ILogService logService)
         {
@@ -26,7 +27,7 @@ namespace Torrimex.Print.PrinterApi.Implementation
                 _bartenderEngine = new Engine();
                 // Start runs on the thread pool, so the constructor returns before the engine is
                 // running. Start failures are logged inside StartEngine.
-                _ = Task.Run(() => StartEngine());
+                _startTask = Task.Run(() => StartEngine());
             }
             catch (Exception ex)
             {
@@ -43,6 +44,32 @@ namespace Torrimex.Print.PrinterApi.Implementation
             {
                 _logService.LogMessage("BtPrintEngine: Error in StartEngine", ErrorLevel.Warn, ex);
                 throw;
+            }
+        }
+
+        private void EnsureEngineAlive()
+        {
+            try
+            {
+                _startTask?.Wait();
+            }
+            catch (AggregateException)
+            {
+                // Start failures are logged inside StartEngine.
+            }
+            if (!_bartenderEngine.IsAlive)
+            {
+                var oldEngine = _bartenderEngine;
+                _bartenderEngine = new Engine();
+                try
+                {
+                    oldEngine.Dispose();
+                }
+                catch (Exception ex)
+                {
+                    _logService.LogMessage("BtPrintEngine: Error disposing old engine", ErrorLevel.Warn, ex);
+                }
+                StartEngine();
             }
         }
 
@@ -83,6 +110,7 @@ namespace Torrimex.Print.PrinterApi.Implementation
         {
             try
             {
+                EnsureEngineAlive();
                 var labelFormatDocument = _bartenderEngine.Documents.Open(templatePath);
                 labelFormatDocument.ExportImageToFile(filePath, ImageType.PNG, ColorDepth.ColorDepth16bit, new Resolution(96), OverwriteOptions.Overwrite);
                 _bartenderEngine.Documents.Close(templatePath, SaveOptions.SaveChanges);
@@ -111,11 +139,7 @@ namespace Torrimex.Print.PrinterApi.Implementation
             {
                 // A dead engine is replaced and started synchronously before opening. Any failure
                 // returns null.
-                if (!_bartenderEngine.IsAlive)
-                {
-                    _bartenderEngine = new Engine();
-                    StartEngine();
-                }
+                EnsureEngineAlive();
                 return _bartenderEngine.Documents.Open(templatePath);
             }
             catch (Exception ex)
@@ -129,11 +153,7 @@ namespace Torrimex.Print.PrinterApi.Implementation
         {
             try
             {
-                if (!_bartenderEngine.IsAlive)
-                {
-                    _bartenderEngine = new Engine();
-                    StartEngine();
-                }
+                EnsureEngineAlive();
                 // Same as above but binds the document to the printer. Failures return null
                 // without being logged.
                 return _bartenderEngine.Documents.Open(templatePath, printer);
