@@ -120,6 +120,16 @@ namespace Torrimex.Print.PrinterApi.Implementation
                 await SyncTemplateAsync(template, existingCache, catalogueDto.CatalogueHash).ConfigureAwait(false);
             }
 
+            var syncedCache = _templateCache.ToListWithChildren();
+            var syncComplete = templates
+                .Where(t => !string.IsNullOrWhiteSpace(t.LabelTemplateUrl))
+                .All(t => syncedCache.Any(c => c.TemplateId == t.Id && c.CatalogueHash == catalogueDto.CatalogueHash));
+            if (!syncComplete)
+            {
+                _logService.LogMessage("Label template catalogue sync incomplete. Hash not updated.", ErrorLevel.Warn);
+                return false;
+            }
+
             settings.CloudTemplateHash = catalogueDto.CatalogueHash;
             await _mainSettings.SetStateCollection(settingsCollection).ConfigureAwait(false);
 
@@ -330,7 +340,7 @@ namespace Torrimex.Print.PrinterApi.Implementation
                 var parts = rscd.Split(new[] { "filename=" }, StringSplitOptions.None);
                 if (parts.Length > 1)
                 {
-                    var filename = parts[1].Trim();
+                    var filename = parts[1].Split(';')[0].Trim().Trim('"').Trim();
                     if (!string.IsNullOrWhiteSpace(filename))
                         return filename;
                 }
