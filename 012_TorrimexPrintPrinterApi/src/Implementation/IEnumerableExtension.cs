@@ -29,7 +29,7 @@ namespace Torrimex.Print.PrinterApi.Implementation
                 var parameter = Expression.Parameter(typeof(TSource), "x");
                 var prop = ((MemberExpression) expression.Body).Member.Name;
                 var propertyExpr = Expression.Property(parameter, prop);
-                var valExpr = Expression.Constant(property);
+                var valExpr = Expression.Constant(property, propertyExpr.Type);
                 // Uses the == operator of the property type, so reference types without an
                 // overloaded == compare by reference.
                 var comparisonExpr = Expression.Equal(propertyExpr, valExpr);
