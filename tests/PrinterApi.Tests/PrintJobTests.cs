@@ -123,5 +123,17 @@ namespace PrinterApi.Tests
             Assert.Equal(2, printed.Count(t => t.StartsWith(marker + " ABC/Red, dark")));
             Assert.Equal(1, printed.Count(t => t.StartsWith(marker + " DEF/Blue")));
         }
+
+        [Fact]
+        public async Task AFailedItemLookupDoesNotBlockTheNextTagRequest()
+        {
+            // No place is set in this pipeline's settings, so the existing-item lookup throws.
+            var distributor = _pipeline.Container.Resolve<ITagDistributorFactory>().CreateOnDemandTagDistributor(Model("none", null, 1), Guid.NewGuid(), 1);
+
+            await Assert.ThrowsAsync<InvalidOperationException>(() => distributor.GetTagNumber());
+            var next = distributor.GetTagNumber();
+            Assert.Same(next, await Task.WhenAny(next, Task.Delay(TimeSpan.FromSeconds(10))));
+            await Assert.ThrowsAsync<InvalidOperationException>(() => next);
+        }
     }
 }

@@ -54,6 +54,8 @@ namespace Torrimex.Print.PrinterApi.Implementation
             // Lets only one caller at a time touch the index and the tag list.
             await this._semaphore.WaitAsync();
             string tagNumber = null;
+            try
+            {
 
             // When a previous item supplies a tag number, it is returned and the batch position
             // does not move.
@@ -114,7 +116,11 @@ namespace Torrimex.Print.PrinterApi.Implementation
                 }
             }
 
-            this._semaphore.Release();
+            }
+            finally
+            {
+                this._semaphore.Release();
+            }
             return tagNumber;
         }
     }
