@@ -108,13 +108,20 @@ namespace Torrimex.Print.PrinterApi.Implementation
 
             // Complete and Void orders are dropped from the saved in-progress set so they are not
             // reloaded at start-up, but they stay in the in-memory dictionary.
-            if (model.OrderDetail.OrderState == OrderStateType.Complete || model.OrderDetail.OrderState == OrderStateType.Void)
+            try
             {
-                await _inProcessOrderStates.RemoveStateEntryAsync(m => m.OrderDetail.Id == model.OrderDetail.Id);
+                if (model.OrderDetail.OrderState == OrderStateType.Complete || model.OrderDetail.OrderState == OrderStateType.Void)
+                {
+                    await _inProcessOrderStates.RemoveStateEntryAsync(m => m.OrderDetail.Id == model.OrderDetail.Id);
+                }
+                else
+                {
+                    await _inProcessOrderStates.UpdateStateEntryAsync(m => m.OrderDetail.Id == model.OrderDetail.Id, model);
+                }
             }
-            else
+            catch (Exception ex)
             {
-                await _inProcessOrderStates.UpdateStateEntryAsync(m => m.OrderDetail.Id == model.OrderDetail.Id, model);
+                _logService.LogMessage($"Saving state for Order '{model.OrderDetail.CustomerOrderNumber}' failed: {ex.Message}");
             }
         }
 
