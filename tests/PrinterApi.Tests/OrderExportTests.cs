@@ -122,5 +122,36 @@ namespace PrinterApi.Tests
                 }
             }
         }
+
+        [Fact]
+        public async Task TwoLinesOfOneSkuShareItsSheet()
+        {
+            var pipeline = await _server.PipelineAsync();
+            var sku = (await pipeline.Container.Resolve<ISkuRepo>().QuerySkus()).Items.First();
+            var order = new OrderIntegrationDto { Id = Guid.NewGuid(), CustomerOrderNumber = "PO-89" };
+            for (var i = 0; i < 2; i++)
+            {
+                order.Skus.Add(new OrderIntegrationSkuDto { Sku = new SkuIntegrationDto { Id = sku.Id, SkuNumber = sku.SkuNumber }, RequiredCount = 2, PackSequence = i });
+            }
+
+            var export = new ExportModel
+            {
+                MappedColumns = new ObservableCollection<ExportMappedColumn>
+                {
+                    new ExportMappedColumn { ColumnName = "Tag", MappedField = new ObjectFlatProperty("Tag", "Export_TagNumber") }
+                }
+            };
+            IOrderExporterStrategy strategy = pipeline.Container.Resolve<OrderSkuExporterStrategy>();
+
+            using (var package = new ExcelPackage())
+            {
+                await strategy.ProcessOrderComponentAsync(export, order, package);
+
+                var sheet = Assert.Single(package.Workbook.Worksheets);
+                Assert.Equal("Tag", sheet.Cells[1, 1].Text);
+                Assert.All(Enumerable.Range(2, 4), r => Assert.Equal(24, sheet.Cells[r, 1].Text.Length));
+                Assert.Equal("", sheet.Cells[6, 1].Text);
+            }
+        }
     }
 }

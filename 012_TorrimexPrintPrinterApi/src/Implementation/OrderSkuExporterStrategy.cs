@@ -57,10 +57,18 @@ namespace Torrimex.Print.PrinterApi.Implementation
             foreach (var orderSkuLine in orderDto.Skus.OrderBy(o => o.PackSequence))
             {
                 var dtSource = await GetDataSource(orderSkuLine, exportModel, orderDto, overageSettings);
-                // The sheet is named after the item number; two lines with the same item number
-                // would try to add a second sheet with the same name.
-                var worksheet = excelPackage.Workbook.Worksheets.Add(orderSkuLine.Sku.SkuNumber);
-                worksheet.Cells.LoadFromDataTable(dtSource, true);
+                // The sheet is named after the item number; a later line with the same item number
+                // appends its rows below the rows already on that sheet.
+                var worksheet = excelPackage.Workbook.Worksheets[orderSkuLine.Sku.SkuNumber];
+                if (worksheet == null || worksheet.Dimension == null)
+                {
+                    worksheet = worksheet ?? excelPackage.Workbook.Worksheets.Add(orderSkuLine.Sku.SkuNumber);
+                    worksheet.Cells.LoadFromDataTable(dtSource, true);
+                }
+                else
+                {
+                    worksheet.Cells[worksheet.Dimension.End.Row + 1, 1].LoadFromDataTable(dtSource, false);
+                }
             }
         }
 
