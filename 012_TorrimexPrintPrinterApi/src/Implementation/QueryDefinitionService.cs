@@ -83,8 +83,8 @@ namespace Torrimex.Print.PrinterApi.Implementation
         }
 
         /// <summary>
-        /// Passes if any one required row has a value, not all of them. A null list or a list with
-        /// no required rows gives false.
+        /// Passes only if every required row has a value. A null list gives false, and a list with
+        /// no required rows passes.
         /// </summary>
         public bool IsRequiredFieldsValid(List<QueryDefinition> queryDefinitions)
         {
@@ -93,7 +93,7 @@ namespace Torrimex.Print.PrinterApi.Implementation
                 return false;
             }
 
-            return queryDefinitions.Any(x => x.ValueRequired && !String.IsNullOrEmpty(x.Value));
+            return queryDefinitions.All(x => !x.ValueRequired || !String.IsNullOrEmpty(x.Value));
         }
 
         /// <summary>
