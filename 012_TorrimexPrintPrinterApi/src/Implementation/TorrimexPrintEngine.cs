@@ -73,8 +73,14 @@ namespace Torrimex.Print.PrinterApi.Implementation
             var complete = new ManualResetEvent(false);
             Task.Run(async () =>
             {
-                await CreateTemplateImageCef(templatePath, filePath);
-                complete.Set();
+                try
+                {
+                    await CreateTemplateImageCef(templatePath, filePath);
+                }
+                finally
+                {
+                    complete.Set();
+                }
             });
             complete.WaitOne();
             complete.Dispose();
