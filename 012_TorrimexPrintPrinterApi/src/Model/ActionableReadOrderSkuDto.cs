@@ -247,7 +247,7 @@ namespace Torrimex.Print.PrinterApi.Model
                             dateValue = dateValue.ToUniversalTime();
                                 // Convert to UTC to ensure correct local time conversion
                             dateValue = dateValue.ToLocalTime();
-                            getResult.PropertyValue = dateValue.ToString("dd-MM-yyyy");
+                            getResult.PropertyValue = dateValue.ToUniversalTime().ToString("dd-MM-yyyy");
                         }
                         else
                         {
