@@ -754,9 +754,9 @@ namespace Torrimex.Print.PrinterApi.Extensions
                 && ((value[0] == '"' && value[value.Length - 1] == '"')
                     || (value[0] == '\'' && value[value.Length - 1] == '\'')))
             {
-                // Only escaped quotes are unescaped; other backslash sequences are left as they
-                // are.
-                return value.Substring(1, value.Length - 2).Replace("\\\"", "\"").Replace("\\'", "'");
+                // Undoes Quoted and Char: \\, \" and \' each become the character after the
+                // backslash.
+                return Regex.Replace(value.Substring(1, value.Length - 2), @"\\([\\""'])", "$1");
             }
 
             return value;

@@ -167,7 +167,7 @@ namespace Torrimex.Print.PrinterApi.Model
         private static string Quoted(IList<string> a, int i)
         {
             // Double quotes are escaped: say "hi" renders as "say \"hi\"".
-            return "\"" + Arg(a, i).Replace("\"", "\\\"") + "\"";
+            return "\"" + Arg(a, i).Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"";
         }
 
         private static string Char(IList<string> a, int i)
@@ -176,8 +176,8 @@ namespace Torrimex.Print.PrinterApi.Model
             // Only the first character counts, and an empty argument means a space: "ab" renders
             // 'a' and "" renders ' '.
             var c = raw.Length > 0 ? raw[0] : ' ';
-            // A single quote is escaped and renders as '\''.
-            return "'" + (c == '\'' ? "\\'" : c.ToString()) + "'";
+            // A single quote or backslash is escaped: ' renders as '\'' and \ as '\\'.
+            return "'" + (c == '\'' || c == '\\' ? "\\" + c : c.ToString()) + "'";
         }
 
         public static readonly CustomFormatTransformKind Substring = new CustomFormatTransformKind(
