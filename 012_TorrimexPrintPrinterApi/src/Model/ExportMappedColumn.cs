@@ -9,6 +9,7 @@ namespace Torrimex.Print.PrinterApi.Model
         /// <summary>
         /// Protected setter: only this class, its subclasses or a deserializer can assign the Id.
         /// </summary>
+        [JsonProperty]
         public Guid ColumnId { get; protected set; }
         public string ColumnName { get; set; }
         public ObjectFlatProperty MappedField { get; set; }
