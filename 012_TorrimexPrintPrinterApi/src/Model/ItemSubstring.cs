@@ -70,7 +70,8 @@ namespace Torrimex.Print.PrinterApi.Model
 
         public override bool Equals(object obj)
         {
-            return name.Equals(obj);
+            var other = obj as ItemSubstring;
+            return (object)other != null ? name.Equals(other.name) : name.Equals(obj);
         }
 
         /// <summary>
