@@ -31,6 +31,7 @@ namespace Torrimex.Print.PrinterApi.Model
                 {
                     _labelPropertyName = value;
                     NotifyPropertyChanged(nameof(LabelPropertyName));
+                    NotifyPropertyChanged(nameof(IsCustomFormat));
                 }
             }
         }
