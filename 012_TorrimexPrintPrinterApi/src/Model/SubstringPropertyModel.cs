@@ -127,12 +127,12 @@ public class SubstringPropertyModel : TorrimexBindableModelBase
                 return retVal;
             }
 
-            // Text ending in z (either case) is only reformatted, with no ToUniversalTime call.
+            // Text ending in z (either case) is parsed as local time, so it is turned back into UTC.
             if (_value.EndsWith("z", StringComparison.InvariantCultureIgnoreCase))
             {
                 var dts = ParseDateTime(_value);
 
-                var resultDts = dts.ToString("yyyy-MM-ddTHH:mm:ss") + "z";
+                var resultDts = (dts.Kind == DateTimeKind.Local ? dts.ToUniversalTime() : dts).ToString("yyyy-MM-ddTHH:mm:ss") + "z";
                 retVal = resultDts;
                 return retVal;
             }
