@@ -115,6 +115,12 @@ namespace Torrimex.Print.PrinterApi.Printers
         /// </summary>
         protected override async Task<bool> SendPrintJob(string format, TorrimexPrintJobNamePair jobNamePair)
         {
+            if (!(_printJob is BartenderPrintJob))
+            {
+                OnPrintJobUpdated(new PrintJobUpdateEventArgs(jobNamePair.JobName, jobNamePair.InternalJobName, false));
+                return false;
+            }
+
             //hard code this to async
             var printTask = Task.Run(() =>
             {
@@ -124,7 +130,15 @@ namespace Torrimex.Print.PrinterApi.Printers
 
                 // The internal name is the spool job name. Updates report both the tag-based
                 // JobName and that internal name.
-                var result = printJob.PrintDocument.Print(_currentJobNamePair.InternalJobName, -1);
+                Result result;
+                try
+                {
+                    result = printJob.PrintDocument.Print(_currentJobNamePair.InternalJobName, -1);
+                }
+                catch (System.Exception)
+                {
+                    result = Result.Failure;
+                }
 
                 if (result == Result.Success)
                     OnPrintJobUpdated(new PrintJobUpdateEventArgs(_currentJobNamePair.JobName, _currentJobNamePair.InternalJobName, true));
