@@ -973,6 +973,9 @@ namespace Torrimex.Print.PrinterApi.Printers
 
                 _printerLock.Wait();
                 _logger.LogMessage($"[{_printerSettings.Name}] Get Lock", ErrorLevel.Debug);
+                // The pending job is captured under the same lock as the status read, so the
+                // evaluation below always pairs a status with the job it was read against.
+                var pendingJob = _currentJobNamePair;
                 try
                 {
                     ps = GetSatoPrinterStatusInternal();
@@ -1039,12 +1042,11 @@ namespace Torrimex.Print.PrinterApi.Printers
                 // zero, and the name is not the "{0}" marker. A pending job with a non-zero buffer
                 // keeps waiting.
                 if (PrinterStatus.PrinterOperationalStatus != TorrimexPrinterOperationalStatus.Offline && PrinterStatus.PrinterOperationalStatus != TorrimexPrinterOperationalStatus.Offline_Error &&
-                    !string.IsNullOrEmpty(_currentJobNamePair?.InternalJobName))
-                    if (ps.JobName.Trim() != _currentJobNamePair?.InternalJobName.Trim() && ps.Buffer == 0 && ps.JobName.Trim() != "{0}")
+                    !string.IsNullOrEmpty(pendingJob?.InternalJobName))
+                    if (ps.JobName.Trim() != pendingJob?.InternalJobName.Trim() && ps.Buffer == 0 && ps.JobName.Trim() != "{0}" && ClearPendingJob(pendingJob))
                     {
                         //Send successful print
-                        var jobName = _currentJobNamePair?.DeepCopy();
-                        _currentJobNamePair = null;
+                        var jobName = pendingJob?.DeepCopy();
 
                         _logger.LogMessage($"[{_printerSettings.Name}] Sending successfull print message, JobName: {jobName.InternalJobName}");
                         _logger.LogMessage($"[{_printerSettings.Name}] {GetPrinterIdentifier()} Label printed: {jobName?.InternalJobName?.Trim()}({ps.JobName.Trim()}), {PrinterStatus.PrinterFunctionalStatus.ToString()}, Buffer {ps.Buffer}");
@@ -1061,11 +1063,10 @@ namespace Torrimex.Print.PrinterApi.Printers
                     if (ps.Buffer == 0 && PrinterStatus.PrinterOperationalStatus != TorrimexPrinterOperationalStatus.Online_Printing
                         && PrinterStatus.PrinterOperationalStatus != TorrimexPrinterOperationalStatus.Online_Compiling_Print_Job
                         && PrinterStatus.PrinterOperationalStatus != TorrimexPrinterOperationalStatus.Online_Waiting_To_Dispense_Label
-                        && _currentJobNamePair != null && !string.IsNullOrEmpty(_currentJobNamePair.InternalJobName))
+                        && pendingJob != null && !string.IsNullOrEmpty(pendingJob.InternalJobName) && ClearPendingJob(pendingJob))
                     {
-                        _logger.LogMessage($"[{_printerSettings.Name}] Sending failed to print message, JobName: {_currentJobNamePair.InternalJobName}, {PrinterStatus.PrinterFunctionalStatus.ToString()}, Buffer {ps.Buffer}, Error: {ps.IsError}");
-                        var jobName = _currentJobNamePair.DeepCopy();
-                        _currentJobNamePair = null;
+                        _logger.LogMessage($"[{_printerSettings.Name}] Sending failed to print message, JobName: {pendingJob.InternalJobName}, {PrinterStatus.PrinterFunctionalStatus.ToString()}, Buffer {ps.Buffer}, Error: {ps.IsError}");
+                        var jobName = pendingJob.DeepCopy();
 
                         // The failure event passes JobName and InternalJobName. The success event
                         // passes InternalJobName twice.
@@ -1134,6 +1135,22 @@ namespace Torrimex.Print.PrinterApi.Printers
                     _commsErrorCount++;
                     _logger.LogMessage($"[{_printerSettings.Name}] Comms error {_commsErrorCount}/{MaxCommsRetryCount}");
                 }
+            }
+        }
+
+        private bool ClearPendingJob(object pendingJob)
+        {
+            _printerLock.Wait();
+            try
+            {
+                if (pendingJob == null || !ReferenceEquals(_currentJobNamePair, pendingJob))
+                    return false;
+                _currentJobNamePair = null;
+                return true;
+            }
+            finally
+            {
+                _printerLock.Release();
             }
         }
 
