@@ -53,10 +53,11 @@ namespace PrinterApi.Tests
         [Fact]
         public async Task ZplPrinterWaitsForItsStatusToShowIdleBeforeTheNextLabel()
         {
-            // ~HS answers as a printer gives them: three lines framed by STX/ETX; the second
-            // field of the first line is 1 while busy and 0 once idle.
-            const string busy = "\u0002030,1,0,0245,000,0,0,0,000,0,0,0\u0003\r\n\u0002000,0,0,0,0,2,4,0,00000000,1,000\u0003\r\n\u00021234,0\u0003\r\n";
-            using (var listener = new PrinterListener(busy, busy.Replace("030,1,", "030,0,")))
+            // ~HS answers as a printer gives them: three lines framed by STX/ETX; the fifth
+            // field of the first line (formats in the receive buffer) is 1 while busy and 0 once
+            // idle.
+            const string busy = "\u0002030,0,0,0245,001,0,0,0,000,0,0,0\u0003\r\n\u0002000,0,0,0,0,2,4,0,00000000,1,000\u0003\r\n\u00021234,0\u0003\r\n";
+            using (var listener = new PrinterListener(busy, busy.Replace("0245,001,", "0245,000,")))
             {
                 var printer = await _pipeline.AddPrinterAsync(PrinterDriverType.Zebra, listener);
                 var job = _pipeline.Jobs.Create(Model(printer, _pipeline.NativeTemplate("^XA^FD~Sku~^FS^XZ", "~Sku~"), 1, ("Sku", "SKU-9")));

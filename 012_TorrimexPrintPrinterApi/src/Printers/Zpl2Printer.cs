@@ -350,15 +350,18 @@ namespace Torrimex.Print.PrinterApi.Printers
         }
 
         /// <summary>
-        /// Treats the printer as idle when the second comma-separated field of the first status
-        /// line is "0", e.g. "030,0,0,..." is idle.
+        /// Treats the printer as idle when no formats are waiting in the receive buffer (fifth
+        /// field of the first status line) and no labels remain in the batch (ninth field of the
+        /// second status line).
         /// </summary>
         private bool IsPrinterIdle(string[] hsLines)
         {
-            if (hsLines.Length == 0) return false;
+            if (hsLines.Length < 2) return false;
             var firstLine = hsLines[0].Split(',');
-            if (firstLine.Length < 2) return false;
-            return firstLine[1].Trim() == "0";
+            var secondLine = hsLines[1].Split(',');
+            if (firstLine.Length < 5 || secondLine.Length < 9) return false;
+            return int.TryParse(firstLine[4].Trim(), out var formats) && formats == 0
+                && int.TryParse(secondLine[8].Trim(), out var labels) && labels == 0;
         }
 
         private async Task<bool> SendOverUsbAsync(string zplData)
