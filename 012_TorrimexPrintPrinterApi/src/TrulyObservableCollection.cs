@@ -44,6 +44,15 @@ namespace Torrimex.Print.PrinterApi
             }
         }
 
+        protected override void ClearItems()
+        {
+            foreach (T item in this)
+            {
+                item.PropertyChanged -= Element_PropertyChanged;
+            }
+            base.ClearItems();
+        }
+
         private void Element_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             ItemPropertyChanged?.Invoke(sender, e);
