@@ -264,7 +264,7 @@ namespace Melvetor.Squid.Hardware.Devices
                 this._tokenSource?.Cancel();
                 this._tokenSource = new CancellationTokenSource();
 
-                this._reconnectTask = Task.Run(() => this.TryReconnectForever(), this._tokenSource.Token);
+                this._reconnectTask = Task.Run(() => this.TryReconnectForever());
             }
         }
 
