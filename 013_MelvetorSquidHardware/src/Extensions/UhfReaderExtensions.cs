@@ -33,10 +33,10 @@ namespace Melvetor.Squid.Hardware.Extensions
 
                         do
                         {
-                            // Writes "0001" at bit address 32 of the EPC bank, the same word
-                            // ReadProductStatusFlag reads. The value written does not depend on
+                            // Writes "0001" or "0000" at bit address 32 of the EPC bank, the same word
+                            // ReadProductStatusFlag reads. The value written follows
                             // statusFlag.
-                            opResult = await reader.ProgramTagMemoryAsync(UhfRfidMemoryBank.EPC, 32, "0001",
+                            opResult = await reader.ProgramTagMemoryAsync(UhfRfidMemoryBank.EPC, 32, statusFlag ? "0001" : "0000",
                                 targetEpc, accessPassword, operationTimeoutMs);
                             attempts++;
                         } while (opResult != UhfTagOpResult.Success && attempts < retryLimit);
@@ -182,12 +182,15 @@ namespace Melvetor.Squid.Hardware.Extensions
             }
             var attempts = 0;
             UhfTagOpResult result;
+            var selectEpc = targetTag.TagNumber.ToUpper();
             do
             {
                 // Writing from word 1 of the EPC bank rewrites the PC and the EPC together. The
-                // tag is still selected by its old number here.
+                // tag is selected by its old number until a write succeeds.
                 result = await reader.ProgramTagMemoryAsync(UhfRfidMemoryBank.EPC, 1, newTag.Pc.ToUpper() + newTag.TagNumber.ToUpper(),
-                    targetTag.TagNumber.ToUpper(), accessPassword, operationTimeoutMs);
+                    selectEpc, accessPassword, operationTimeoutMs);
+                if (result == UhfTagOpResult.Success)
+                    selectEpc = newTag.TagNumber.ToUpper();
 
                 // This uses non-short-circuit '&' on two bools, so both sides are evaluated; the
                 // result is the same as with '&&'.
