@@ -36,6 +36,7 @@ namespace Melvetor.Squid.Hardware.Mocks
         private int _sequencePosition;
         private List<SimulatedTagGroup> _simulatedTagSequence;
         private Timer _sequenceTimer;
+        private readonly object _sequenceLock = new object();
         private SimpleHttpServer _httpServer;
 
         public static double MaxReaderPowerDbm { get; private set; } = 32.5;
@@ -126,7 +127,10 @@ namespace Melvetor.Squid.Hardware.Mocks
 
         public void UploadSimulatedTagSequence(List<SimulatedTagRead> simTags)
         {
-            _simulatedTagSequence.Clear();
+            lock (_sequenceLock)
+            {
+                _simulatedTagSequence.Clear();
+            }
 
             // An empty list makes First() throw before anything is rebuilt, but after the current
             // sequence has already been cleared, so the reader is left with no sequence.
@@ -170,7 +174,10 @@ namespace Melvetor.Squid.Hardware.Mocks
                 {
                     //add ms between this tag and the previous sequence
                     currentTagGroup.NextTagInterval = (int)(tag.TimestampMs - timestamp);
-                    _simulatedTagSequence.Add(currentTagGroup);
+                    lock (_sequenceLock)
+                    {
+                        _simulatedTagSequence.Add(currentTagGroup);
+                    }
 
                     currentTagGroup = new SimulatedTagGroup();
                     currentTagGroup.Tags.Add(new UhfTag(tag.Epc, tag.Rssi, tag.AntennaNo, tag.Tid, tag.Pc)
@@ -187,15 +194,25 @@ namespace Melvetor.Squid.Hardware.Mocks
                 // The last group has no following read, so it gets the group window as its delay
                 // before the sequence wraps back to the first group.
                 currentTagGroup.NextTagInterval = timeGroup;
-                _simulatedTagSequence.Add(currentTagGroup);
+                lock (_sequenceLock)
+                {
+                    _simulatedTagSequence.Add(currentTagGroup);
+                }
             }
 
-            if (DeviceOperating)
+            lock (_sequenceLock)
             {
-                // If reading is already running, the timer is rearmed from the current position; a
-                // position left over from a longer, earlier sequence can index past the end of the
-                // new list.
-                _sequenceTimer.Change(_simulatedTagSequence[_sequencePosition].NextTagInterval, Timeout.Infinite);
+                if (_sequencePosition >= _simulatedTagSequence.Count)
+                {
+                    _sequencePosition = 0;
+                }
+
+                if (DeviceOperating)
+                {
+                    // If reading is already running, the timer is rearmed from the current position,
+                    // which goes back to the first group when it lies past the end of the new list.
+                    _sequenceTimer.Change(_simulatedTagSequence[_sequencePosition].NextTagInterval, Timeout.Infinite);
+                }
             }
         }
 
@@ -257,7 +274,21 @@ namespace Melvetor.Squid.Hardware.Mocks
         {
             // The sequence timer is one-shot and rearmed here, so groups fire one after another
             // without overlap while the device is operating.
-            var tagGroup = _simulatedTagSequence[_sequencePosition];
+            SimulatedTagGroup tagGroup;
+            lock (_sequenceLock)
+            {
+                if (_simulatedTagSequence.Count == 0)
+                {
+                    return;
+                }
+
+                if (_sequencePosition >= _simulatedTagSequence.Count)
+                {
+                    _sequencePosition = 0;
+                }
+
+                tagGroup = _simulatedTagSequence[_sequencePosition];
+            }
 
             tagGroup.Tags.ForEach(t =>
             {
@@ -274,13 +305,16 @@ namespace Melvetor.Squid.Hardware.Mocks
 
             // After the last group the position wraps to zero, so the recording replays in a loop
             // until reading stops.
-            if (_sequencePosition >= _simulatedTagSequence.Count - 1)
+            lock (_sequenceLock)
             {
-                _sequencePosition = 0;
-            }
-            else
-            {
-                _sequencePosition++;
+                if (_sequencePosition >= _simulatedTagSequence.Count - 1)
+                {
+                    _sequencePosition = 0;
+                }
+                else
+                {
+                    _sequencePosition++;
+                }
             }
 
             if (DeviceOperating)
@@ -367,7 +401,7 @@ namespace Melvetor.Squid.Hardware.Mocks
 
         public override Task<UhfTag> ReadSingleCloseProximity(int operationTimeoutMs = 5000)
         {
-            return null;
+            return Task.FromResult<UhfTag>(null);
         }
 
         public override bool SetFilter(UhfRfidMemoryBank memBank, int bitOffset, int bitLength, string data)
