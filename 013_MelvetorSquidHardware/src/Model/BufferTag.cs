@@ -54,6 +54,8 @@ namespace Melvetor.Squid.Hardware.Model
             ReadCount += tag.ReadCount;
             AntennaName = tag.AntennaName;
             UpdateRssi(tag.Rssi);
+            if (tag.MaxRssi > MaxRssi)
+                MaxRssi = tag.MaxRssi;
         }
 
         public virtual void UpdateBufferTag(DateTimeOffset lastReadDt, double rssi, string antennaName)
