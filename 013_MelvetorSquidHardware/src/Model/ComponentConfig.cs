@@ -8,7 +8,7 @@ namespace Melvetor.Squid.Hardware.Model
         /// <summary>
         /// Id can only be assigned from within this class.
         /// </summary>
-        public Guid Id { get; private set; }
+        public Guid Id { get; private set; } = Guid.NewGuid();
         public string Name { get; set; }
         public int PortNo { get; set; }
     }
