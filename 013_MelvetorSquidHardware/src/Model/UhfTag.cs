@@ -45,9 +45,7 @@ namespace Melvetor.Squid.Hardware.Model
         public override int GetHashCode()
         {
             int hashCode = -2028587504;
-            hashCode = hashCode * -1521134295 + System.Collections.Generic.EqualityComparer<string>.Default.GetHashCode(TagNumber);
-            if (!string.IsNullOrEmpty(Tid))
-                hashCode = hashCode * -1521134295 + System.Collections.Generic.EqualityComparer<string>.Default.GetHashCode(Tid);
+            hashCode = hashCode * -1521134295 + (TagNumber == null ? 0 : StringComparer.InvariantCultureIgnoreCase.GetHashCode(TagNumber));
             return hashCode;
         }
 
