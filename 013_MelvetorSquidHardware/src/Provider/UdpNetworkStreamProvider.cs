@@ -81,6 +81,8 @@ namespace Melvetor.Squid.Hardware.Provider
                     }
                     catch (Exception)
                     {
+                        // Pause before retrying so a persistent failure does not spin the loop
+                        await Task.Delay(TimeSpan.FromSeconds(1));
                     }
                 }
                 // The listener is stopped and released, and Disconnected is reported, only after
