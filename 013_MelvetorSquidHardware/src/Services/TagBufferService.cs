@@ -311,6 +311,7 @@ namespace Melvetor.Squid.Hardware.Services
 			// Start resets all change-tracking state and clears both collections; _firstCheckFlag
 			// forces one status event on the first tick.
 			_currentStagingTagCount = 0;
+			_currentBufferTagCount = 0;
 			_firstCheckFlag = true;
 			_lastBufferTagCount = 0;
 			_hasTagLeftInField = false;
@@ -345,6 +346,8 @@ namespace Melvetor.Squid.Hardware.Services
         {
             _stagingTags.Clear();
             _bufferTags.Clear();
+            _currentStagingTagCount = 0;
+            _currentBufferTagCount = 0;
         }
 
 		public int GetBufferCount()
