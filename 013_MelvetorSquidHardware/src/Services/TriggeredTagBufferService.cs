@@ -92,6 +92,7 @@ namespace Melvetor.Squid.Hardware.Services
             }
 
             _triggerActive = true;
+            _endWindowDelayTimer.Change(Timeout.InfiniteTimeSpan, Timeout.InfiniteTimeSpan);
 
             if (_triggerStartWindowMargin == TimeSpan.Zero)
             {
@@ -122,6 +123,7 @@ namespace Melvetor.Squid.Hardware.Services
             }
 
             _triggerActive = false;
+            _startWindowDelayTimer.Change(Timeout.InfiniteTimeSpan, Timeout.InfiniteTimeSpan);
 
             if (_triggerEndWindowMargin == TimeSpan.Zero)
             {
@@ -427,6 +429,7 @@ namespace Melvetor.Squid.Hardware.Services
             if (!_tagsCurrentlyInTriggeredBuffer.ContainsKey(tagKey))
             {
                 _newTagsReadDuringTriggerCounter++;
+                _anyTagsReadDuringTriggerCounter++;
 
                 // The first read of a key stores the DeepCopy result after Reset. Later reads
                 // update that stored entry with time, RSSI and antenna.
