@@ -106,6 +106,10 @@ namespace Melvetor.Squid.Logging.Log4Net.Outputter
             }
 
             // If no file appender matched, fileName is null here.
+            if (fileName == null)
+            {
+                return null;
+            }
             FileInfo info = new FileInfo(fileName);
             return info.DirectoryName;
         }
