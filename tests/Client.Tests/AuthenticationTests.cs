@@ -73,6 +73,13 @@ namespace Client.Tests
                 Assert.True(await container.Resolve<IAgentRepo>().SendHeartBeat(new Torrimex.Client.Model.Dto.Agent.AgentHeartBeatDto()));
             }
         }
+
+        [Fact]
+        public void ClaimsAreReadFromBase64UrlTokens()
+        {
+            var token = "e30.eyJyYW1wYXV0aC91c2VyaWQiOiIzZjI1MDRlMC00Zjg5LTExZDMtOWEwYy0wMzA1ZTgyYzMzMDEiLCJuIjoiPz8_In0.sig";
+            Assert.Equal(Guid.Parse("3f2504e0-4f89-11d3-9a0c-0305e82c3301"), AuthHelpers.GetUserIdFromToken(token));
+        }
     }
 
     public class TokenRefreshTests : IClassFixture<ShortTokenFixture>

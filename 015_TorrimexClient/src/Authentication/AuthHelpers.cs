@@ -33,7 +33,7 @@ namespace Torrimex.Client.Authentication
                 throw new InvalidOperationException($"AuthHelper: invalid token format");
             }
 
-            var payload = parts[1];
+            var payload = parts[1].Replace('-', '+').Replace('_', '/');
             // Convert.FromBase64String needs a length divisible by four, so padding is restored; a
             // 22-character payload gets "==" to reach 24.
             var offset = payload.Length % 4;
