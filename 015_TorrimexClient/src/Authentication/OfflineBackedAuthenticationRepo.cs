@@ -131,7 +131,8 @@ namespace Torrimex.Client.Authentication
                     {
 
                         result = await _authenticationRepo.RefreshLogin(refreshToken);
-                        await UpdateLocalAuthenticatedUser(result);
+                        if (result?.Success == true)
+                            await UpdateLocalAuthenticatedUser(result);
                     }
                 }
             }
@@ -170,7 +171,7 @@ namespace Torrimex.Client.Authentication
             }
 
             _authorisedHttpTransferConfigService.SetUserPermissions(result?.Permissions);
-            _authorisedHttpTransferConfigService.SetAuthenticatedUser(AuthHelpers.GetUserIdFromToken(result?.TokenGroup.Token));
+            _authorisedHttpTransferConfigService.SetAuthenticatedUser(!string.IsNullOrEmpty(result?.TokenGroup.Token) ? AuthHelpers.GetUserIdFromToken(result?.TokenGroup.Token) : Guid.Empty);
 
             return result;
 
@@ -281,7 +282,8 @@ namespace Torrimex.Client.Authentication
                     {
 
                         result = await _authenticationRepo.RefreshAgentLogin(refreshToken);
-                        await UpdateLocalAuthenticatedAgent(result);
+                        if (result?.Success == true)
+                            await UpdateLocalAuthenticatedAgent(result);
                     }
                 }
             }
@@ -319,7 +321,7 @@ namespace Torrimex.Client.Authentication
             }
 
             _authorisedHttpTransferConfigService.SetAgentPermissions(result?.Permissions);
-            _authorisedHttpTransferConfigService.SetAuthenticatedAgent(AuthHelpers.GetAgentIdFromToken(result?.TokenGroup.Token));
+            _authorisedHttpTransferConfigService.SetAuthenticatedAgent(!string.IsNullOrEmpty(result?.TokenGroup.Token) ? AuthHelpers.GetAgentIdFromToken(result?.TokenGroup.Token) : Guid.Empty);
 
             return result;
 
@@ -381,7 +383,7 @@ namespace Torrimex.Client.Authentication
             }
 
             _authorisedHttpTransferConfigService.SetUserPermissions(result?.Permissions);
-            _authorisedHttpTransferConfigService.SetAuthenticatedUser(AuthHelpers.GetUserIdFromToken(result?.TokenGroup.Token));
+            _authorisedHttpTransferConfigService.SetAuthenticatedUser(!string.IsNullOrEmpty(result?.TokenGroup.Token) ? AuthHelpers.GetUserIdFromToken(result?.TokenGroup.Token) : Guid.Empty);
 
             return result;
         }
