@@ -132,7 +132,16 @@ namespace Torrimex.Client.Context
                     throw new OperationCanceledException("Connection pool was finalized.");
                 }
 
-                var connection = CreateAndOpenConnection();
+                DbConnection connection;
+                try
+                {
+                    connection = CreateAndOpenConnection();
+                }
+                catch
+                {
+                    _connectionLock.Release();
+                    throw;
+                }
                 lock (Pool)
                 {
                     if (Pool.Count <= _createdConnectionsMax)
@@ -230,7 +239,12 @@ namespace Torrimex.Client.Context
             if (connection == null) return;
 
             // Null or unknown connections are neither blocked nor released.
-            var found = Pool.TryGetValue(connection, out TransactionLocker locker);
+            bool found;
+            TransactionLocker locker;
+            lock (Pool)
+            {
+                found = Pool.TryGetValue(connection, out locker);
+            }
 
             if (found)
             {
@@ -246,7 +260,12 @@ namespace Torrimex.Client.Context
         {
             if (connection == null) return;
 
-            var found = Pool.TryGetValue(connection, out TransactionLocker locker);
+            bool found;
+            TransactionLocker locker;
+            lock (Pool)
+            {
+                found = Pool.TryGetValue(connection, out locker);
+            }
 
             if (found)
             {
@@ -275,6 +294,8 @@ namespace Torrimex.Client.Context
             // Bare paths get the prefix, for example "data.db" becomes "Filename=data.db".
             var dataSource = !_connectionString.StartsWith("Filename=") ? ($"Filename={_connectionString}") : _connectionString;
             var conn = new SqliteConnection(dataSource);
+            try
+            {
             conn.Open();
 
             // Set a journal for multiple connections support
@@ -282,6 +303,12 @@ namespace Torrimex.Client.Context
             // WAL lets readers on other connections proceed while one connection writes.
             command.CommandText = "PRAGMA journal_mode = 'wal'";
             command.ExecuteNonQuery();
+            }
+            catch
+            {
+                conn.Dispose();
+                throw;
+            }
             
             return conn;
         }
