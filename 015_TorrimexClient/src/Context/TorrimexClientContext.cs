@@ -168,6 +168,8 @@ namespace Torrimex.Client.Context
         /// </summary>
         protected override void OnConfiguring(DbContextOptionsBuilder optionsBuilder)
         {
+            if (_connectionPool == null) return;
+
             //Get connection from connection pool
             var connection = _connectionPool.GetConnection();
 
@@ -237,14 +239,14 @@ namespace Torrimex.Client.Context
             var conn = GetConnection();
             base.Dispose();
             //Release the connection to the connection pool
-            _connectionPool.ReleaseConnection(conn);
+            _connectionPool?.ReleaseConnection(conn);
         }
 
         public override ValueTask DisposeAsync()
         {
             var conn = GetConnection();
             // Here the connection goes back to the pool before the context itself is disposed.
-            _connectionPool.ReleaseConnection(conn);
+            _connectionPool?.ReleaseConnection(conn);
             return base.DisposeAsync();
         }
     }
