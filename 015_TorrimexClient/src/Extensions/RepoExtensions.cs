@@ -217,6 +217,13 @@ namespace Torrimex.Client.Extensions
                             // Blocks the calling thread for the whole delay.
                             backoffMs.WaitMs();
                         }
+                        else
+                        {
+                            //Status code is not retryable so stop retrying.
+                            if (!string.IsNullOrEmpty(errorMessage))
+                                logService.LogMessage($"RequestId '{requestId}': {errorMessage}", ErrorLevel.Info, ex);
+                            return RequestResult<T>.Error(lastException);
+                        }
                     }
                     else if (ex.IsConnectivityException())
                     {
@@ -349,6 +356,14 @@ namespace Torrimex.Client.Extensions
                         {
                             logService.LogMessage($"RequestId '{requestId}': Received Http '{webRepoException.StatusCode}' for request '{webRepoException.Url}'. Backing off for {backoffMs}ms.", ErrorLevel.Debug, ex);
                             backoffMs.WaitMs();
+                        }
+                        else
+                        {
+                            //Status code is not retryable so stop retrying.
+                            var error = errorMessageFunc();
+                            if (!string.IsNullOrEmpty(error))
+                                logService.LogMessage($"RequestId '{requestId}': {error}", ErrorLevel.Info, ex);
+                            return RequestResult<T>.Error(lastException);
                         }
                     }
                     else if (ex.IsConnectivityException())
@@ -487,6 +502,13 @@ namespace Torrimex.Client.Extensions
                             // Waits without blocking the thread, unlike the synchronous overloads.
                             await Task.Delay(backoffMs);
                         }
+                        else
+                        {
+                            //Status code is not retryable so stop retrying.
+                            if (!string.IsNullOrEmpty(errorMessage))
+                                logService.LogMessage($"RequestId '{requestId}': {errorMessage}", ErrorLevel.Info, ex);
+                            return RequestResult<T>.Error(lastException);
+                        }
                     }
                     else if (ex.IsConnectivityException())
                     {
@@ -614,6 +636,14 @@ namespace Torrimex.Client.Extensions
                         {
                             logService.LogMessage($"RequestId '{requestId}': Received Http '{webRepoException.StatusCode}' for request '{webRepoException.Url}'. Backing off for {backoffMs}ms.", ErrorLevel.Debug, ex);
                             await Task.Delay(backoffMs);
+                        }
+                        else
+                        {
+                            //Status code is not retryable so stop retrying.
+                            var error = errorMessageFunc();
+                            if (!string.IsNullOrEmpty(error))
+                                logService.LogMessage($"RequestId '{requestId}': {error}", ErrorLevel.Info, ex);
+                            return RequestResult<T>.Error(lastException);
                         }
                     }
                     else if (ex.IsConnectivityException())
