@@ -156,11 +156,11 @@ namespace Torrimex.Client.Helpers
                 var rightVal = $"ExtendedPropertyValue{colParts[1]}";
                 rightVal = GetQueryPart(rightVal, valueStr, comparer);
 
-                if (columnName.Contains("Guid("))
+                if (columnName.Contains("Guid(") && Guid.TryParse(columnName.Substring(columnName.IndexOf("Guid(") + 5).Split(')')[0].Trim('"', '\'', ' '), out Guid extendedPropertyId))
                 {
                     // It is an Id thing
                     return
-                        $"{colParts[0]}Any({additionalWherePrefix}ExtendedProperty.Id=={columnName} AND {rightVal})";
+                        $"{colParts[0]}Any({additionalWherePrefix}ExtendedProperty.Id==Guid(\"{extendedPropertyId}\") AND {rightVal})";
                 }
                 // It is a name thing
                 return $"{colParts[0]}Any({additionalWherePrefix}ExtendedProperty.Name=={ToStringLiteral(columnName)} AND {rightVal})";
