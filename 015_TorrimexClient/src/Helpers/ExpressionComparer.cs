@@ -20,7 +20,7 @@ namespace Torrimex.Client.Helpers
         GreaterThan = 15,
         GreaterThanOrEqual,
         LessThan = 20,
-        LessThanOrEqual = 20,
+        LessThanOrEqual,
         NotEqual = 35,
         In
     }
