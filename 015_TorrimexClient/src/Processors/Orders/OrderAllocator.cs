@@ -120,7 +120,7 @@ namespace Torrimex.Client.Processors.Orders
             if (_processorType == OrderProcessorType.Mixed || _processorType == OrderProcessorType.SkuOnly)
             {
                 gtin = GetGtin(tag);
-                var matchedSku = GetExpectedSkuLineItem(tag);
+                var matchedSku = GetExpectedSkuLineItem(tag) ?? GetAdditionalSkuLineItem(tag);
 
                 if (matchedSku != null)
                 {
@@ -182,7 +182,7 @@ namespace Torrimex.Client.Processors.Orders
             if (_processorType == OrderProcessorType.Mixed || _processorType == OrderProcessorType.SkuOnly)
             {
                 gtin = GetGtin(tag);
-                var matchedSku = GetExpectedSkuLineItem(tag);
+                var matchedSku = GetExpectedSkuLineItem(tag) ?? GetAdditionalSkuLineItem(tag);
 
                 if (matchedSku != null)
                 {
@@ -236,7 +236,7 @@ namespace Torrimex.Client.Processors.Orders
             if (_processorType == OrderProcessorType.Mixed || _processorType == OrderProcessorType.SkuOnly)
             {
                 gtin = GetGtin(tag);
-                var matchedSku = GetExpectedSkuLineItem(tag);
+                var matchedSku = GetExpectedSkuLineItem(tag) ?? GetAdditionalSkuLineItem(tag);
 
                 if (matchedSku != null)
                 {
