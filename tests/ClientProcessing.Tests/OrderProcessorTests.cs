@@ -204,5 +204,27 @@ namespace ClientProcessing.Tests
             Assert.Equal(1, order.GetTotalItems(OrderProcessStage.Receiving));
             Assert.Equal(0, order.GetTotalItems(OrderProcessStage.CanDispatch));
         }
+
+        [Fact]
+        public void ATagLeavingAnAdditionalLineIsTakenBack()
+        {
+            var allocated = Line("000005", 0);
+            var allocator = new OrderAllocator(Order(OrderType.Transfer, OrderStateType.Open, allocated), OrderProcessorType.SkuOnly);
+            var shirt = Tag("000005");
+            allocator.AddAddSnapshotTag(shirt);
+            Assert.Equal(1, allocated.AllocatedCount);
+            Assert.Same(allocated, allocator.AddRemoveSnapshotTag(shirt).SkuLineItem);
+            Assert.Equal(0, allocated.AllocatedCount);
+            Assert.Empty(allocated.AllocatedItems);
+
+            var received = Line("000006", 0);
+            var receiver = new OrderReceiver(Order(OrderType.Inbound, OrderStateType.Open, received), OrderProcessorType.SkuOnly);
+            var coat = Tag("000006");
+            receiver.AddAddSnapshotTag(coat);
+            Assert.Equal(1, received.ReceivedCount);
+            Assert.True(receiver.AddRemoveSnapshotTag(coat).IsRecognised);
+            Assert.Equal(0, received.ReceivedCount);
+            Assert.Empty(received.ReceivedItems);
+        }
     }
 }

@@ -146,10 +146,12 @@ namespace Torrimex.Client.Processors.Orders
             {
                 gtin = GetGtin(tag);
                 var skuReceiveResult = GetExpectedSkuLineItem(tag);
+                var skuLock = skuReceiveResult != null ? _expectedSkuLock : _additionalSkuLock;
+                skuReceiveResult = skuReceiveResult ?? GetAdditionalSkuLineItem(tag);
 
                 if (skuReceiveResult != null)
                 {
-                    lock (_expectedSkuLock)
+                    lock (skuLock)
                     {
                         var skuItemRemoveResult =
                             skuReceiveResult.OrderSkuLine.ReceivedItems.FirstOrDefault(
@@ -204,8 +206,8 @@ namespace Torrimex.Client.Processors.Orders
         }
         
         /// <summary>
-        /// Same effect as AddRemoveSnapshotTag: the tag is uncounted from its expected SKU line, or
-        /// the item is marked not received.
+        /// Same effect as AddRemoveSnapshotTag: the tag is uncounted from its expected or additional
+        /// SKU line, or the item is marked not received.
         /// </summary>
         public override IProcessTagResult RemoveAddSnapshotTag(IRfidTag tag)
         {
@@ -217,10 +219,12 @@ namespace Torrimex.Client.Processors.Orders
             {
                 gtin = GetGtin(tag);
                 var skuReceiveResult = GetExpectedSkuLineItem(tag);
+                var skuLock = skuReceiveResult != null ? _expectedSkuLock : _additionalSkuLock;
+                skuReceiveResult = skuReceiveResult ?? GetAdditionalSkuLineItem(tag);
 
                 if (skuReceiveResult != null)
                 {
-                    lock (_expectedSkuLock)
+                    lock (skuLock)
                     {
                         var skuItemRemoveResult =
                             skuReceiveResult.OrderSkuLine.ReceivedItems.FirstOrDefault(
@@ -268,8 +272,8 @@ namespace Torrimex.Client.Processors.Orders
         }
 
         /// <summary>
-        /// Same effect as AddRemoveSnapshotTag: the tag is uncounted from its expected SKU line, or
-        /// the item is marked not received.
+        /// Same effect as AddRemoveSnapshotTag: the tag is uncounted from its expected or additional
+        /// SKU line, or the item is marked not received.
         /// </summary>
         public override IProcessTagResult RemoveRemoveSnapshotTag(IRfidTag tag)
         {
@@ -281,10 +285,12 @@ namespace Torrimex.Client.Processors.Orders
             {
                 gtin = GetGtin(tag);
                 var skuReceiveResult = GetExpectedSkuLineItem(tag);
+                var skuLock = skuReceiveResult != null ? _expectedSkuLock : _additionalSkuLock;
+                skuReceiveResult = skuReceiveResult ?? GetAdditionalSkuLineItem(tag);
 
                 if (skuReceiveResult != null)
                 {
-                    lock (_expectedSkuLock)
+                    lock (skuLock)
                     {
                         var skuItemRemoveResult =
                             skuReceiveResult.OrderSkuLine.ReceivedItems.FirstOrDefault(
