@@ -28,6 +28,7 @@ namespace Torrimex.Client.Repo
                     (copyTask) =>
                     {
                         fileStream.Dispose();
+                        copyTask.GetAwaiter().GetResult();
                     });
 
                 return true;
