@@ -1132,15 +1132,15 @@ namespace Torrimex.Client.Repo.Offline
                             case DbOperationResult.OperationCompleted:
                                 break;
                             // A failed add is retried once on a fresh context. allowResync is
-                            // false on the retry, so it cannot recurse again. The nested call's
-                            // context is not returned; the fresh one made here is used.
+                            // false on the retry, so it cannot recurse again. The context the
+                            // nested call returns is the one kept for later items.
                             case DbOperationResult.OperationFailed:
                                 //Try again once with a fresh context
                                 _localContext?.Dispose();
                                 _localContext = new TorrimexClientContext(_dbConfig);
                                 if (allowResync)
                                 {
-                                    await PerformDetailSync(_localContext, item, false);
+                                    _localContext = await PerformDetailSync(_localContext, item, false);
                                 }
                                 break;
                             default:
@@ -1233,7 +1233,7 @@ namespace Torrimex.Client.Repo.Offline
                                 // fresh context.
                                 if (allowResync)
                                 {
-                                    await PerformSummarySync(_localContext, item, false);
+                                    _localContext = await PerformSummarySync(_localContext, item, false);
                                 }
                                 break;
                             default:
