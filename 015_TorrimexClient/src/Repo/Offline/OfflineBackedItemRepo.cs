@@ -1059,7 +1059,7 @@ namespace Torrimex.Client.Repo.Offline {
                     RequestTime = DateTimeOffset.UtcNow,
                     RequestType = ItemCacheRequestTypes.UpdateItemGPS.AsString(),
                     RequestDto = JsonConvert.SerializeObject(updateDto),
-                    EntityId = updateDto.ItemId,
+                    EntityId = Guid.Empty.Equals(updateDto.ItemId) ? (Guid?) null : updateDto.ItemId,
                     DtoTypeName = updateDto.GetType().AssemblyQualifiedName
                 };
                 await CacheRequest(request);
@@ -1562,10 +1562,12 @@ namespace Torrimex.Client.Repo.Offline {
             if (result.HandleMethod == OfflineBaseHandleMethod.HandledOffline) {
                 using (var context = GetContext()) {
                     var detail = await GetLocalDetailByAsync(context, i => i.Id == itemId);
-                    var media = detail.Media.FirstOrDefault(x => x.Id == mediaId);
-                    media.DbState = TrackingState.Deleted;
-                    context.ItemMedia.RemoveDeletedListEntities(detail.Media);
-                    await SaveChangesAsync(context, $"DeleteMedia error: {detail.Id}");
+                    var media = detail?.Media?.FirstOrDefault(x => x.Id == mediaId);
+                    if (media != null)
+                        media.DbState = TrackingState.Deleted;
+                    if (detail?.Media != null)
+                        context.ItemMedia.RemoveDeletedListEntities(detail.Media);
+                    await SaveChangesAsync(context, $"DeleteMedia error: {detail?.Id}");
                     result.ResultDto = detail;
                 }
             }
@@ -1585,11 +1587,14 @@ namespace Torrimex.Client.Repo.Offline {
                     var detail = await GetLocalDetailByAsync(context, i => i.Id == itemId);
                     // The old primary is cleared before the new one is set, so passing the id of
                     // the current primary leaves it primary.
-                    var currentPrimary = detail.Media.FirstOrDefault(x => x.IsPrimaryImage);
-                    currentPrimary.IsPrimaryImage = false;
-                    var newPrimary = detail.Media.FirstOrDefault(x => x.Id == mediaId);
-                    newPrimary.IsPrimaryImage = true;
-                    await SaveChangesAsync(context, $"MakePrimaryImage error: {detail.Id}");
+                    var currentPrimary = detail?.Media?.FirstOrDefault(x => x.IsPrimaryImage);
+                    if (currentPrimary != null) {
+                        currentPrimary.IsPrimaryImage = false;
+                    }
+                    var newPrimary = detail?.Media?.FirstOrDefault(x => x.Id == mediaId);
+                    if (newPrimary != null)
+                        newPrimary.IsPrimaryImage = true;
+                    await SaveChangesAsync(context, $"MakePrimaryImage error: {detail?.Id}");
                     result.ResultDto = detail;
                 }
             }
