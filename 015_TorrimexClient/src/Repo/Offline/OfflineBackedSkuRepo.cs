@@ -768,14 +768,16 @@ namespace Torrimex.Client.Repo.Offline
                 {
                     var detail = await GetLocalDetailByAsync(context, i => i.Id == entityId);
 
-                    var mediaDelete = detail.Media.FirstOrDefault(x => x.Id == mediaId);
-                    mediaDelete.DbState = TrackingState.Deleted;
+                    var mediaDelete = detail?.Media?.FirstOrDefault(x => x.Id == mediaId);
+                    if (mediaDelete != null)
+                        mediaDelete.DbState = TrackingState.Deleted;
 
                     // The media entry is marked as deleted and then removed from the context, so
                     // it is not saved again.
-                    OfflineRepoBaseHelpers.RemoveDeletedListEntities(context.Media, detail.Media);
+                    if (detail?.Media != null)
+                        OfflineRepoBaseHelpers.RemoveDeletedListEntities(context.Media, detail.Media);
 
-                    await SaveChangesAsync(context, $"DeleteMedia error: {detail.Id}");
+                    await SaveChangesAsync(context, $"DeleteMedia error: {detail?.Id}");
 
                     result.ResultDto = detail;
                 }
@@ -799,14 +801,15 @@ namespace Torrimex.Client.Repo.Offline
 
                     // Any existing primary image is cleared first, so that at most one media entry
                     // stays marked as primary.
-                    var oldPrimaryMedia = detail.Media.FirstOrDefault(x => x.IsPrimaryImage);
+                    var oldPrimaryMedia = detail?.Media?.FirstOrDefault(x => x.IsPrimaryImage);
                     if (oldPrimaryMedia != null)
                         oldPrimaryMedia.IsPrimaryImage = false;
 
-                    var newPrimaryMedia = detail.Media.FirstOrDefault(x => x.Id == mediaId);
-                    newPrimaryMedia.IsPrimaryImage = true;
+                    var newPrimaryMedia = detail?.Media?.FirstOrDefault(x => x.Id == mediaId);
+                    if (newPrimaryMedia != null)
+                        newPrimaryMedia.IsPrimaryImage = true;
 
-                    await SaveChangesAsync(context, $"MakePrimaryImage error: {detail.Id}");
+                    await SaveChangesAsync(context, $"MakePrimaryImage error: {detail?.Id}");
 
                     result.ResultDto = detail;
                 }
