@@ -109,10 +109,11 @@ namespace Torrimex.Client.Repo.Offline
            
             // A second caller during a cached-request sync gets the result of the sync already
             // running rather than starting another one.
-            if (_syncStatus == OfflineRepoSyncStatus.CachedRequestsSyncing)
+            var runningSyncTask = _internalCachedRequestsSyncTask;
+            if (_syncStatus == OfflineRepoSyncStatus.CachedRequestsSyncing && runningSyncTask != null)
             {
                 ReleaseInternalSyncLocker();
-                return await _internalCachedRequestsSyncTask;
+                return await runningSyncTask;
             }
             else if (_syncStatus == OfflineRepoSyncStatus.OfflineDataSyncing)
             {
@@ -525,10 +526,10 @@ namespace Torrimex.Client.Repo.Offline
                             var extendedPropertyIdProp = updateValueProps.FirstOrDefault(p => p.Name.Contains("ExtendedPropertyId"));
                             var extendedPropertyId = extendedPropertyIdProp?.GetValue(updateValue).ToString();
                             // Each element's ExtendedPropertyId is compared as text. An extended
-                            // property missing from the current entity leaves currVal null, and
-                            // the next line then fails on currValProps.
+                            // property missing from the current entity leaves currVal null and
+                            // currValProps empty.
                             var currVal = currPropValues.FirstOrDefault(e => e.GetType().GetProperties().FirstOrDefault(p => p.Name == "ExtendedPropertyId").GetValue(e).ToString() == extendedPropertyId);
-                            var currValProps = currVal?.GetType().GetProperties();
+                            var currValProps = currVal?.GetType().GetProperties() ?? new PropertyInfo[0];
                             var extendedPropertyNameProp = currValProps.FirstOrDefault(p => p.Name.ToLower().Contains("name"));
                             name = extendedPropertyNameProp?.GetValue(currVal).ToString();
 
@@ -539,7 +540,7 @@ namespace Torrimex.Client.Repo.Offline
                             _ = Enum.TryParse(extendedPropertyTypeProp?.GetValue(currVal).ToString(), out dataType);
 
                             var origVal = origPropValues.FirstOrDefault(e => e.GetType().GetProperties().FirstOrDefault(p => p.Name == "ExtendedPropertyId").GetValue(e).ToString() == extendedPropertyId);
-                            var origValProps = origVal?.GetType().GetProperties();
+                            var origValProps = origVal?.GetType().GetProperties() ?? new PropertyInfo[0];
                             #endregion
 
                             comparisons.Add(
