@@ -86,10 +86,10 @@ namespace Torrimex.Client.Repo.Offline
                         _localContext?.Dispose();
                         _localContext = new TorrimexClientContext(_dbConfig);
                         // The retry passes allowResync false, so there is at most one retry per
-                        // item. Its returned context is dropped, and this method returns the
-                        // context made just above, which the retry has used and may have changed.
+                        // item. This method returns the context that the retry returns, which
+                        // may differ from the one made just above.
                         if (allowResync)
-                            await PerformDetailSync(_localContext, item, false);
+                            _localContext = await PerformDetailSync(_localContext, item, false);
                     }
                 }
                 catch (Exception ex)
@@ -181,9 +181,9 @@ namespace Torrimex.Client.Repo.Offline
                         _localContext?.Dispose();
                         _localContext = new TorrimexClientContext(_dbConfig);
                         // There is at most one retry, as in PerformDetailSync. The retry's
-                        // returned context is not used.
+                        // returned context is the one this method returns.
                         if (allowResync)
-                            await PerformSummarySync(_localContext, item, false);
+                            _localContext = await PerformSummarySync(_localContext, item, false);
                     }
 
                 }
