@@ -75,5 +75,23 @@ namespace ClientOffline.Tests
             var red = await skus.GetSku(Assert.Single(page).Id);
             Assert.Equal("Red", Assert.Single(red.SkuExtendedPropertyList).Value);
         }
+
+        [Fact]
+        public async Task ASecondDataSyncBringsServerUpdatesToEntitiesAlreadyHeld()
+        {
+            await using var client = await OfflineClient.StartAsync();
+            var online = client.Get<IPlaceRepo>();
+            var places = client.Get<IOfflineBackedPlaceRepo>();
+            var yard = await online.CreatePlace(new AddPlaceDto { Name = "Yard" });
+            Assert.True(await places.SyncOfflineData());
+
+            await online.UpdatePlace(new UpdatePlaceDto { Id = yard.Id, Name = "Yard 2" });
+            Assert.True(await places.SyncOfflineData());
+
+            client.GoOffline();
+            var local = await places.QueryPlaces("$orderby=Name");
+            Assert.Contains(local, p => p.Name == "Yard 2");
+            Assert.DoesNotContain(local, p => p.Name == "Yard");
+        }
     }
 }

@@ -28,7 +28,7 @@ namespace Torrimex.Client.Repo.Offline
     {
         /// <summary>
         /// Set to Syncing when a data sync starts and to Synced only when it returns true. A failed
-        /// sync leaves it at Syncing, so later callers take the wait branch in SyncOfflineData.
+        /// or faulted sync sets it to Error, so a later call can start a new sync.
         /// </summary>
         protected OfflineRepoSyncStatus _syncStatus;
 
@@ -116,13 +116,13 @@ namespace Torrimex.Client.Repo.Offline
 
         /// <summary>
         /// Null-safe at both steps, so a missing token group reads as not logged in. The two
-        /// properties below are null-safe only on the service, not on the token group.
+        /// properties below are null-safe on the service and on the token group as well.
         /// </summary>
         public bool IsAuthenticated => _authorisedHttpTransfer.GetTokenGroup()?.IsLoggedIn ?? false;
         
-        public bool IsUserAuthenticated => _authorisedHttpTransfer?.GetTokenGroup().IsUserLoggedIn ?? false;
+        public bool IsUserAuthenticated => _authorisedHttpTransfer?.GetTokenGroup()?.IsUserLoggedIn ?? false;
 
-        public bool IsAgentAuthenticated => _authorisedHttpTransfer?.GetTokenGroup().IsAgentLoggedIn ?? false;
+        public bool IsAgentAuthenticated => _authorisedHttpTransfer?.GetTokenGroup()?.IsAgentLoggedIn ?? false;
 
         /// <summary>
         /// Asks the service on every read, unlike _isOnline, which is the event-cached value that
@@ -200,12 +200,11 @@ namespace Torrimex.Client.Repo.Offline
 
             // A sync is already running, so this caller shares its result instead of starting a
             // second one.
-            if (_syncStatus == OfflineRepoSyncStatus.Syncing)
+            var runningSyncTask = this._internalOfflineDataSyncTask;
+            if (_syncStatus == OfflineRepoSyncStatus.Syncing && runningSyncTask != null)
             {
                 ReleaseInternalSyncLocker();
-                // If the earlier caller has already awaited and cleared the task, this awaits null
-                // and throws NullReferenceException.
-                return await this._internalOfflineDataSyncTask;
+                return await runningSyncTask;
             }
 
             // A data sync and a cached-request sync must not overlap. False here means "not
@@ -237,13 +236,16 @@ namespace Torrimex.Client.Repo.Offline
             // ReleaseInternalSyncLocker's count check stops a double release.
             ReleaseInternalSyncLocker();
 
-            var outcome = await this._internalOfflineDataSyncTask;
-            // Cleared so that a finished task is never handed to a later caller.
-            this._internalOfflineDataSyncTask = null;
-
-            if (outcome)
+            var outcome = false;
+            try
             {
-                this._syncStatus = OfflineRepoSyncStatus.Synced;
+                outcome = await this._internalOfflineDataSyncTask;
+            }
+            finally
+            {
+                this._syncStatus = outcome ? OfflineRepoSyncStatus.Synced : OfflineRepoSyncStatus.Error;
+                // Cleared so that a finished task is never handed to a later caller.
+                this._internalOfflineDataSyncTask = null;
             }
 
             return outcome;
@@ -299,6 +301,7 @@ namespace Torrimex.Client.Repo.Offline
                     // Serialised before any filter is added, so the log shows the base query.
                     var queryFields = JsonConvert.SerializeObject(query);
 
+                    var chunkSyncedIds = new HashSet<Guid>();
                     var sw = Stopwatch.StartNew();
 
                     do
@@ -364,8 +367,8 @@ namespace Torrimex.Client.Repo.Offline
                                 var localAttempts = 0;
                                 var matchingIds = new List<Guid>();
                                 // Polls up to four times for chunk IDs that are already stored
-                                // locally. Finding any means the server filter is returning rows
-                                // already held, so the loop breaks to avoid fetching the same
+                                // locally. Finding any already written by this sync means the server
+                                // filter is returning rows already held, so the loop breaks to avoid fetching the same
                                 // chunk forever.
                                 do
                                 {
@@ -374,7 +377,7 @@ namespace Torrimex.Client.Repo.Offline
                                     localAttempts++;
                                 } while (matchingIds.Count > 0 && localAttempts < 4);
 
-                                if (matchingIds.Count > 0)
+                                if (matchingIds.Any(chunkSyncedIds.Contains))
                                 {
                                     _logService.LogMessage($"{entityName} Sync IDs Exist in SQLite after {localAttempts} attempts. Count: {matchingIds.Count}");
                                     // An empty result ends the outer loop and leaves TotalRecords
@@ -395,6 +398,7 @@ namespace Torrimex.Client.Repo.Offline
                                 // Errors in SyncChunk are logged there and never reach this
                                 // method, so the outcome reflects only the record save.
                                 await SyncChunk(entities);
+                                chunkSyncedIds.UnionWith(entityIds);
 
                                 outcome = vm == DbOperationResult.Success;
                             }
