@@ -32,6 +32,7 @@ namespace Torrimex.Client.Service.Inventory
         private readonly IInventoryRepo _inventoryRepo;
         private bool _isQueueing;
         private bool _isProcessingQueue;
+        private readonly object _queueLock = new object();
 
         public event EventHandler<InventoryBackgroundTasksCompleteEventArgs> BackgroundTasksComplete;
 
@@ -41,8 +42,8 @@ namespace Torrimex.Client.Service.Inventory
         /// </summary>
         private BlockingCollection<SystemEventMessage> _queuedMessages = new BlockingCollection<SystemEventMessage>();
         /// <summary>
-        /// Plain list touched by callers, the queue task and timer callbacks; the shown code adds
-        /// no locking around it.
+        /// Plain list touched by callers, the queue task and timer callbacks; every access locks
+        /// on the list itself.
         /// </summary>
         private List<InventoryBackgroundTaskRecord> _awaitingBackgroundTasks = new List<InventoryBackgroundTaskRecord>();
         private ConcurrentDictionary<InventoryBackgroundTaskRecord, Timer> _pollingTimers = new ConcurrentDictionary<InventoryBackgroundTaskRecord, Timer>();
@@ -63,9 +64,13 @@ namespace Torrimex.Client.Service.Inventory
 
                 // While queueing is on, messages only pile up; StopMessageQueueing starts the
                 // drain afterwards.
-                if (!_isQueueing && !_isProcessingQueue)
+                lock (_queueLock)
                 {
-                    Task.Run(ProcessQueue);
+                    if (!_isQueueing && !_isProcessingQueue)
+                    {
+                        _isProcessingQueue = true;
+                        Task.Run(ProcessQueue);
+                    }
                 }
             }
         }
@@ -80,7 +85,10 @@ namespace Torrimex.Client.Service.Inventory
 
             var record = new InventoryBackgroundTaskRecord(inventoryId, bgTaskId);
 
-            _awaitingBackgroundTasks.Add(record);
+            lock (_awaitingBackgroundTasks)
+            {
+                _awaitingBackgroundTasks.Add(record);
+            }
             CreateTimer(record);
 
             return record;
@@ -96,15 +104,28 @@ namespace Torrimex.Client.Service.Inventory
             _isQueueing = false;
 
             // Drains whatever built up while queueing was on, unless a drain is already running.
-            if (!_isProcessingQueue)
+            lock (_queueLock)
             {
-                Task.Run(ProcessQueue);
+                if (!_isProcessingQueue)
+                {
+                    _isProcessingQueue = true;
+                    Task.Run(ProcessQueue);
+                }
             }
         }
 
 
         private void HandleBackgroundTasksComplete(InventoryBackgroundTaskRecord record)
         {
+            // Only the caller that removes the record raises completion, so it fires once.
+            lock (_awaitingBackgroundTasks)
+            {
+                if (!_awaitingBackgroundTasks.Remove(record))
+                {
+                    return;
+                }
+            }
+
             var args = new InventoryBackgroundTasksCompleteEventArgs(record);
 
             // A record that belongs to an order group reports through the group; the general event
@@ -117,10 +138,9 @@ namespace Torrimex.Client.Service.Inventory
             }
             
 
-            // Stopping the timer before dropping the record means a finished task is not polled
+            // Stopping the timer means a finished task is not polled
             // again.
             RemoveTimer(record);
-            _awaitingBackgroundTasks.Remove(record);
         }
 
         private async Task ProcessQueue()
@@ -129,8 +149,6 @@ namespace Torrimex.Client.Service.Inventory
             {
                 _isProcessingQueue = true;
 
-                // Loops only while items remain; a message added after the last TryTake waits for
-                // the next OnSystemEventMessage or StopMessageQueueing.
                 while (_queuedMessages.Count > 0)
                 {
                     bool processed = false;
@@ -168,13 +186,25 @@ namespace Torrimex.Client.Service.Inventory
             }
             finally
             {
-                _isProcessingQueue = false;
+                lock (_queueLock)
+                {
+                    _isProcessingQueue = false;
+                    if (!_isQueueing && _queuedMessages.Count > 0)
+                    {
+                        _isProcessingQueue = true;
+                        Task.Run(ProcessQueue);
+                    }
+                }
             }
         }
 
         private async Task<bool> CheckWaitingBackgroundTasks(SystemEventMessage message)
         {
-            var record = _awaitingBackgroundTasks.FirstOrDefault(x => x.BackgroundTaskId == message.BackgroundTaskId.Value);
+            InventoryBackgroundTaskRecord record;
+            lock (_awaitingBackgroundTasks)
+            {
+                record = _awaitingBackgroundTasks.FirstOrDefault(x => x.BackgroundTaskId == message.BackgroundTaskId.Value);
+            }
 
             if (record != null)
             {
@@ -241,9 +271,16 @@ namespace Torrimex.Client.Service.Inventory
 
         private void KickTimer(InventoryBackgroundTaskRecord record)
         {
-            // The indexer throws KeyNotFoundException if the timer was already removed.
-            var timer = _pollingTimers[record];
-            timer?.Change(_config.InitialPollTimeMs, Timeout.Infinite); //run timer again
+            if (_pollingTimers.TryGetValue(record, out var timer))
+            {
+                try
+                {
+                    timer?.Change(_config.InitialPollTimeMs, Timeout.Infinite); //run timer again
+                }
+                catch (ObjectDisposedException)
+                {
+                }
+            }
         }
 
         private void OnTimerCallback(object obj)
@@ -252,10 +289,18 @@ namespace Torrimex.Client.Service.Inventory
             {
                 PollBackgroundTasks(record);
 
-                Timer timer = _pollingTimers[record];
-                // Example: InitialPollTimeMs 5000 and FastPollTimeMs 1000 give polls at 5 s, then
-                // every 1 s until completion.
-                timer?.Change(_config.FastPollTimeMs, Timeout.Infinite); //after the first time, poll at faster interval
+                if (_pollingTimers.TryGetValue(record, out Timer timer))
+                {
+                    try
+                    {
+                        // Example: InitialPollTimeMs 5000 and FastPollTimeMs 1000 give polls at 5 s, then
+                        // every 1 s until completion.
+                        timer?.Change(_config.FastPollTimeMs, Timeout.Infinite); //after the first time, poll at faster interval
+                    }
+                    catch (ObjectDisposedException)
+                    {
+                    }
+                }
             }                
         }
 
