@@ -51,6 +51,7 @@ namespace Torrimex.Client.Service.Order
 
         private bool _isQueueing = false;
         private bool _isProcessingQueue = false;
+        private readonly object _queueLock = new object();
         
         //Order of these collectioms methods is in order of where they are called in this class
         private BlockingCollection<SystemEventMessage> _queuedMessages = new BlockingCollection<SystemEventMessage>();
@@ -86,9 +87,13 @@ namespace Torrimex.Client.Service.Order
 
                 // A new processing run starts only when queueing is off and no run is active;
                 // otherwise the message waits in the queue.
-                if (!_isQueueing && !_isProcessingQueue)
+                lock (_queueLock)
                 {
-                    Task.Run(ProcessQueue);
+                    if (!_isQueueing && !_isProcessingQueue)
+                    {
+                        _isProcessingQueue = true;
+                        Task.Run(ProcessQueue);
+                    }
                 }
             }
         }
@@ -104,7 +109,10 @@ namespace Torrimex.Client.Service.Order
             if (orders.Any())
             {
                 var orderGroup = new OrderGroupBackgroundRecord(orders.ToList());
-                _awaitingBackgroundTasks.Add(orderGroup);
+                lock (_awaitingBackgroundTasks)
+                {
+                    _awaitingBackgroundTasks.Add(orderGroup);
+                }
                 // Polling begins after InitialPollTimeMs as a fallback in case no completion
                 // message arrives.
                 CreateTimer(orderGroup);
@@ -126,15 +134,28 @@ namespace Torrimex.Client.Service.Order
             _isQueueing = false;
 
             //Only call this if not already processing queue
-            if (!_isProcessingQueue)
+            lock (_queueLock)
             {
-                // Drains anything that piled up while queueing was on.
-                Task.Run(ProcessQueue);
+                if (!_isProcessingQueue)
+                {
+                    _isProcessingQueue = true;
+                    // Drains anything that piled up while queueing was on.
+                    Task.Run(ProcessQueue);
+                }
             }
         }
 
         private void HandleBackgroundTasksComplete(OrderGroupBackgroundRecord orderGroup)
         {
+            // Only the caller that removes the group raises completion, so it fires once.
+            lock (_awaitingBackgroundTasks)
+            {
+                if (!_awaitingBackgroundTasks.Remove(orderGroup))
+                {
+                    return;
+                }
+            }
+
             var args = new OrderBackgroundTasksCompleteEventArgs(orderGroup.Orders);
             // A handler on the group itself takes precedence; the watcher-wide event fires only
             // when the group has none.
@@ -144,10 +165,7 @@ namespace Torrimex.Client.Service.Order
                 BackgroundTasksComplete?.Invoke(this, args);
             }
 
-            // The timer is removed before the group is forgotten so no later poll fires for a
-            // finished group.
             RemoveTimer(orderGroup);
-            _awaitingBackgroundTasks.Remove(orderGroup);
         }
 
         private async Task ProcessQueue()
@@ -192,7 +210,15 @@ namespace Torrimex.Client.Service.Order
             {
                 // Clearing the flag in finally lets a later message or StopMessageQueueing start a
                 // new run even after an error.
-                _isProcessingQueue = false;
+                lock (_queueLock)
+                {
+                    _isProcessingQueue = false;
+                    if (!_isQueueing && _queuedMessages.Count > 0)
+                    {
+                        _isProcessingQueue = true;
+                        Task.Run(ProcessQueue);
+                    }
+                }
             }
         }
 
@@ -203,7 +229,12 @@ namespace Torrimex.Client.Service.Order
         private async Task<bool> CheckWaitingBackgroundTasks(SystemEventMessage message)
         {
             // Search groups for order
-            foreach (var orderGroup in _awaitingBackgroundTasks)
+            List<OrderGroupBackgroundRecord> groups;
+            lock (_awaitingBackgroundTasks)
+            {
+                groups = _awaitingBackgroundTasks.ToList();
+            }
+            foreach (var orderGroup in groups)
             {
                 var foundOrderBGTask = orderGroup.Orders.FirstOrDefault(x => x.BackgroundTasks.Exists(y => y.BackgroundTaskId == message.BackgroundTaskId.Value));
 
@@ -297,9 +328,15 @@ namespace Torrimex.Client.Service.Order
 
         private void KickTimer(OrderGroupBackgroundRecord group)
         {
-            var timer = _pollingTimers[group];
+            _pollingTimers.TryGetValue(group, out var timer);
             // Resets the one-shot countdown to the initial delay, not the fast interval.
-            timer?.Change(_config.InitialPollTimeMs, Timeout.Infinite);
+            try
+            {
+                timer?.Change(_config.InitialPollTimeMs, Timeout.Infinite);
+            }
+            catch (ObjectDisposedException)
+            {
+            }
         }
 
         private void OnTimerCallback(object obj)
@@ -308,10 +345,16 @@ namespace Torrimex.Client.Service.Order
             if (obj is OrderGroupBackgroundRecord group)
             {
                 PollBackgroundTasks(group);
-                var timer = _pollingTimers[group];
+                _pollingTimers.TryGetValue(group, out var timer);
                 // After the first poll later polls use FastPollTimeMs, until a message kicks it
                 // back to InitialPollTimeMs or the group completes.
-                timer?.Change(_config.FastPollTimeMs, Timeout.Infinite);
+                try
+                {
+                    timer?.Change(_config.FastPollTimeMs, Timeout.Infinite);
+                }
+                catch (ObjectDisposedException)
+                {
+                }
             }
         }
 
