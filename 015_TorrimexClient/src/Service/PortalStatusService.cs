@@ -211,10 +211,10 @@ namespace Torrimex.Client.Service
 
                     foreach (var antStatus in devStat.AntennaStatuses)
                     {
-                        // devDto comes from the lookup filled at initialisation. An id in
-                        // DeviceStatuses always has an entry there unless TryAdd hit a duplicate
-                        // id.
-                        var antDto = devDto.Antennas.Where(a => a.Id == antStatus.AntennaId).FirstOrDefault();
+                        // devDto comes from the lookup filled at initialisation. devDto is null
+                        // after InitialiseDashboard(null) cleared the lookup while the old status
+                        // was kept.
+                        var antDto = devDto?.Antennas.Where(a => a.Id == antStatus.AntennaId).FirstOrDefault();
                         if (antStatus.Status == PortalAntennaOperationStatus.Idle ||
                             antStatus.Status == PortalAntennaOperationStatus.Unknown)
                         {
@@ -441,7 +441,7 @@ namespace Torrimex.Client.Service
 
                     foreach (var antenna in devStatus.AntennaStatuses)
                     {
-                        var antDto = devDto.Antennas.Where(a => a.Id == antenna.AntennaId).FirstOrDefault();
+                        var antDto = devDto?.Antennas.Where(a => a.Id == antenna.AntennaId).FirstOrDefault();
                         if (antDto?.IsEnabled == true)
                         {
                             if (antenna.Status != PortalAntennaOperationStatus.TryingToConnect)
