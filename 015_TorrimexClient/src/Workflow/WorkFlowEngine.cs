@@ -137,8 +137,8 @@ namespace Torrimex.Client.Workflow
 
         private void ReleaseWorkflowEngineResources()
         {
-            // The token is not checked inside the loop, so the loop stops only when _workerRunning
-            // becomes false. Cancelling only stops a task that has not started yet.
+            // The loop checks its own token on each pass and after each stage function, so
+            // cancelling ends it even if a later run sets _workerRunning again.
             _cancellationTokenSource?.Cancel();
             _cancellationTokenSource = null;
             _workerRunning = false;
@@ -154,11 +154,13 @@ namespace Torrimex.Client.Workflow
             // Raised on the caller's thread before the background task exists.
             FlowStarted?.Invoke(this, System.EventArgs.Empty);
 
-            _cancellationTokenSource = new CancellationTokenSource();
+            var cancellationTokenSource = new CancellationTokenSource();
+            var token = cancellationTokenSource.Token;
+            _cancellationTokenSource = cancellationTokenSource;
             _workflowTask = Task.Run(async () =>
             {
                 //Stage Loop
-                while (_workerRunning)
+                while (_workerRunning && !token.IsCancellationRequested)
                 {
                     // Each pass makes one state change and is followed by a 500 ms delay. A
                     // successful stage takes three passes: WaitingToStart, InProgress, then the
@@ -176,6 +178,10 @@ namespace Torrimex.Client.Workflow
                             // failed result, so they lead to the Error state and do not end the
                             // task.
                             var stageFunctionResult = await CurrentStage.ProcessFunction();
+                            if (token.IsCancellationRequested)
+                            {
+                                break;
+                            }
                             
                             if (stageFunctionResult.IsSuccessful)
                             {
@@ -195,6 +201,10 @@ namespace Torrimex.Client.Workflow
                         // FlowError. No StageChanged is raised for this change.
                         case StageStates.Error:
                             var stageFailFunctionResult = await CurrentStage.ProcessFailFunction();
+                            if (token.IsCancellationRequested)
+                            {
+                                break;
+                            }
                             if (stageFailFunctionResult.IsSuccessful)
                             {
                                 CurrentStage.State = StageStates.CompleteSuccess;
@@ -246,9 +256,12 @@ namespace Torrimex.Client.Workflow
 
                 // Clearing _workflowTask here is what lets a later Run or Resume start. Until then
                 // both return without doing anything.
-                ReleaseWorkflowEngineResources();
+                if (_cancellationTokenSource == cancellationTokenSource)
+                {
+                    ReleaseWorkflowEngineResources();
+                }
 
-            }, _cancellationTokenSource.Token);
+            }, token);
         }
 
         #region Event raising
