@@ -7,7 +7,7 @@ namespace Torrimex.Client.Model.Dto.UserGroups
     /// </summary>
     public class UserGroupSummaryDto : EntityDtoBase
     {
-        public Guid Id { get; set; }
+        public new Guid Id { get => base.Id; set => base.Id = value; }
         public string Name { get; set; }
         public string UserGroupType { get; set; }
     }
