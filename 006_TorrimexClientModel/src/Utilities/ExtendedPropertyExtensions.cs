@@ -9,6 +9,7 @@ using Torrimex.Client.Model.Dto.Templates;
 using Torrimex.Client.Model.Enums;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 
 namespace Torrimex.Client.Model.Utilities
@@ -835,7 +836,7 @@ namespace Torrimex.Client.Model.Utilities
                         double floatB = 0;
                         // Equality uses doubleTolerance as an absolute band. With 0.01, 1.004
                         // Equal 1.0 is true, and so is 1.01 Equal 1.0 because the test is <=.
-                        if (double.TryParse(leftValue, out floatA) && double.TryParse(rightValue, out floatB))
+                        if (double.TryParse(leftValue, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out floatA) && double.TryParse(rightValue, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out floatB))
                         {
                             switch (comparitor)
                             {
@@ -983,7 +984,7 @@ namespace Torrimex.Client.Model.Utilities
                     try
                     {
                         double val = 0;
-                        if (double.TryParse(value, out val))
+                        if (double.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out val))
                         {
                             return TryGetAsType<T>(val);
                         }
