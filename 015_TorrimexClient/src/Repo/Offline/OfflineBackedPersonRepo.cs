@@ -992,12 +992,14 @@ namespace Torrimex.Client.Repo.Offline
                 {
                     // Remove media item from parent and set parent as updated. 
                     PersonDetailDto detail = await GetLocalDetailByAsync(context, i => i.Id == entityId);
-                    var item = detail.Media.FirstOrDefault(x => x.Id == mediaId);
+                    var item = detail?.Media?.FirstOrDefault(x => x.Id == mediaId);
                     // Marking the media row deleted and then removing deleted entities drops it
                     // from both the parent list and the context.
-                    item.DbState = TrackingState.Deleted;
-                    OfflineRepoBaseHelpers.RemoveDeletedListEntities(context.Media, detail.Media);
-                    await SaveChangesAsync(context, $"DeleteMedia error: {detail.Id}");
+                    if (item != null)
+                        item.DbState = TrackingState.Deleted;
+                    if (detail?.Media != null)
+                        OfflineRepoBaseHelpers.RemoveDeletedListEntities(context.Media, detail.Media);
+                    await SaveChangesAsync(context, $"DeleteMedia error: {detail?.Id}");
                     result.ResultDto = detail;
                 }
             }
@@ -1020,18 +1022,19 @@ namespace Torrimex.Client.Repo.Offline
                 {
                     PersonDetailDto detail = await GetLocalDetailByAsync(context, i => i.Id == entityId);
                     // Find current primary image item and remove.
-                    var currentPrimary = detail.Media.FirstOrDefault(x => x.IsPrimaryImage);
+                    var currentPrimary = detail?.Media?.FirstOrDefault(x => x.IsPrimaryImage);
                     if (currentPrimary != null)
                     {
                         currentPrimary.IsPrimaryImage = false;
                     }
 
                     // Find media item to primary image, Set is as primary and parent as updated. 
-                    var newPrimary = detail.Media.FirstOrDefault(x => x.Id == mediaId);
-                    newPrimary.IsPrimaryImage = true;
+                    var newPrimary = detail?.Media?.FirstOrDefault(x => x.Id == mediaId);
+                    if (newPrimary != null)
+                        newPrimary.IsPrimaryImage = true;
 
                     // Both flag changes are saved in one call on the same context.
-                    await SaveChangesAsync(context, $"MakePrimaryImage error: {detail.Id}");
+                    await SaveChangesAsync(context, $"MakePrimaryImage error: {detail?.Id}");
                     result.ResultDto = detail;
                 }
             }

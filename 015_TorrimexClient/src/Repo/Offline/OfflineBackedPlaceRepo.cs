@@ -1063,14 +1063,14 @@ namespace Torrimex.Client.Repo.Offline
                 {
                     var detail = await GetLocalDetailByAsync(context, i => i.Id == entityId);
 
-                    var mediaResource = detail.Media.FirstOrDefault(x => x.Id == mediaId);
+                    var mediaResource = detail?.Media?.FirstOrDefault(x => x.Id == mediaId);
                     if (mediaResource != null)
                     {
                         // The item is marked deleted so the helper can remove it from the context
                         // before saving.
                         mediaResource.DbState = TrackingState.Deleted;
                         OfflineRepoBaseHelpers.RemoveDeletedListEntities(context.Media, detail.Media);
-                        await SaveChangesAsync(context, $"DeleteMedia error: {detail.Id}");
+                        await SaveChangesAsync(context, $"DeleteMedia error: {detail?.Id}");
                     }
 
                     result.ResultDto = detail;
@@ -1098,15 +1098,15 @@ namespace Torrimex.Client.Repo.Offline
 
                     // The previous primary image is cleared first so at most one item is flagged
                     // as primary.
-                    var originalPrimary = detail.Media.FirstOrDefault(x => x.IsPrimaryImage);
+                    var originalPrimary = detail?.Media?.FirstOrDefault(x => x.IsPrimaryImage);
                     if (originalPrimary != null)
                         originalPrimary.IsPrimaryImage = false;
 
-                    var newPrimary = detail.Media.FirstOrDefault(x => x.Id == mediaId);
-                    // Assumes the media id is present in the local copy of the place.
-                    newPrimary.IsPrimaryImage = true;
+                    var newPrimary = detail?.Media?.FirstOrDefault(x => x.Id == mediaId);
+                    if (newPrimary != null)
+                        newPrimary.IsPrimaryImage = true;
 
-                    await SaveChangesAsync(context, $"MakePrimaryImage error: {detail.Id}");
+                    await SaveChangesAsync(context, $"MakePrimaryImage error: {detail?.Id}");
 
                     result.ResultDto = detail;
                 }
