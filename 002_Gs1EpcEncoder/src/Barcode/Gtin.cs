@@ -533,7 +533,7 @@ namespace Gs1EpcEncoder.Barcode
             int barcodeLen = barcode.Length; 
             // Holds the length from the first non-zero digit onward. For example, "000012345678"
             // gives 4 leading zeros and 8 here.
-            int significantZeroCount = barcodeLen - leadingZeroCount;
+            int significantDigitCount = barcodeLen - leadingZeroCount;
             // Analysis below runs without requiring a valid check digit, because many branches
             // build the check digit themselves.
             bool requireValidCheckDigitForAnalysis = false;
@@ -552,7 +552,7 @@ namespace Gs1EpcEncoder.Barcode
             }
 
             // Idetify GTIN-8 coded as GTIN-12
-            if (leadingZeroCount == 5 && significantZeroCount == 8)
+            if (leadingZeroCount == 5 && significantDigitCount == 8)
             {
                 var res1 = GetGtinComponents(barcode, gcpMap, requireValidCheckDigitForAnalysis);
                 // A mapped length of 12 marks the restricted small-company ranges, where GTIN-8
@@ -583,7 +583,7 @@ namespace Gs1EpcEncoder.Barcode
             }
 
             // Case - GTIN-8 coded as UPC-A
-            if (leadingZeroCount == 4 && significantZeroCount == 9)
+            if (leadingZeroCount == 4 && significantDigitCount == 9)
             {
                 var res1 = GetGtinComponents(barcode, gcpMap, requireValidCheckDigitForAnalysis);
                 res1.OutputBarcode = barcode;
@@ -626,10 +626,10 @@ namespace Gs1EpcEncoder.Barcode
                 }
                 
                 // Pairs of leading zeros and remaining length that all total 14 characters.
-                if (significantZeroCount == 7 && leadingZeroCount == 7 
-                    || (significantZeroCount == 10 && leadingZeroCount == 4) 
-                    || (significantZeroCount == 9 && leadingZeroCount == 5)
-                    || (significantZeroCount == 11 && leadingZeroCount == 3))
+                if (significantDigitCount == 7 && leadingZeroCount == 7 
+                    || (significantDigitCount == 10 && leadingZeroCount == 4) 
+                    || (significantDigitCount == 9 && leadingZeroCount == 5)
+                    || (significantDigitCount == 11 && leadingZeroCount == 3))
                 {
                     if (hasValidCheckDigit)
                     {

@@ -115,10 +115,10 @@ namespace Torrimex.Client.Model.Utilities
         /// </summary>
         public static bool SetExtPropValue(this IList<WriteItemExtendedPropertyDto> extPropList, TemplateDetailDto template, string extPropName, string value)
         {
-            TemplateExtendedPropertyDto skuExtProp = GetExtProp(template.TemplateExtendedPropertyList, extPropName);
-            if (skuExtProp != null)
+            TemplateExtendedPropertyDto tempExtProp = GetExtProp(template.TemplateExtendedPropertyList, extPropName);
+            if (tempExtProp != null)
             {
-                var itemExtProp = extPropList.FirstOrDefault(x => x.ExtendedPropertyId == skuExtProp.ExtendedPropertyId);
+                var itemExtProp = extPropList.FirstOrDefault(x => x.ExtendedPropertyId == tempExtProp.ExtendedPropertyId);
                 if (itemExtProp != null)
                 {
                     itemExtProp.Value = value;
@@ -147,10 +147,10 @@ namespace Torrimex.Client.Model.Utilities
         }
         public static bool SetExtPropValue(this IList<WriteItemExtendedPropertyDto> extPropList, ItemDetailDto item, string extPropName, string value)
         {
-            ReadItemExtendedPropertyDto skuExtProp = GetExtProp(item.ItemExtendedPropertyList, extPropName);
-            if (skuExtProp != null)
+            ReadItemExtendedPropertyDto sourceExtProp = GetExtProp(item.ItemExtendedPropertyList, extPropName);
+            if (sourceExtProp != null)
             {
-                var itemExtProp = extPropList.FirstOrDefault(x => x.ExtendedPropertyId == skuExtProp.ExtendedPropertyId);
+                var itemExtProp = extPropList.FirstOrDefault(x => x.ExtendedPropertyId == sourceExtProp.ExtendedPropertyId);
                 if (itemExtProp != null)
                 {
                     itemExtProp.Value = value;

@@ -269,19 +269,19 @@ namespace Torrimex.Print.PrinterApi.Printers
 
             if (usbList.Count > 0)
             {
-                List<string> sationUSBPortList = new List<string>();
-                List<string> sationUSBIdList = new List<string>();
+                List<string> usbPrinterPortList = new List<string>();
+                List<string> usbPrinterIdList = new List<string>();
                 string parentIdPrefix = "";
-                string sationParentIdPrefix = "";
+                string usbPrinterParentIdPrefix = "";
                 string portInfo = "";
 
                 //Read through USB devices list from windows regsitry to match with printer's USB report
                 string Query = "SELECT * from Win32_PnPEntity ";
 
-                using (ManagementObjectSearcher seacher = new
+                using (ManagementObjectSearcher searcher = new
                     ManagementObjectSearcher(Query))
                 {
-                    using (ManagementObjectCollection collection = seacher.Get())
+                    using (ManagementObjectCollection collection = searcher.Get())
                     {
                         foreach (ManagementObject m in collection)
                         {
@@ -303,31 +303,31 @@ namespace Torrimex.Print.PrinterApi.Printers
                                 if (m.Properties["Service"].Value != null && m.Properties["Service"].Value.ToString().ToLower().Contains("usbprint"))
                                 {
                                     var portInformation = m.Properties["DeviceID"].Value.ToString().Split('\\');
-                                    sationUSBPortList.Add(portInformation[1]);
-                                    sationUSBIdList.Add(portInformation[2]);
+                                    usbPrinterPortList.Add(portInformation[1]);
+                                    usbPrinterIdList.Add(portInformation[2]);
                                 }
                             }
                         }
                     }
                 }
 
-                for (int i = 0; i < sationUSBPortList.Count; i++)
+                for (int i = 0; i < usbPrinterPortList.Count; i++)
                 {
                     //Find USB device info from each registry list of USB devices.
                     try
                     {
                         // The instance segment is lowercased and the vendor segment uppercased to
                         // form the Enum\USB registry path for the candidate.
-                        using (RegistryKey regUSBPort = Registry.LocalMachine.OpenSubKey("System\\CurrentControlSet\\Enum\\USB\\" + sationUSBPortList[i].ToUpper() + "\\" + sationUSBIdList[i].ToLower()))
+                        using (RegistryKey regUSBPort = Registry.LocalMachine.OpenSubKey("System\\CurrentControlSet\\Enum\\USB\\" + usbPrinterPortList[i].ToUpper() + "\\" + usbPrinterIdList[i].ToLower()))
                         {
-                            sationParentIdPrefix = (string)regUSBPort.GetValue("ParentIdPrefix", string.Empty, RegistryValueOptions.DoNotExpandEnvironmentNames);
+                            usbPrinterParentIdPrefix = (string)regUSBPort.GetValue("ParentIdPrefix", string.Empty, RegistryValueOptions.DoNotExpandEnvironmentNames);
 
                             //Compare with SATO USB report
-                            if (sationParentIdPrefix.ToUpper() == parentIdPrefix.ToUpper())
+                            if (usbPrinterParentIdPrefix.ToUpper() == parentIdPrefix.ToUpper())
                             {
                                 // The match key is built in the "USB#vendor#instance" form and
                                 // compared by substring against the SATO API's port ids.
-                                portInfo = "USB#" + sationUSBPortList[i].ToUpper() + "#" + sationUSBIdList[i].ToUpper();
+                                portInfo = "USB#" + usbPrinterPortList[i].ToUpper() + "#" + usbPrinterIdList[i].ToUpper();
                                 break;
                             }
                         }

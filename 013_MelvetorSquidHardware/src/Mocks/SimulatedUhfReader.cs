@@ -707,14 +707,14 @@ namespace Melvetor.Squid.Hardware.Mocks
                 {
                     // State reports the current level as high or low, while Status compares that
                     // level with the sensor's active state.
-                    var stateB = sensor.CurrentState == GpioState.High;
+                    var isHigh = sensor.CurrentState == GpioState.High;
 
                     OnSensorStateChange(new SensorEventArgs
                     {
                         Name = sensor.Name,
                         Port = sensor.Port,
                         TimeStamp = DateTime.UtcNow,
-                        State = stateB,
+                        State = isHigh,
                         SensorId = sensor.Id,
                         Status = sensor.CurrentState == sensor.ActiveState ? GpioStatus.Active : GpioStatus.Inactive
                     });

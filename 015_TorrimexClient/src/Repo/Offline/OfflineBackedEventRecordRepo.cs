@@ -33,7 +33,7 @@ namespace Torrimex.Client.Repo.Offline
     /// </summary>
     public class OfflineBackedEventRecordRepo : OfflineRepoBase<EventTypeSummaryDto, EventTypeDetailDto>, IOfflineBackedEventRecordRepo
     {
-        private IEventRecordRepo _eventRecordRepoRepo;
+        private IEventRecordRepo _eventRecordRepo;
         private IPermissionService _permissionService;
 
         public OfflineBackedEventRecordRepo(ILogService logService,
@@ -44,7 +44,7 @@ namespace Torrimex.Client.Repo.Offline
             IAuthorisedHttpTransferConfigService authorisedHttpTransfer)
             : base(logService, dbConfig, onlineConnectivityService, authorisedHttpTransfer)
         {
-            _eventRecordRepoRepo = eventRecordRepo;
+            _eventRecordRepo = eventRecordRepo;
 
             _permissionService = permissionService;
 
@@ -82,15 +82,15 @@ namespace Torrimex.Client.Repo.Offline
         /// </summary>
         public override async Task<List<EventTypeDetailDto>> GetDetailedEntities(IEnumerable<Guid> ids)
         {
-            var reasons = new List<EventTypeDetailDto>();
+            var eventTypes = new List<EventTypeDetailDto>();
 
             foreach (Guid id in ids)
             {
-                EventTypeDetailDto praxisErrorDetailDto = await _eventRecordRepoRepo.GetEventTypeById(id);
-                reasons.Add(praxisErrorDetailDto);
+                EventTypeDetailDto eventType = await _eventRecordRepo.GetEventTypeById(id);
+                eventTypes.Add(eventType);
             }
 
-            return reasons;
+            return eventTypes;
         }
 
         /// <summary>
@@ -101,7 +101,7 @@ namespace Torrimex.Client.Repo.Offline
         {
             try
             {
-                EventTypeDetailDto dto = await _eventRecordRepoRepo.GetEventTypeById(id);
+                EventTypeDetailDto dto = await _eventRecordRepo.GetEventTypeById(id);
                 return dto;
             }
             catch (Exception ex)
@@ -123,7 +123,7 @@ namespace Torrimex.Client.Repo.Offline
         {
             try
             {
-                var dto = await _eventRecordRepoRepo.QueryEventTypes(query.AsRestQuery());
+                var dto = await _eventRecordRepo.QueryEventTypes(query.AsRestQuery());
                 return dto;
             }
             catch (Exception ex)
@@ -259,7 +259,7 @@ namespace Torrimex.Client.Repo.Offline
                         // longer exists there, the update is skipped and the result stays
                         // unsuccessful.
                         QueryBuilder<EventTypeSummaryDto> query = QueryBuilder<EventTypeSummaryDto>.NewQuery(i => i.Id, request.EntityId, ComparisonOperator.Equals);
-                        PageResult<EventTypeSummaryDto> queryRes = await _eventRecordRepoRepo.QueryEventTypes(query.Build());
+                        PageResult<EventTypeSummaryDto> queryRes = await _eventRecordRepo.QueryEventTypes(query.Build());
                         existing = queryRes.FirstOrDefault();
 
                         if (existing != null)
@@ -273,7 +273,7 @@ namespace Torrimex.Client.Repo.Offline
                             if (existing.EntityVersionNo != request.EntityVersionNo)
                             {
                                 //update manually
-                                var serverDto = await _eventRecordRepoRepo.GetEventTypeById(request.EntityId.Value);
+                                var serverDto = await _eventRecordRepo.GetEventTypeById(request.EntityId.Value);
 
 
                                 if (TryResolveCachedRequestConflicts(request.Id, serverDto, out var modifedDto))
@@ -460,7 +460,7 @@ namespace Torrimex.Client.Repo.Offline
             {
                 if (_isOnline)
                 {
-                    var results = await _eventRecordRepoRepo.DeleteEventType(id);
+                    var results = await _eventRecordRepo.DeleteEventType(id);
                     return results;
                 }
             }
@@ -507,7 +507,7 @@ namespace Torrimex.Client.Repo.Offline
             {
                 if (_isOnline)
                 {
-                    var result = await _eventRecordRepoRepo.CreateEventType(dto);
+                    var result = await _eventRecordRepo.CreateEventType(dto);
                     using (TorrimexClientContext context = GetContext())
                     {
                         // A successful server create is mirrored locally so it is visible offline
@@ -568,7 +568,7 @@ namespace Torrimex.Client.Repo.Offline
                 {
                     // The server's returned detail, not the request DTO, is what gets stored
                     // locally.
-                    detailResult = await _eventRecordRepoRepo.UpdateEventType(updateDto);
+                    detailResult = await _eventRecordRepo.UpdateEventType(updateDto);
 
                     using (TorrimexClientContext context = GetContext())
                     {
@@ -630,7 +630,7 @@ namespace Torrimex.Client.Repo.Offline
 
         private async Task<EventTypeDetailDto> GetEventTypeDetailInternal(Guid id)
         {
-            var result = await _eventRecordRepoRepo.GetEventTypeById(id);
+            var result = await _eventRecordRepo.GetEventTypeById(id);
 
             if (result != null)
             {
@@ -663,7 +663,7 @@ namespace Torrimex.Client.Repo.Offline
 
         private async Task<PageResult<EventTypeSummaryDto>> QueryEventTypesInternal(string oDataQueryOptions)
         {
-            var result = await _eventRecordRepoRepo.QueryEventTypes(oDataQueryOptions);
+            var result = await _eventRecordRepo.QueryEventTypes(oDataQueryOptions);
 
             if (result != null && result.Items.Count() > 0)
             {

@@ -34,7 +34,7 @@ namespace Torrimex.Client.Repo.Offline
         /// queued if addToCache is set and the locally stored entity is returned. Any other
         /// exception is rethrown.
         /// </summary>
-        public async Task<OfflineRepoBaseResult<TDetailEntity>> UploadMediaToEntityAsync(Guid entityId, IUploadMediaRepo<TDetailEntity> repo,
+        public async Task<OfflineRepoBaseResult<TDetailEntity>> BaseHandleMakePrimaryImageRequest(Guid entityId, IUploadMediaRepo<TDetailEntity> repo,
             Guid mediaId, bool addToCache)
         {
             // Set only when the online attempt fails with a connectivity error, so the offline
@@ -112,10 +112,10 @@ namespace Torrimex.Client.Repo.Offline
 
         /// <summary>
         /// Makes the media the primary image through the repo when online, or queues the change
-        /// (see UploadMediaToEntityAsync).
+        /// (see BaseHandleMakePrimaryImageRequest).
         /// </summary>
         protected Task<OfflineRepoBaseResult<TDetailEntity>> MakePrimaryImage(IUploadMediaRepo<TDetailEntity> repo, Guid entityId,
-            Guid mediaId, bool addToCache = true) => UploadMediaToEntityAsync(entityId, repo, mediaId, addToCache);
+            Guid mediaId, bool addToCache = true) => BaseHandleMakePrimaryImageRequest(entityId, repo, mediaId, addToCache);
     }
 
     public class OfflineRepoBaseResult<T> where T : class
@@ -159,11 +159,11 @@ namespace Torrimex.Client.Repo.Offline
 
             foreach (var baseProperty in baseProperties)
             {
-                var dingo = clsProperties.FirstOrDefault(p => p.Name == baseProperty.Name);
-                if (dingo == null) continue;
+                var targetProperty = clsProperties.FirstOrDefault(p => p.Name == baseProperty.Name);
+                if (targetProperty == null) continue;
 
                 var baseVal = baseProperty.GetValue(dto);
-                dingo.SetValue(this, baseVal);
+                targetProperty.SetValue(this, baseVal);
             }
         }
     }

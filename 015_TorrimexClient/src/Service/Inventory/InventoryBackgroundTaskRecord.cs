@@ -47,7 +47,7 @@ namespace Torrimex.Client.Service.Inventory
         /// <summary>
         /// Returns true when a subscriber exists, so the caller can skip its own fallback event.
         /// </summary>
-        public bool FireOrderGroupCompleted(InventoryBackgroundTasksCompleteEventArgs args)
+        public bool FireBackgroundTaskComplete(InventoryBackgroundTasksCompleteEventArgs args)
         {
             if (BackgroundTaskComplete != null)
             {

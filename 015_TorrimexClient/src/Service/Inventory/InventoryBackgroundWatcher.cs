@@ -128,11 +128,11 @@ namespace Torrimex.Client.Service.Inventory
 
             var args = new InventoryBackgroundTasksCompleteEventArgs(record);
 
-            // A record that belongs to an order group reports through the group; the general event
-            // fires only when no group completion fired.
-            bool groupCompletionFired = record.FireOrderGroupCompleted(args);
+            // A record with a subscriber reports through the record; the general event fires only
+            // when the record has none.
+            bool completionHandled = record.FireBackgroundTaskComplete(args);
 
-            if(!groupCompletionFired)
+            if(!completionHandled)
             {
                 BackgroundTasksComplete?.Invoke(this, args);
             }
