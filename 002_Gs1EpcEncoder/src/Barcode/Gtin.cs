@@ -205,8 +205,6 @@ namespace Gs1EpcEncoder.Barcode
 
         public static Dictionary<string, int> ParseGcpFile(Stream gcpfile = null)
         {
-            var sw = System.Diagnostics.Stopwatch.StartNew();
-            
             // When no stream is passed, the bundled prefix list is used.
             gcpfile = gcpfile ?? LoadGcpFile();
 
@@ -215,8 +213,6 @@ namespace Gs1EpcEncoder.Barcode
             {
                 jsonString = sr.ReadToEnd();
             }
-            sw.Stop();
-            sw.Restart();
 
             // Populates dictionary from text file with company prefix as key, Prefix length as value
             //
@@ -270,7 +266,6 @@ namespace Gs1EpcEncoder.Barcode
                     }
                 }
             }
-            sw.Stop();
             MergeInternalBarcodes(gcpMap);
             return gcpMap;
         }
@@ -292,7 +287,6 @@ namespace Gs1EpcEncoder.Barcode
             // considered.
             var maxLen = Math.Min(12, barcode.Length-1);
 
-            var sw = System.Diagnostics.Stopwatch.StartNew();
             // find which company prefix is the basis for barcodee
             // Start from 12 digits and work our way backwards to account for implicit leading zeroes.
             for (int i = maxLen; i >= 0; i--)
@@ -300,7 +294,6 @@ namespace Gs1EpcEncoder.Barcode
                 string prefix = barcode.Substring(0, i);
                 if (gcpMap.ContainsKey(prefix))
                 {
-                    sw.Stop();
                     return gcpMap[prefix];
                 }
             }

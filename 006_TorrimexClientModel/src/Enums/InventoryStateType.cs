@@ -1,6 +1,6 @@
 using Torrimex.Client.Model.Conversion;
 using System.Runtime.Serialization;
-using Ms = Newtonsoft.Json;
+using Newtonsoft.Json;
 
 namespace Torrimex.Client.Model.Enums;
 
@@ -9,7 +9,7 @@ namespace Torrimex.Client.Model.Enums;
 /// "Pending Approval". The explicit numbers 0 to 6 keep each state fixed, and Created as 0 is the
 /// default state.
 /// </summary>
-[Ms.JsonConverter(typeof(TolerantStringEnumConverter))]
+[JsonConverter(typeof(TolerantStringEnumConverter))]
 public enum InventoryStateType
 {
     /// <summary>

@@ -6,8 +6,6 @@ using Caliburn.Micro;
 using Torrimex.Print.PrinterApi.Messenger;
 using Torrimex.Print.Wpf.Model;
 using Point = System.Windows.Point;
-using WNF = System.Windows.Forms;
-using CMC = Caliburn.Micro;
 using Screen = Caliburn.Micro.Screen;
 using Melvetor.Squid.Logging.Contract;
 

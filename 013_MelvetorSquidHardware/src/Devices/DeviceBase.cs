@@ -13,7 +13,6 @@ namespace Melvetor.Squid.Hardware.Devices
     using System;
     using System.Threading;
     using System.Threading.Tasks;
-    using MelvetorContract = Melvetor.Squid.Hardware.Contract;
 
     /// <summary>
     /// Connects a device, keeps retrying in the background with growing delays, reboots it when it

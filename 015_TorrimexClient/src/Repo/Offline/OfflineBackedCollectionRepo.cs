@@ -30,7 +30,6 @@ using Melvetor.Squid.Lite.Extensions;
 using Melvetor.Squid.Logging.Contract;
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Linq.Expressions;
@@ -817,9 +816,7 @@ namespace Torrimex.Client.Repo.Offline
                         // pass.
                         var newWorker = Task.Run(async () =>
                         {
-                            var stopWatch = Stopwatch.StartNew();
                             await SyncChunk(chunkEntities);
-                            stopWatch.Stop();
                         });
                         _syncWorkers.Add(newWorker);
                     }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
@@ -34,10 +33,8 @@ namespace Torrimex.Client.Repo.Offline
             // Starts as the caller's context. Any failure path below disposes it and swaps in a
             // new one, and that new context is what gets returned.
             TorrimexClientContext _localContext = context;
-            var sw = Stopwatch.StartNew();
-            // Only the Id is matched here. The stopwatch result is never read.
+            // Only the Id is matched here.
             var detail = await GetLocalDetailByAsync(_localContext, i => i.Id == item.Id);
-            sw.Stop();
             if (detail != null) // Update local DB
             {
                 // Keep the local detail if it has a higher version number.
@@ -69,13 +66,8 @@ namespace Torrimex.Client.Repo.Offline
             {
                 try
                 {
-                    var sw2 = Stopwatch.StartNew();
-
                     AddFromDetail(_localContext, ref item);
-                    sw2.Stop();
-                    sw2.Restart();
                     AddEntity(_localContext, item);
-                    sw2.Stop();
                     var updateResult = await SaveChangesAsync(_localContext, $"{typeof(TSummaryEntity).Name} Sync error (AddFromDetail): {((ReferenceEntityTrackingBase)item).Id}");
                     // The Success check adds nothing: only a concurrency failure leads to the
                     // reset; any other failed result falls through and returns the same context

@@ -51,9 +51,7 @@ namespace Torrimex.Client.Repo.Offline
                 IQueryResult<TSummaryEntity> updates = new QueryResult<TSummaryEntity>(null, query.Build(), null);
                 while (true)
                 {
-                    var sw = Stopwatch.StartNew();
                     updates = await QueryContinuation(updates.ContinuationQuery);
-                    sw.Stop();
 
                     if (updates != null)
                     {

@@ -243,7 +243,7 @@ namespace Torrimex.Client.Repo.Offline
                     // SQLite result code 5 means the database is busy; this is the only SQLite
                     // error that retries, and it uses up one of the _maxSaveRetry attempts without
                     // logging anything.
-                    if (sqlEx.SqliteErrorCode == 5) //error code when SqliteLite DB is locked
+                    if (sqlEx.SqliteErrorCode == SQLitePCL.raw.SQLITE_BUSY) //error code when the SQLite DB is locked
                         continue;//retry
                     _logService.LogMessage($"{typeof(TSummaryEntity).Name} {nameof(SaveChangesAsync)} Error: {errorDescription}", Melvetor.Squid.Contract.Enums.ErrorLevel.Error, sqlEx);
                     return DbOperationResult.Error;
@@ -297,7 +297,7 @@ namespace Torrimex.Client.Repo.Offline
                 }
                 catch (SqliteException sqlEx)
                 {
-                    if (sqlEx.SqliteErrorCode == 5) //error code when SqliteLite DB is locked
+                    if (sqlEx.SqliteErrorCode == SQLitePCL.raw.SQLITE_BUSY) //error code when the SQLite DB is locked
                         continue;//retry
                     // The message uses the name SaveChangesAsync even in this synchronous path, so
                     // log searches by method name must allow for it.

@@ -512,12 +512,9 @@ namespace Torrimex.Client.Repo.Offline
                 _localContext = new TorrimexClientContext(_dbConfig);
                 if (_syncDetailEntities)
                 {
-                    var sw1 = Stopwatch.StartNew();
-
                     // In detail mode, full entities are fetched by ID for the chunk instead of
                     // building them from the summaries.
                     var detailedEntities = await this.GetDetailedEntities(entities.Select(e => e.Id));
-                    sw1.Stop();
 
                     foreach (var item in detailedEntities) //add / update will use dto agnostricly so loop here
                     {
