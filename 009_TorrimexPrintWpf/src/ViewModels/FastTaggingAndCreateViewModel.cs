@@ -17,6 +17,7 @@ using System.Linq;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
+using Melvetor.Squid.Parsers.Gs1;
 
 namespace Torrimex.Print.Wpf.ViewModels
 {
@@ -381,7 +382,7 @@ namespace Torrimex.Print.Wpf.ViewModels
 
             // AI "01" is left out of the list, and the remaining AIs are ordered by their code.
             var aiMsg = e.FastTagScan.AIs
-                .Where(x => x.Key.AI != "01")
+                .Where(x => x.Key.AI != Gs1AICode.GTIN)
                 .OrderBy(x => x.Key.AI)
                 .Select(x => $"{x.Key.Description}: {x.Value}");
 

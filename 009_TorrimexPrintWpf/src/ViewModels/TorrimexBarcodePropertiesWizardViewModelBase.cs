@@ -8,6 +8,7 @@ using Torrimex.Client.Model.Enums;
 using Torrimex.Print.PrinterApi;
 using Torrimex.Print.PrinterApi.Model;
 using Melvetor.Squid.Logging.Contract;
+using Melvetor.Squid.Parsers.Gs1;
 
 namespace Torrimex.Print.Wpf.ViewModels
 {
@@ -61,12 +62,12 @@ namespace Torrimex.Print.Wpf.ViewModels
             foreach (var scannedAi in scannedAis)
             {
                 //10 = Box Numbers
-                if (scannedAi.Key.AI == "10")
+                if (scannedAi.Key.AI == Gs1AICode.Batch_Lot_Number)
                 {
                     UpdateSgtinProperty(TemplateDataTypes.BoxNo, scannedAi.Value);
                 }
                 //17 = Expiry Date
-                else if (scannedAi.Key.AI == "17")
+                else if (scannedAi.Key.AI == Gs1AICode.ExpiryDate_YYMMDD)
                 {
                     try
                     {
@@ -82,17 +83,17 @@ namespace Torrimex.Print.Wpf.ViewModels
                     }
                 }
                 //23 = Lot Number
-                else if (scannedAi.Key.AI == "23")
+                else if (scannedAi.Key.AI == Gs1AICode.LotNumber)
                 {
                     UpdateSgtinProperty(TemplateDataTypes.LotNumber, scannedAi.Value);
                 }
                 //21 = SgtinSerialNumber
-                else if (scannedAi.Key.AI == "21")
+                else if (scannedAi.Key.AI == Gs1AICode.SerialNumber)
                 {
                     UpdateSgtinProperty(TemplateDataTypes.SerialNo, scannedAi.Value);
                 }
                 //13 = packing date (YYMMDD) with dateformate
-                else if (scannedAi.Key.AI == "13")
+                else if (scannedAi.Key.AI == Gs1AICode.PackingDate_YYMMDD)
                 {
                     try
                     {
@@ -105,7 +106,7 @@ namespace Torrimex.Print.Wpf.ViewModels
                     }
                 }
                 //11 = production date (YYMMDD) with dateformate
-                else if (scannedAi.Key.AI == "11")
+                else if (scannedAi.Key.AI == Gs1AICode.ProductionDate_YYMMDD)
                 {
                     try
                     {

@@ -4,6 +4,7 @@ using System.Linq;
 using Torrimex.Client.Model.Dto.Orders;
 using Torrimex.Client.Model.Enums;
 using Torrimex.Print.PrinterApi.Model;
+using Melvetor.Squid.Parsers.Gs1;
 
 namespace Torrimex.Print.PrinterApi.Extensions
 {
@@ -123,14 +124,14 @@ namespace Torrimex.Print.PrinterApi.Extensions
             if (scannedAis == null) return;
             foreach (var entry in scannedAis)
             {
-                if (entry.Key.AI == "10")
+                if (entry.Key.AI == Gs1AICode.Batch_Lot_Number)
                 {
                     // Each AI is tested as a string, and any AI not listed below is ignored.
                     UpdateSgtinProperty(printProperties, TemplateDataTypes.BatchNumber, entry.Value);
                     continue;
                 }
 
-                if (entry.Key.AI == "17")
+                if (entry.Key.AI == Gs1AICode.ExpiryDate_YYMMDD)
                 {
                     // Keep the date portion only.
                     try { UpdateSgtinProperty(printProperties, TemplateDataTypes.ExpirationDate, entry.Value.Split(' ')[0]); }
@@ -141,19 +142,19 @@ namespace Torrimex.Print.PrinterApi.Extensions
                     continue;
                 }
 
-                if (entry.Key.AI == "23")
+                if (entry.Key.AI == Gs1AICode.LotNumber)
                 {
                     UpdateSgtinProperty(printProperties, TemplateDataTypes.LotNumber, entry.Value);
                     continue;
                 }
 
-                if (entry.Key.AI == "21")
+                if (entry.Key.AI == Gs1AICode.SerialNumber)
                 {
                     UpdateSgtinProperty(printProperties, TemplateDataTypes.SerialNumber, entry.Value);
                     continue;
                 }
 
-                if (entry.Key.AI == "13")
+                if (entry.Key.AI == Gs1AICode.PackingDate_YYMMDD)
                 {
                     // Keep the date portion only.
                     try { UpdateSgtinProperty(printProperties, TemplateDataTypes.PackagingDate, entry.Value.Split(' ')[0]); }
@@ -161,7 +162,7 @@ namespace Torrimex.Print.PrinterApi.Extensions
                     continue;
                 }
 
-                if (entry.Key.AI == "11")
+                if (entry.Key.AI == Gs1AICode.ProductionDate_YYMMDD)
                 {
                     // Keep the date portion only.
                     try { UpdateSgtinProperty(printProperties, TemplateDataTypes.ProductionDate, entry.Value.Split(' ')[0]); }

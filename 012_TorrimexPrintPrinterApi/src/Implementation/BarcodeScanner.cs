@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.IO.Ports;
 using System.Linq;
 using System.Threading.Tasks;
+using Melvetor.Squid.Parsers.Gs1;
 
 namespace Torrimex.Print.PrinterApi.Implementation
 {
@@ -105,7 +106,7 @@ namespace Torrimex.Print.PrinterApi.Implementation
             foreach (var key in keys)
             {
                 // Only these AIs are date fields and get converted to date text.
-                if (key.AI == "11" || key.AI == "13" || key.AI == "17")
+                if (key.AI == Gs1AICode.ProductionDate_YYMMDD || key.AI == Gs1AICode.PackingDate_YYMMDD || key.AI == Gs1AICode.ExpiryDate_YYMMDD)
                 {
                     try
                     {

@@ -1,6 +1,7 @@
 using Torrimex.Print.PrinterApi.Contract;
 using System;
 using System.Collections.Generic;
+using Melvetor.Squid.Parsers.Gs1;
 
 namespace Torrimex.Print.PrinterApi.Implementation
 {
@@ -36,7 +37,7 @@ namespace Torrimex.Print.PrinterApi.Implementation
             {
                 // AIs 11, 13 and 17 carry dates; their values are replaced with a DateTime string
                 // in the current culture's format.
-                if (key.AI == "11" || key.AI == "13" || key.AI == "17")
+                if (key.AI == Gs1AICode.ProductionDate_YYMMDD || key.AI == Gs1AICode.PackingDate_YYMMDD || key.AI == Gs1AICode.ExpiryDate_YYMMDD)
                 {
                     try
                     {

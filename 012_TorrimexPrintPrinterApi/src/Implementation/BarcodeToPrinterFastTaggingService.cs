@@ -11,6 +11,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using Melvetor.Squid.Parsers.Gs1;
 
 namespace Torrimex.Print.PrinterApi.Implementation
 {
@@ -298,7 +299,7 @@ namespace Torrimex.Print.PrinterApi.Implementation
             // On .NET Framework, writing to a dictionary while enumerating it throws.
             var gs1Keys = new List<AII>(gs1Values.Keys);
 
-            if (gs1Keys.Count == 0 || !gs1Keys.Any(x => x.AI == "01"))
+            if (gs1Keys.Count == 0 || !gs1Keys.Any(x => x.AI == Gs1AICode.GTIN))
             {
                 HandleNonGs1BarcodeScan(e);
                 return;
@@ -308,7 +309,7 @@ namespace Torrimex.Print.PrinterApi.Implementation
             {
                 // In GS1, AI 11 is a production date, AI 13 a packaging date and AI 17 an expiry
                 // date.
-                if (gs1Key.AI == "11" || gs1Key.AI == "13" || gs1Key.AI == "17")
+                if (gs1Key.AI == Gs1AICode.ProductionDate_YYMMDD || gs1Key.AI == Gs1AICode.PackingDate_YYMMDD || gs1Key.AI == Gs1AICode.ExpiryDate_YYMMDD)
                 {
                     try
                     {
@@ -340,7 +341,7 @@ namespace Torrimex.Print.PrinterApi.Implementation
         {
             // The caller has already checked that AI 01 is present, so the GTIN here comes from a
             // real entry.
-            var gtin = gs1Values.Where(x => x.Key.AI == "01").FirstOrDefault();
+            var gtin = gs1Values.Where(x => x.Key.AI == Gs1AICode.GTIN).FirstOrDefault();
             var gs1Label = new FastTagScan(gtin.Value, gs1Values);
             _fastTagCollection.Add(gs1Label);
             OnLabelRead?.Invoke(this, gs1Label);

@@ -20,6 +20,7 @@ using System.Linq;
 using System.Timers;
 using System.Windows;
 using System.Windows.Threading;
+using Melvetor.Squid.Parsers.Gs1;
 
 namespace Torrimex.Print.Wpf.ViewModels.AssetItemPrintWizard
 {
@@ -158,7 +159,7 @@ namespace Torrimex.Print.Wpf.ViewModels.AssetItemPrintWizard
             foreach (var ai in scannedAis)
             {
                 //just for Serial Tags
-                if (ai.Key.AI == "21")
+                if (ai.Key.AI == Gs1AICode.SerialNumber)
                 {
                     // Once the list reaches PrintQuantity, further scans only show the completion
                     // toast and print nothing.
