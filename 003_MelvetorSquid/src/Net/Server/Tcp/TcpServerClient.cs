@@ -29,7 +29,6 @@ namespace Melvetor.Squid.Net.Server.Tcp
 
         private Timer _connectCheckTimer;
 
-
         private ILogService _logService;
 
         private string _remoteAddress;
