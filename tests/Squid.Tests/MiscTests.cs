@@ -100,6 +100,45 @@ namespace Squid.Tests
             }
         }
 
+        private class FailingConsoleService : ConsoleService
+        {
+            private readonly bool _afterAwait;
+
+            public FailingConsoleService(bool afterAwait)
+            {
+                _afterAwait = afterAwait;
+            }
+
+            public override Task StartAsync(CancellationToken cancellationToken) =>
+                _afterAwait ? FailAfterAwaitAsync() : throw new InvalidOperationException("port in use");
+
+            private static async Task FailAfterAwaitAsync()
+            {
+                await Task.Yield();
+                throw new InvalidOperationException("port in use");
+            }
+        }
+
+        [Fact]
+        public void ConsoleRunThrowsAFailedStart_AtOnceOrAfterAnAwait()
+        {
+            var input = Console.In;
+            Console.SetIn(new StringReader(""));
+            try
+            {
+                foreach (var afterAwait in new[] { false, true })
+                {
+                    var run = Task.Run(() => new FailingConsoleService(afterAwait).ConsoleRun());
+                    var error = Assert.Throws<AggregateException>(() => run.Wait(10000));
+                    Assert.IsType<InvalidOperationException>(error.InnerException);
+                }
+            }
+            finally
+            {
+                Console.SetIn(input);
+            }
+        }
+
         [Fact]
         public void ConsoleRunStartsAndStopsOnALineWithQ()
         {

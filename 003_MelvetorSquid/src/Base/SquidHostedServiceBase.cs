@@ -31,9 +31,8 @@ namespace Melvetor.Squid.Base
             {
 				cts = new CancellationTokenSource();
 
-				// The returned task is not awaited, so ConsoleRun continues once StartAsync
-				// returns, and a fault inside that task is not seen here.
-				StartAsync(cts.Token);
+				// The start is waited for, so a failed start is thrown here before the ready line.
+				StartAsync(cts.Token).GetAwaiter().GetResult();
                 WriteConsole($"{GetType().FullName}::ready (q <enter> to exit)");
 
                 // The waiter is created after StartAsync returns, so nothing may call the exit
@@ -48,10 +47,11 @@ namespace Melvetor.Squid.Base
 
 				// A fresh token is passed because cts is already cancelled, which would abort the
 				// stop straight away.
-				StopAsync(CancellationToken.None);
+				StopAsync(CancellationToken.None).GetAwaiter().GetResult();
             }
 			catch (Exception)
 			{
+				throw;
 			}
         }
       
