@@ -95,10 +95,10 @@ namespace Squid.Tests
         }
 
         [Fact]
-        public async Task PostHandlerReadsGzipBody_AnyMethodWithStar()
+        public async Task PostHandlerReadsGzipBody_AnyMethodWithStar_SendsTheResponseHeaders()
         {
             var port = FreeTcpPort();
-            var handler = new SimpleHttpServerPostJsonRequestHandler<Order, int>(data => new SimpleHttpServerHandlerResponse<int>(data.PostData.Quantity), requiresAuth: false);
+            var handler = new SimpleHttpServerPostJsonRequestHandler<Order, int>(data => new SimpleHttpServerHandlerResponse<int>(data.PostData.Quantity, new Dictionary<string, string> { { "X-Sku", data.PostData.Sku } }), requiresAuth: false);
             using (StartServer(port, ("SetGpi", handler, "*")))
             using (var http = new HttpClient())
             {
@@ -115,6 +115,7 @@ namespace Squid.Tests
 
                 Assert.Equal(HttpStatusCode.OK, reply.StatusCode);
                 Assert.Equal("9", await reply.Content.ReadAsStringAsync());
+                Assert.Equal(new[] { "B" }, reply.Headers.GetValues("X-Sku"));
             }
         }
 

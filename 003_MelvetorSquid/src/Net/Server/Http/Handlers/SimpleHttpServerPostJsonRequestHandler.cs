@@ -54,6 +54,14 @@ namespace Melvetor.Squid.Net.Server.Http.Handlers
         context.Response.AddHeader(header.Key, header.Value);
       }
 
+      if (response != null && response.ResponseHeaders != null)
+      {
+        foreach (KeyValuePair<string, string> hdr in response.ResponseHeaders)
+        {
+          context.Response.Headers[hdr.Key] = hdr.Value;
+        }
+      }
+
       if (response != null && response.ResponseData != null)
       {
         var responseData = Encoding.UTF8.GetBytes(NewtonsoftSerialiser.Current.SerializeObject(response.ResponseData));
