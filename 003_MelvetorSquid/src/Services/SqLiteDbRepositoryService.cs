@@ -571,13 +571,14 @@ namespace Melvetor.Squid.Services
         /// <summary>
         /// Connections are created with DateTime values stored as ticks. Every database opened
         /// through this map must keep that setting so that existing date columns read back the same
-        /// way.
+        /// way. FullMutex lets SQLite serialise a query that GetCacheTable hands out and that is
+        /// enumerated outside the lock.
         /// </summary>
         private SQLiteConnection GetCacheDb(string connString)
         {
             if (!_cacheDbs.ContainsKey(connString))
             {
-                _cacheDbs[connString] = new SQLiteConnection(connString, storeDateTimeAsTicks: true);
+                _cacheDbs[connString] = new SQLiteConnection(connString, SQLiteOpenFlags.ReadWrite | SQLiteOpenFlags.Create | SQLiteOpenFlags.FullMutex, storeDateTimeAsTicks: true);
             }
 
             return _cacheDbs[connString];
