@@ -50,7 +50,7 @@ namespace Torrimex.Client.Model.Uri
         public static string BulkSetPlaceSkuAllowedVariance => "bulksetplaceskuallowedvariance";
 
         public static string AddPlaceManagers => "addplacemanagers";
-        public static string DeletePlaceManager => "deleteplacmanager";
+        public static string DeletePlaceManager => "deleteplacemanager";
         public static string BulkDeletePlaceManagers => "bulkdeleteplacemanagers";
 
         public static string BulkDeletePlaceSkuRequiredItem => "BulkDeletePlaceSkuRequiredItem";
