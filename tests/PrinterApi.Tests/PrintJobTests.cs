@@ -126,6 +126,23 @@ namespace PrinterApi.Tests
         }
 
         [Fact]
+        public async Task ACsvRowThatCannotBeReadIsRecordedAndTheNextRowsStillBecomeJobs()
+        {
+            var printer = await _pipeline.AddPrinterAsync(PrinterDriverType.Mock);
+            var csv = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".csv");
+            File.WriteAllText(csv, "Sku,Colour\nABC\nDEF,Blue\n");
+            var import = ImportModel.GetNewImportModel();
+            import.PassThroughAllFields = true;
+            var input = new PrintFromFileInputModel { Printer = printer, ImportTemplate = import, PrintTemplate = _pipeline.NativeTemplate("~Sku~", "~Sku~") };
+            var processor = _pipeline.Container.Resolve<IFileImportProcessorFactory>().Resolve(FileImportType.DirectFilePrint);
+
+            var result = await processor.GeneratePrintJobsAsync(input, csv);
+
+            Assert.Equal(new[] { 0 }, result.ErrorRows.Keys);
+            Assert.Equal("Row 2", Assert.Single(result.ResultJobs).PrintModel.Name);
+        }
+
+        [Fact]
         public async Task AFailedItemLookupDoesNotBlockTheNextTagRequest()
         {
             // No place is set in this pipeline's settings, so the existing-item lookup throws.

@@ -36,13 +36,11 @@ namespace Torrimex.Print.PrinterApi.Implementation
             foreach (Dictionary<string, object> row in fileData.ToList())
             {
                 currentIndex++;
-                // Quantity and passthrough values are read outside the try, so an exception there
-                // aborts the whole import instead of being recorded per row.
-                int quantityValue = TryGetQuantityValue(quantityModel, row);
-                List<SubstringPropertyModel> passThroughProperties = GetPassthroughPropertySubstrings(row, inputModel.ImportTemplate);
 
                 try
                 {
+                    int quantityValue = TryGetQuantityValue(quantityModel, row);
+                    List<SubstringPropertyModel> passThroughProperties = GetPassthroughPropertySubstrings(row, inputModel.ImportTemplate);
                     IPrintJob printJob = GetPrintJob(inputModel, quantityValue, passThroughProperties, currentIndex);
 
                     if (printJob != null)

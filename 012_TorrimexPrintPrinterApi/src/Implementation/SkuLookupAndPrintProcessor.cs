@@ -79,16 +79,14 @@ namespace Torrimex.Print.PrinterApi.Implementation
                 object skuLookUpValue = null;
                 row.TryGetValue(skuLookupModel.Key.ToString(), out skuLookUpValue);
 
-                // Quantity and passthrough values are read outside the try, so a failure there
-                // aborts the whole import instead of recording one error row.
-                var skuCountValue = TryGetQuantityValue(qtyModel, row);
-
-                var passthroughPropertySubstrings = GetPassthroughPropertySubstrings(row, inputModel.ImportTemplate);
-
                 SkuDetailDto skuDetailDto = null;
 
                 try
                 {
+                    var skuCountValue = TryGetQuantityValue(qtyModel, row);
+
+                    var passthroughPropertySubstrings = GetPassthroughPropertySubstrings(row, inputModel.ImportTemplate);
+
                     // A row without the lookup column is reported as an error row; the message
                     // always shows an empty value because the value is null here.
                     if (skuLookUpValue == null)
