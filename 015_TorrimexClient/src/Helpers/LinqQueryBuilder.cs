@@ -229,6 +229,11 @@ namespace Torrimex.Client.Helpers
                 }
             }
 
+            if (orderByExpressionList.Any())
+            {
+                collection = System.Linq.Dynamic.Core.DynamicQueryableExtensions.OrderBy(collection, string.Join(", ", orderByExpressionList));
+            }
+
             if (sortingPagingDto.PageNumber > -1 && sortingPagingDto.NumberRecords > -1)
             {
                 // PageNumber is 1-based. For example, page 3 with 20 records skips 40 and takes
