@@ -1,12 +1,18 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using Melvetor.Squid.Logging.Contract;
+using Torrimex.Client.Contract.Config;
 using Torrimex.Client.Contract.Repo;
 using Torrimex.Client.Contract.Repo.Offline;
+using Torrimex.Client.Contract.Service;
 using Torrimex.Client.Model.Dto.Collections;
 using Torrimex.Client.Model.Dto.EntityEventRecords;
 using Torrimex.Client.Model.Dto.Places;
 using Torrimex.Client.Model.Dto.Skus;
 using Torrimex.Client.Model.Query.Builder;
+using Torrimex.Client.Repo.Offline;
 using Xunit;
 
 namespace ClientOffline.Tests
@@ -92,6 +98,84 @@ namespace ClientOffline.Tests
             var local = await places.QueryPlaces("$orderby=Name");
             Assert.Contains(local, p => p.Name == "Yard 2");
             Assert.DoesNotContain(local, p => p.Name == "Yard");
+        }
+
+        /// <summary>
+        /// The SKU repo, whose sync fetches details, with a detail fetch that fails while Failing is set.
+        /// </summary>
+        private class SkuRepoWithFailingDetails : OfflineBackedSkuRepo
+        {
+            public bool Failing = true;
+
+            public SkuRepoWithFailingDetails(OfflineClient client)
+                : base(client.Get<ILogService>(), client.DbConfig, client.Get<IPermissionService>(), client.Get<ITorrimexOnlineConnectivityService>(),
+                      client.Get<ISkuRepo>(), client.Get<IOfflineBackedTemplateRepo>(), client.Get<IAuthorisedHttpTransferConfigService>())
+            {
+            }
+
+            public override Task<List<SkuDetailDto>> GetDetailedEntities(IEnumerable<Guid> ids) =>
+                Failing ? throw new InvalidOperationException("detail fetch failed") : base.GetDetailedEntities(ids);
+        }
+
+        [Fact]
+        public async Task ADataSyncWhoseChunkFailsThrowsAndTheNextSyncBringsTheChunk()
+        {
+            await using var client = await OfflineClient.StartAsync();
+            var skus = new SkuRepoWithFailingDetails(client) { Failing = false };
+            Assert.True(await skus.SyncOfflineData());
+            await client.Get<ISkuRepo>().CreateSku(new AddSkuDto { Name = "SKU-0009", SkuNumber = "SKU-0009" });
+
+            skus.Failing = true;
+            var failed = skus.SyncOfflineData();
+            Assert.Same(failed, await Task.WhenAny(failed, Task.Delay(TimeSpan.FromSeconds(60))));
+            await Assert.ThrowsAsync<InvalidOperationException>(() => failed);
+
+            skus.Failing = false;
+            Assert.True(await skus.SyncOfflineData());
+            Assert.Equal(3, skus.GetLocalSyncdEntityCount());
+        }
+
+        [Fact]
+        public async Task AnItemSyncWhosePageFailsReportsFalseAndTheNextSyncBringsThePage()
+        {
+            await using var client = await OfflineClient.StartAsync();
+            var skus = new SkuRepoWithFailingDetails(client);
+            Assert.False(await skus.SyncItemsAsync());
+
+            skus.Failing = false;
+            Assert.True(await skus.SyncItemsAsync());
+            Assert.Equal(2, skus.GetLocalSyncdEntityCount());
+        }
+
+        /// <summary>
+        /// The collection repo, whose own sync fetches details, with a detail fetch that fails while Failing is set.
+        /// </summary>
+        private class CollectionRepoWithFailingDetails : OfflineBackedCollectionRepo
+        {
+            public bool Failing = true;
+
+            public CollectionRepoWithFailingDetails(OfflineClient client)
+                : base(client.Get<ILogService>(), client.DbConfig, client.Get<IPermissionService>(), client.Get<ITorrimexOnlineConnectivityService>(),
+                      client.Get<ICollectionRepo>(), client.Get<IOfflineBackedTemplateRepo>(), client.Get<IOfflineBackedItemRepo>(),
+                      client.Get<IOfflineBackedPersonRepo>(), client.Get<IOfflineBackedPlaceRepo>(), client.Get<IAuthorisedHttpTransferConfigService>())
+            {
+            }
+
+            public override Task<List<CollectionDetailDto>> GetDetailedEntities(IEnumerable<Guid> ids) =>
+                Failing ? throw new InvalidOperationException("detail fetch failed") : base.GetDetailedEntities(ids);
+        }
+
+        [Fact]
+        public async Task ACollectionSyncWhosePageFailsReportsFalseAndTheNextSyncBringsThePage()
+        {
+            await using var client = await OfflineClient.StartAsync();
+            await client.Get<ICollectionRepo>().CreateCollection(new AddCollectionDto { Name = "Stocktake" });
+            var collections = new CollectionRepoWithFailingDetails(client);
+            Assert.False(await collections.SyncOfflineData());
+
+            collections.Failing = false;
+            Assert.True(await collections.SyncOfflineData());
+            Assert.Equal(1, collections.GetLocalSyncdEntityCount());
         }
     }
 }

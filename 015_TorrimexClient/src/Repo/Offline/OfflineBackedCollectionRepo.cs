@@ -805,6 +805,7 @@ namespace Torrimex.Client.Repo.Offline
                             {
                                 Task finishedTask = tasksArray[anyFinished];
                                 _syncWorkers.Remove(finishedTask);
+                                finishedTask.GetAwaiter().GetResult();
                             }
                         }
 
@@ -972,6 +973,7 @@ namespace Torrimex.Client.Repo.Offline
             finally
             {
                 context?.Dispose();
+                _syncWorkers.Clear();
             }
 
             return true;
@@ -1051,6 +1053,7 @@ namespace Torrimex.Client.Repo.Offline
             catch (Exception ex)
             {
                 _logService.LogMessage("Error in OfflineCollectionRepo SyncChunk", ErrorLevel.Error, ex);
+                throw;
             }
             finally
             {

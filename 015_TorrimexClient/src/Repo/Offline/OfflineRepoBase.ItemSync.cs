@@ -86,6 +86,7 @@ namespace Torrimex.Client.Repo.Offline
                             {
                                 var t = syncWorkersArray[first];
                                 _syncWorkers.Remove(t);
+                                t.GetAwaiter().GetResult();
                             }
                         }
 
@@ -179,6 +180,7 @@ namespace Torrimex.Client.Repo.Offline
             finally
             {
                 context?.Dispose();
+                _syncWorkers.Clear();
             }
 
             return true;
@@ -204,6 +206,7 @@ namespace Torrimex.Client.Repo.Offline
             catch (Exception ex)
             {
                 _logService.LogMessage($"{typeof(TSummaryEntity).Name} Sync error in {chunkStart} - {chunkFinish}", ErrorLevel.Error, ex);
+                throw;
             }
             finally
             {

@@ -386,18 +386,17 @@ namespace Torrimex.Client.Repo.Offline
                                     break;
                                 }
 
-                                // The sync record is saved before the chunk's entities are
-                                // written. A failed save throws, skips the finalisation below and
-                                // propagates out of the sync task.
+                                // The chunk's entities are written before the sync record is
+                                // saved, so a chunk that fails throws with the record unmoved and
+                                // the next sync fetches it again. A failed save also throws, skips
+                                // the finalisation below and propagates out of the sync task.
+                                await SyncChunk(entities);
                                 var vm = await SaveChangesAsync(syncContext, "nullok");
                                 if (vm != DbOperationResult.Success)
                                 {
                                     throw new Exception($"{entityName} Sync Save Route Error");
                                 }
 
-                                // Errors in SyncChunk are logged there and never reach this
-                                // method, so the outcome reflects only the record save.
-                                await SyncChunk(entities);
                                 chunkSyncedIds.UnionWith(entityIds);
 
                                 outcome = vm == DbOperationResult.Success;
@@ -534,6 +533,7 @@ namespace Torrimex.Client.Repo.Offline
             catch (Exception ex)
             {
                 _logService.LogMessage("Error in OfflineRepoBase<" + typeof(TSummaryEntity).Name + "> SyncChunk", ErrorLevel.Critical, ex);
+                throw;
             }
             finally
             {
